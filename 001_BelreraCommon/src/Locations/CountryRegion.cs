@@ -1,0 +1,11 @@
+namespace Belrera.Common.Locations
+{
+    public enum CountryRegion
+    {
+        AsiaPacific,
+        Europe,
+        NorthAmerica,
+        MiddleEast,
+        Unknown
+    } ;
+}

@@ -1,0 +1,13 @@
+using Belrera.DMSIntegration.Data;
+using System;
+
+namespace Belrera.DMSIntegration.Core
+{
+	public class NoDmsState : DmsState
+	{
+		public NoDmsState() : base(String.Empty, DmsConnectionTypes.Inventory, null, StaticCapabilitiesFactory.NoCapabilities)
+		{
+		}
+	}
+
+}

@@ -1,0 +1,18 @@
+namespace Belrera.DMSIntegration.Data
+{
+	[System.Serializable()]
+	public enum LogOnFields
+	{
+		UserName = 0,
+		Password,
+		SalesId,
+		HostName,
+		DMSSessionId
+	}
+
+	public enum LogInResultTableColumns
+	{
+		[IntegrationResultTable( typeof(string), 256 )]
+		SessionId = 0
+	}
+}

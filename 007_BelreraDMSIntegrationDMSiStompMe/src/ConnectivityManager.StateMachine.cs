@@ -1,0 +1,6 @@
+namespace Belrera.DMSIntegration.DMSiStompMessaging
+{
+    public class ConnectivityManager
+    {
+    }
+}
