@@ -5,9 +5,9 @@ namespace Belrera.Common
 	/// <summary>
 	/// Summary description for EnumHelper.
 	/// </summary>
-	public class EnumHelper
+	public static class EnumHelper
 	{
-		public static TEnum StringToEnum<TEnum>(string value)
+		public static TEnum StringToEnum<TEnum>(this string value)
 		{
 			return StringToEnum<TEnum>(value, default(TEnum));
 		}
@@ -15,7 +15,7 @@ namespace Belrera.Common
 		/// Null, empty or unmatched values give defaultValue. Matching ignores case, and any
 		/// exception falls back to the default.
 		/// </summary>
-		public static TEnum StringToEnum<TEnum>(string value, TEnum defaultValue)
+		public static TEnum StringToEnum<TEnum>(this string value, TEnum defaultValue)
 		{
 			TEnum result = defaultValue;
 			try

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Xml.XPath;
 using Belrera.Common;
-using Belrera.Common.Log;
+using static Belrera.Common.Log;
 using Belrera.DMSIntegration.Data;
 
 #region "EPCRequestContainer.cs"
@@ -65,7 +65,7 @@ namespace Belrera.DMSIntegration.BOM
 							order.Customer.Name = clients.Current.GetAttribute("name", "");
 							order.Customer.AccountNumber = clients.Current.GetAttribute("accountNumber", "");
 							order.DmsReferenceNumber = clients.Current.GetAttribute("referenceNumber", "");
-							DMSOrderTypeValue orderType = EnumHelper.StringToEnum<DMSOrderTypeValue>(clients.Current.GetAttribute("type",""), DMSOrderTypeValue.New);
+							DMSOrderTypeValue orderType = EnumHelper.StringToEnum<DMSOrderTypeValue>(clients.Current.GetAttribute("type",""), DMSOrderTypeValue.Quotation);
 							order.DmsOrderType = new DmsOrderType((int)orderType, orderType, false);
 
 							// need to get the addresses

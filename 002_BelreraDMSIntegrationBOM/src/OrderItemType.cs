@@ -43,6 +43,19 @@ namespace Belrera.DMSIntegration.BOM
         JPAR,
         JPRO,
         JKIT,
-        SECT // used internally to group items into sections.
+        SECT, // used internally to group items into sections.
+        /// <summary>
+        /// Lanromex item types
+        /// </summary>
+        FixedPriceLabour,
+        Fluid,
+        FlyWheelUnbalance,
+        FixedValueFixedTimeLabour,
+        FixedValueLabour,
+        RateTimeLabour,
+        TimeCategoryLabour,
+        TradeItem,
+        MerchandiseItem,
+        CollectionItem
     }
 }

@@ -30,7 +30,7 @@ namespace Belrera.DMSIntegration.Core
 				return StaticCapabilitiesFactory.NoCapabilities;
 			}
 
-			if (connectionSettings.GetConnectionType() == DmsConnectionTypes.WebService)
+			if (connectionSettings.GetConnectionType() == DmsConnectionTypes.WebServices)
 			{
 				// Make a new WebServicesConnection and poke the state in to the Client Capabilities
 				WebServicesConnection conn = new WebServicesConnection(connectionSettings, null);

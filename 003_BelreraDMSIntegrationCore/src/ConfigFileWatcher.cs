@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
-using Belrera.Common.Log;
+using Belrera.Common;
 
 namespace Belrera.DMSIntegration.Core {
     /// <summary>

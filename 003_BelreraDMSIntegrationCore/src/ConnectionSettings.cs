@@ -1,5 +1,4 @@
 using Belrera.Common;
-using Belrera.Common.Log;
 using Belrera.DMSIntegration;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.MMP;
@@ -60,7 +59,7 @@ namespace Belrera.DMSIntegration.Core {
         /// of keys not listed stay as they are.
         /// </summary>
         public void SaveConnections(Dictionary<string/*client key*/, string/*connection id*/> clientKeys) {
-            TCPIPPool.Instance.Reload(this.connections, TemporaryStaticClass.Instance.CurrentUserName, MMPDirections.MMPSrc);
+            TCPIPPool.Instance.Reload(this.connections, TemporaryStaticClass.Instance.CurrentUserName, MMPDirections.Microcat);
             var pairs = clientKeys.Select(e => new { clientKey = e.Key, connectionID = e.Value });
             if(!pairs.Any() && !ClientConfig.IsAdmin) {
                 if(!Guid.Empty.Equals(ClientConfig.key)) {
@@ -143,14 +142,14 @@ namespace Belrera.DMSIntegration.Core {
                             DmsConnectionTypes connectionType = (DmsConnectionTypes)Enum.Parse(typeof(DmsConnectionTypes), ds.ConnectionSettings[0].ConnectionType);
                             if(ClientConfig.ConnectsToService)
                                 if(ds.ConnectionSettings[0].IsDefault)
-                                    if(connectionType == DmsConnectionTypes.DMSConnection || connectionType == DmsConnectionTypes.FileConnection)
+                                    if(connectionType == DmsConnectionTypes.KeystrokeLineByLine || connectionType == DmsConnectionTypes.KeystrokeBatch || connectionType == DmsConnectionTypes.BatchFileFixed || connectionType == DmsConnectionTypes.BatchFileDelimited)
                                         ds.ConnectionSettings[0].IsDefault = false;
                         }
                     }
                     this.connections.AddRange(connectionsPerClientKey);
 
                 }
-                TCPIPPool.Instance.Reload(this.connections, TemporaryStaticClass.Instance.CurrentUserName, MMPDirections.MMPSrc);
+                TCPIPPool.Instance.Reload(this.connections, TemporaryStaticClass.Instance.CurrentUserName, MMPDirections.Microcat);
             }
         }
 

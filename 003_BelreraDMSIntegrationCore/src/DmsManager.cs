@@ -7,7 +7,6 @@ using Belrera.DMSIntegration.Common;
 using Belrera.DMSIntegration.BOM;
 using Belrera.DMSIntegration.Data;
 using log = Belrera.Common.Log;
-using EM = Belrera.DMSIntegration.Common.EventManager;
 
 namespace Belrera.DMSIntegration.Core
 {
@@ -407,14 +406,14 @@ namespace Belrera.DMSIntegration.Core
                         activeConnection = new KeystrokeConnection(connectionSettings, integrationView);
                         break;
 
-                    case DmsConnectionTypes.File:
-                    case DmsConnectionTypes.Add2File:
+                    case DmsConnectionTypes.BatchFileFixed:
+                    case DmsConnectionTypes.BatchFileDelimited:
                         activeConnection = new BatchFileConnection(connectionSettings, integrationView);
                         break;
 
-                    case DmsConnectionTypes.MMPNcsaNet:
-                    case DmsConnectionTypes.MMPNcsaAPI:
-                    case DmsConnectionTypes.MMPNcsaAPI2:
+                    case DmsConnectionTypes.MmpConnectToServer:
+                    case DmsConnectionTypes.MmpListenForConnection:
+                    case DmsConnectionTypes.MmpFileTransfer:
                         // Handlers attached here must be detached in deactivateActiveConnection.
                         // Keep the MMP and SSM cases of both switches in step, or the old
                         // connection keeps calling into this manager.
@@ -427,7 +426,7 @@ namespace Belrera.DMSIntegration.Core
                         activeConnection = connection;
                         break;
 
-                    case DmsConnectionTypes.WebServices2009:
+                    case DmsConnectionTypes.WebServices:
                         var connectionWS = new WebServicesConnection(connectionSettings, integrationView);
                         // An alternate transfer connection is built only for keystroke types. A
                         // Guid.Empty id, an unknown id or any other type leaves
@@ -517,9 +516,9 @@ namespace Belrera.DMSIntegration.Core
                 switch (connectionType)
                 {
 
-                    case DmsConnectionTypes.MMPNcsaNet:
-                    case DmsConnectionTypes.MMPNcsaAPI:
-                    case DmsConnectionTypes.MMPNcsaAPI2:
+                    case DmsConnectionTypes.MmpConnectToServer:
+                    case DmsConnectionTypes.MmpListenForConnection:
+                    case DmsConnectionTypes.MmpFileTransfer:
                         ((MmpConnection)activeConnection).AskUserToStartNewOrder -= new MmpConnection.AskUserToStartNewOrderEvent(mmpConnection_AskUserToStartNewOrder);
                         ((MmpConnection)activeConnection).StartNewOrderRequest -= new MmpConnection.StartNewOrderEvent(mmpConnection_StartNewOrderRequest);
                         ((MmpConnection)activeConnection).UserRequest -= new MmpConnection.UserRequestEvent(mmpConnection_UserRequest);

@@ -1,11 +1,9 @@
 using Belrera.Analytics;
 using Belrera.Common;
-using Belrera.Common.Encryption;
 using Belrera.Common.Languages;
-using Belrera.Common.Log;
+using static Belrera.Common.Log;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.MMP;
-using Belrera.DMSIntegration.WebService;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -348,7 +346,7 @@ namespace Belrera.DMSIntegration.Core
 
         private void removeConnectionSettings(string connectionId, DmsConnectionTypes connectionType)
         {
-            if (connectionType != DmsConnectionTypes.File)
+            if (connectionType != DmsConnectionTypes.BatchFileFixed && connectionType != DmsConnectionTypes.BatchFileDelimited)
             {
             }
         }
@@ -372,10 +370,11 @@ namespace Belrera.DMSIntegration.Core
                 // is not in DmsConnectionTypes.
                 DmsConnectionTypes connectionType = (DmsConnectionTypes)Enum.Parse(typeof(DmsConnectionTypes), ((ConnectionBinder)view.CurrentSelectedConnection).Connection.ConnectionSettings[0].ConnectionType);
 
-                // Service clients cannot make File or MicrocatMMP connections the default.
+                // Service clients cannot make batch-file or MMP connections the default.
                 if (ClientConfig.ConnectsToService)
                 {
-                    if (connectionType == DmsConnectionTypes.File || connectionType == DmsConnectionTypes.MicrocatMMP)
+                    if (connectionType == DmsConnectionTypes.BatchFileFixed || connectionType == DmsConnectionTypes.BatchFileDelimited
+                        || connectionType == DmsConnectionTypes.MmpConnectToServer || connectionType == DmsConnectionTypes.MmpListenForConnection || connectionType == DmsConnectionTypes.MmpFileTransfer)
                         changeAllow = false;
                 }
 

@@ -881,9 +881,9 @@ namespace Belrera.DMSIntegration.Core
 			switch (fieldType)
 			{
 				case FieldType.OrderType:
-					// Unrecognised order type descriptions are passed with Quote as the fallback
+					// Unrecognised order type descriptions are passed with Quotation as the fallback
 					// value before being turned into display text.
-					formattedField = LexiconDescriptionAttribute.GetLexiconizedDescription(EnumHelper.StringToEnum<DMSOrderTypeValue>(order.DmsOrderType.Description.ToString(), DMSOrderTypeValue.Quote));
+					formattedField = LexiconDescriptionAttribute.GetLexiconizedDescription(EnumHelper.StringToEnum<DMSOrderTypeValue>(order.DmsOrderType.Description.ToString(), DMSOrderTypeValue.Quotation));
 					break;
 
                 case FieldType.AccountNumber:
@@ -905,83 +905,83 @@ namespace Belrera.DMSIntegration.Core
 				case FieldType.CustomerAddressStreet1:
 					// Addresses are indexed by the AddressType value, so the collection must hold
 					// the customer and shipping entries at those positions.
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].Street1;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].Street1;
 					break;
 
 				case FieldType.CustomerAddressStreet2:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].Street2;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].Street2;
 					break;
 
 				case FieldType.CustomerAddressSuburb:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].Suburb;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].Suburb;
 					break;
 
 				case FieldType.CustomerAddressState:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].State;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].State;
 					break;
 
 				case FieldType.CustomerAddressPostcode:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].Postcode;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].Postcode;
 					break;
 
 				case FieldType.CustomerAddressCountry:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].Country;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].Country;
 					break;
 
 				case FieldType.CustomerAddressPhoneNumber:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].PhoneNumber;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].PhoneNumber;
 					break;
 
 				case FieldType.CustomerAddressFaxNumber:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].FaxNumber;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].FaxNumber;
 					break;
 
 				case FieldType.CustomerAddressContactName:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].ContactName;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].ContactName;
 					break;
 
 				case FieldType.CustomerAddressEmail:
-					formattedField = order.Customer.Addresses[(int)AddressType.CustomerAddress].Email;
+					formattedField = order.Customer.Addresses[(int)AddressType.Postal].Email;
 					break;
 
 				case FieldType.ShippingAddressStreet1:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].Street1;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].Street1;
 					break;
 
 				case FieldType.ShippingAddressStreet2:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].Street2;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].Street2;
 					break;
 
 				case FieldType.ShippingAddressSuburb:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].Suburb;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].Suburb;
 					break;
 
 				case FieldType.ShippingAddressState:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].State;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].State;
 					break;
 
 				case FieldType.ShippingAddressPostcode:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].Postcode;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].Postcode;
 					break;
 
 				case FieldType.ShippingAddressCountry:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].Country;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].Country;
 					break;
 
 				case FieldType.ShippingAddressPhoneNumber:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].PhoneNumber;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].PhoneNumber;
 					break;
 
 				case FieldType.ShippingAddressFaxNumber:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].FaxNumber;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].FaxNumber;
 					break;
 
 				case FieldType.ShippingAddressContactName:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].ContactName;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].ContactName;
 					break;
 
 				case FieldType.ShippingAddressEmail:
-					formattedField = order.Customer.Addresses[(int)AddressType.ShippingAddress].Email;
+					formattedField = order.Customer.Addresses[(int)AddressType.Shipping].Email;
 					break;
 
 				case FieldType.OrderTotal:

@@ -110,7 +110,7 @@ namespace Belrera.DMSIntegration.Core
 			// Set the default model values
 			this.model.MmpSettings[0].Server = DefaultMmpServer;
 			this.model.MmpSettings[0].ServerPort = DefaultMmpServerPort;
-			this.model.MmpSettings[0].LogonDetails = LogonDetails.UserDefined.ToString();
+			this.model.MmpSettings[0].LogonDetails = LogonDetails.UseFixedDetails.ToString();
 			this.model.MmpSettings[0].Username = String.Empty;
 			this.model.MmpSettings[0].Password = String.Empty;
 			this.model.MmpSettings[0].AutomaticLogon = false;
@@ -136,8 +136,8 @@ namespace Belrera.DMSIntegration.Core
 
 			this.view.Server = this.model.MmpSettings[0].Server;
 			this.view.Port = this.model.MmpSettings[0].ServerPort;
-			// An unrecognised stored string falls back to UserDefined.
-			this.view.LogonDetails = this.model.MmpSettings[0].LogonDetails.StringToEnum(LogonDetails.UserDefined);
+			// An unrecognised stored string falls back to UseFixedDetails.
+			this.view.LogonDetails = this.model.MmpSettings[0].LogonDetails.StringToEnum(LogonDetails.UseFixedDetails);
 			this.view.Username = this.model.MmpSettings[0].Username;
 			this.view.Password = PasswordSettingHelper.DecryptPassword(
 				this.model.MmpSettings[0].Password);
@@ -181,7 +181,7 @@ namespace Belrera.DMSIntegration.Core
 			{
 				// Only check MMP Listen connections, we don't care about Connect ports as they are automatically
 				// assigned to free ports each time they connect.
-				if (connection.GetConnectionType() == DmsConnectionTypes.MMPProtocolListen && connection.MmpSettings[0].ListeningPort == port)
+				if (connection.GetConnectionType() == DmsConnectionTypes.MmpListenForConnection && connection.MmpSettings[0].ListeningPort == port)
 				{
 					return false;
 				}

@@ -87,7 +87,7 @@ namespace Belrera.DMSIntegration.Core
 			this.model.MmpSettings[0].ImportFileName = string.Empty;
 			this.model.MmpSettings[0].ExportFolderLocation = string.Empty;
 			this.model.MmpSettings[0].ExportFileName = string.Empty;
-			this.model.MmpSettings[0].LogonDetails = LogonDetails.UserDefined.ToString();
+			this.model.MmpSettings[0].LogonDetails = LogonDetails.UseFixedDetails.ToString();
 			this.model.MmpSettings[0].Username = string.Empty;
 			this.model.MmpSettings[0].Password = string.Empty;
 			this.model.MmpSettings[0].AutomaticLogon = false;
@@ -119,7 +119,7 @@ namespace Belrera.DMSIntegration.Core
 			this.view.ImportFileName = this.model.MmpSettings[0].ImportFileName;
 			this.view.ExportFolderLocation = this.model.MmpSettings[0].ExportFolderLocation;
 			this.view.ExportFileName = this.model.MmpSettings[0].ExportFileName;
-			this.view.LogonDetails = this.model.MmpSettings[0].LogonDetails.StringToEnum(LogonDetails.UserDefined);
+			this.view.LogonDetails = this.model.MmpSettings[0].LogonDetails.StringToEnum(LogonDetails.UseFixedDetails);
 			this.view.Username = this.model.MmpSettings[0].Username;
 			this.view.Password = PasswordSettingHelper.DecryptPassword(
 				this.model.MmpSettings[0].Password);

@@ -110,7 +110,7 @@ namespace Belrera.DMSIntegration.Core
 			{
 				switch (connection.GetConnectionType())
 				{
-					case DmsConnectionTypes.MMPProtocolConnect:
+					case DmsConnectionTypes.MmpConnectToServer:
 						// Check it isn't a connect connection sending to this listening port
 						// Since this listen and connect would be on local machine.
 						if (connection.MmpSettings[0].ServerPort == port && IsLocalHost(connection.MmpSettings[0].Server))
@@ -120,7 +120,7 @@ namespace Belrera.DMSIntegration.Core
 						break;
 					// Another listen connection on the same port string is a clash wherever it
 					// runs.
-					case DmsConnectionTypes.MMPProtocolListen:
+					case DmsConnectionTypes.MmpListenForConnection:
 						if (connection.MmpSettings[0].ListeningPort == port)
 						{
 							return false;

@@ -127,13 +127,13 @@ namespace Belrera.DMSIntegration.Core
 			newModel.ImportFileName = string.Empty;
 			newModel.ExportFolderLocation = string.Empty;
 			newModel.ExportFileName = string.Empty;
-			newModel.LogonDetails = LogonDetails.UserDefined.ToString();
+			newModel.LogonDetails = LogonDetails.UseFixedDetails.ToString();
 			newModel.Username = string.Empty;
 			newModel.Password = string.Empty;
 			newModel.AutomaticLogon = false;
 			newModel.Server = string.Empty;
 			newModel.ServerPort = string.Empty;
-			newModel.LogonDetails = LogonDetails.UserDefined.ToString();
+			newModel.LogonDetails = LogonDetails.UseFixedDetails.ToString();
 			newModel.Username = string.Empty;
 			newModel.Password = string.Empty;
 			newModel.AutomaticLogon = false;

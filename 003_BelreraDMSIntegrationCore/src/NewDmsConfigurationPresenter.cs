@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Belrera.DMSIntegration.Data;
 using Belrera.Common;
+using Belrera.Common.Languages;
 
 namespace Belrera.DMSIntegration.Core
 {
@@ -38,7 +39,7 @@ namespace Belrera.DMSIntegration.Core
 			view.FinishClicked += new FinishClickedDelegate(this.view_FinishClicked);
             
             // set default connection type
-            view.ConnectionType = DmsConnectionTypes.KeystrokeEmulation;
+            view.ConnectionType = DmsConnectionTypes.KeystrokeLineByLine;
 		}
 
 		#endregion //Public Methods
@@ -79,7 +80,7 @@ namespace Belrera.DMSIntegration.Core
 			bool canNavigate = true;
 
 			// When going from the first page to the detail page the connection type
-			if (fromPage == DmsWizardPages.ConnectionType && toPage == DmsWizardPages.ConnectionDetails)
+			if (fromPage == DmsWizardPages.TypeOfConnection && toPage == DmsWizardPages.ConnectionDetails)
 			{
                 // When doing this, I need to clear the entire model, but still want to reference to the same dataset.
                 // so long as it is the same dataset, otherwise fires an exception at the end of this page.
@@ -118,22 +119,22 @@ namespace Belrera.DMSIntegration.Core
 		{
 			switch (this.view.ConnectionType)
 			{
-				case DmsConnectionTypes.FileOutputBatch:
-				case DmsConnectionTypes.FileOutputDrip:
+				case DmsConnectionTypes.BatchFileFixed:
+				case DmsConnectionTypes.BatchFileDelimited:
 					view.ConnectionName = NewDmsNameLexiconText.NewBatchFileName.GetLexiconizedDescription();
 					break;
 
-				case DmsConnectionTypes.KeystrokeEmulation:
-				case DmsConnectionTypes.KeystrokeEmulationVB:
+				case DmsConnectionTypes.KeystrokeLineByLine:
+				case DmsConnectionTypes.KeystrokeBatch:
 					view.ConnectionName = NewDmsNameLexiconText.NewKeystrokeName.GetLexiconizedDescription();
 					break;
 
-				case DmsConnectionTypes.MMPProtocolConnect:
-				case DmsConnectionTypes.MMPProtocolListen:
-				case DmsConnectionTypes.MMPOverFilesArrary:
+				case DmsConnectionTypes.MmpConnectToServer:
+				case DmsConnectionTypes.MmpListenForConnection:
+				case DmsConnectionTypes.MmpFileTransfer:
 					view.ConnectionName = NewDmsNameLexiconText.NewMmpName.GetLexiconizedDescription();
 					break;
-				case DmsConnectionTypes.WebServicesAPI:
+				case DmsConnectionTypes.WebServices:
 					IWebServiceView webServiceView = view.ConnectionDetailsView as IWebServiceView;
 
 					// Assumes the details view implements IWebServiceView. For example, DMSName

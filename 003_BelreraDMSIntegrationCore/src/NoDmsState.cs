@@ -5,7 +5,7 @@ namespace Belrera.DMSIntegration.Core
 {
 	public class NoDmsState : DmsState
 	{
-		public NoDmsState() : base(String.Empty, DmsConnectionTypes.Inventory, null, StaticCapabilitiesFactory.NoCapabilities)
+		public NoDmsState() : base(String.Empty, DmsConnectionTypes.None, null, StaticCapabilitiesFactory.NoCapabilities)
 		{
 		}
 	}

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Belrera.Common;
+using Belrera.DMSIntegration.Data;
 
 namespace Belrera.DMSIntegration.Core
 {

@@ -1,5 +1,5 @@
 using Belrera.Common;
-using Belrera.Common.Log;
+using static Belrera.Common.Log;
 using Belrera.DMSIntegration.Data;
 using System;
 using System.Collections.Generic;

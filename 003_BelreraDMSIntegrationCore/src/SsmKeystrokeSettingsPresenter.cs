@@ -42,10 +42,9 @@ namespace Belrera.DMSIntegration.Core
 
         private void initializeModel()
         {
-            // Both flags are true only for the SsmPurchasingLine connection type.
-            // view.ConnectionType must already be set when the presenter is built.
-            bool useLawsonCommandLine = view.ConnectionType == DmsConnectionTypes.SsmPurchasingLine;
-            bool useLawsonWindowTitle = view.ConnectionType == DmsConnectionTypes.SsmPurchasingLine;
+            // No connection type uses the Lawson command line or window title.
+            bool useLawsonCommandLine = false;
+            bool useLawsonWindowTitle = false;
 
             bool DisableTransferAllDefault;
             // bool.TryParse leaves the default false when the setting is not "true" or "false".

@@ -181,8 +181,8 @@ namespace Belrera.DMSIntegration.Core
 			{
 				switch (c.GetConnectionType())
 				{
-					case DmsConnectionTypes.OutBound:
-					case DmsConnectionTypes.Inventory:
+					case DmsConnectionTypes.KeystrokeLineByLine:
+					case DmsConnectionTypes.KeystrokeBatch:
 						OrderTransferConnection connectionItem = new OrderTransferConnection(c.UniqueId, c.Name);
 
 						if (c.UniqueId == model.WebServiceSettings[0].OrderTransferConnection)

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using Belrera.Analytics;
-using Belrera.Common.Log;
+using Belrera.Common;
 using Belrera.DMSIntegration.BOM;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.MMP;
@@ -67,12 +67,13 @@ namespace Belrera.DMSIntegration.Core
                 DataTable returnTable = MmpHelpers.BuildReturnTable(typeof(CustomerResultTableColumns));
                 Hashtable parameters = MmpHelpers.BuildParameterList(typeof (CustomerSearchFields));
                 parameters[CustomerSearchFields.AccountNumber] = searchAccountNumber;
-                parameters[CustomerSearchFields.SearchName] = searchName;
-                parameters[CustomerSearchFields.SearchFirstName] = searchFirstName;
-                parameters[CustomerSearchFields.SearchLastName] = searchLastName;
-                parameters[CustomerSearchFields.SearchVIN] = searchVIN;
-                parameters[CustomerSearchFields.SessionID] = sessionId;
-                parameters[CustomerSearchFields.SearchRegistrationNo] = searchRegistrationNumber;
+                parameters[CustomerSearchFields.Name] = searchName;
+                parameters[CustomerSearchFields.CustomerFirstName] = searchFirstName;
+                parameters[CustomerSearchFields.CustomerLastName] = searchLastName;
+                parameters[CustomerSearchFields.VIN] = searchVIN;
+                parameters[CustomerSearchFields.SessionId] = sessionId;
+                parameters[CustomerSearchFields.ConsolidatedUserBuffer] = sessionId;
+                parameters[CustomerSearchFields.RegistrationNum] = searchRegistrationNumber;
 	
                 // Text for the status callback only: account number first, then VIN, then name,
                 // which may itself be null or empty.
@@ -94,12 +95,12 @@ namespace Belrera.DMSIntegration.Core
                 // even when the provider call throws.
                 try 
                 {
-                    this.connectionStatusCallback(CurrentConnectionStatus.ConnectingToDmsDatabase, Data.MmpMessages.SEARCHING_CUSTOMERS, searchText);
+                    this.connectionStatusCallback(CurrentConnectionStatus.StartRequest, Data.MmpMessages.SEARCHING_CUSTOMERS, searchText);
                     result = this.webservice.CustomerInquiry(returnTable, parameters);
                 }
                 finally
                 {
-                    this.connectionStatusCallback(CurrentConnectionStatus.OkToIdle, MmpMessages.SEARCHING_CUSTOMERS, searchText);
+                    this.connectionStatusCallback(CurrentConnectionStatus.EndRequest, MmpMessages.SEARCHING_CUSTOMERS, searchText);
                     if (result != null && result.Data != null && result.Data.Rows != null)
                     {
                         var  _ = result.Data.Rows.Count;   
@@ -127,15 +128,16 @@ namespace Belrera.DMSIntegration.Core
             {
                 DataTable returnTable = MmpHelpers.BuildReturnTable(typeof(CustomerResultTableColumns));
                 Hashtable parameters = MmpHelpers.BuildParameterList(typeof(CustomerSearchFields));
-                parameters[CustomerSearchFields.SessionID] = sessionId;
+                parameters[CustomerSearchFields.SessionId] = sessionId;
+                parameters[CustomerSearchFields.ConsolidatedUserBuffer] = sessionId;
                 try
                 {
-                    this.connectionStatusCallback(CurrentConnectionStatus.ConnectingToDmsDatabase, Data.MmpMessages.SEARCHING_CURRENT_CUSTOMERS, sessionId);
+                    this.connectionStatusCallback(CurrentConnectionStatus.StartRequest, Data.MmpMessages.SEARCHING_CURRENT_CUSTOMERS, sessionId);
                     result = this.webservice.GetCurrentDMSSessionData(returnTable, parameters);
                 }
                 finally
                 {
-                    this.connectionStatusCallback(CurrentConnectionStatus.OkToIdle, MmpMessages.SEARCHING_CURRENT_CUSTOMERS, sessionId);
+                    this.connectionStatusCallback(CurrentConnectionStatus.EndRequest, MmpMessages.SEARCHING_CURRENT_CUSTOMERS, sessionId);
                     if (result != null && result.Data != null && result.Data.Rows != null)
                     {
                         var _ = result.Data.Rows.Count;
@@ -174,19 +176,23 @@ namespace Belrera.DMSIntegration.Core
                 Hashtable parameters = MmpHelpers.BuildParameterList(typeof(PartSearchFields));
                 parameters[PartSearchFields.AccountNumber] = searchAccountNumber;
                 parameters[PartSearchFields.ManufacturerCode] = this.ManufacturerCode;
+                parameters[PartSearchFields.Manufacturer] = this.ManufacturerCode;
                 parameters[PartSearchFields.PartItems] = parts;
+                parameters[PartSearchFields.Number] = parts;
+                parameters[PartSearchFields.PartNumberOrKeyword] = parts;
                 parameters[PartSearchFields.SessionID] = sessionId;	
+                parameters[PartSearchFields.ConsolidatedUserBuffer] = sessionId;
 	
                 try
                 {
                     // Requires at least one part. An empty or null list fails here or earlier and
                     // is returned as an error result, not thrown.
-                    this.connectionStatusCallback(CurrentConnectionStatus.ConnectingToDmsDatabase, MmpMessages.SEARCHING_PARTS, parts.Items[0].Number);
+                    this.connectionStatusCallback(CurrentConnectionStatus.StartRequest, MmpMessages.SEARCHING_PARTS, parts.Items[0].Number);
                     result = this.webservice.PartInquiry(returnTable, parameters);
                 }
                 finally 
                 {
-                    this.connectionStatusCallback(CurrentConnectionStatus.OkToIdle, MmpMessages.SEARCHING_PARTS, parts.Items[0].Number);
+                    this.connectionStatusCallback(CurrentConnectionStatus.EndRequest, MmpMessages.SEARCHING_PARTS, parts.Items[0].Number);
                 }
             }
             catch (Exception ex)
@@ -254,8 +260,10 @@ namespace Belrera.DMSIntegration.Core
         public override IntegrationResult LogOn(string username, string password)
         {
             Hashtable tmpAttributes = MmpHelpers.BuildParameterList(typeof(LogOnFields));
-            tmpAttributes[LogOnFields.Username] = username; 
+            tmpAttributes[LogOnFields.UserName] = username; 
             tmpAttributes[LogOnFields.Password] = password; 
+            tmpAttributes[LogOnFields.ActualDMSOperator] = username;
+            tmpAttributes[LogOnFields.ActualUserLanguage] = System.Globalization.CultureInfo.CurrentUICulture.Name;
             DataTable returnTable = MmpHelpers.BuildReturnTable(typeof(LogInResultTableColumns));
             return this.webservice.LogOn(returnTable, tmpAttributes);
         }
@@ -266,9 +274,12 @@ namespace Belrera.DMSIntegration.Core
         public override IntegrationResult LogOff(string sessionId, string username, string password)
         {
             Hashtable tmpAttributes = MmpHelpers.BuildParameterList(typeof(LogOnFields));
-            tmpAttributes[LogOnFields.SessionId] = sessionId;
-            tmpAttributes[LogOnFields.Username] = username; 
+            tmpAttributes[LogOnFields.DMSSessionId] = sessionId;
+            tmpAttributes[LogOnFields.UserName] = username; 
             tmpAttributes[LogOnFields.Password] = password; 
+            tmpAttributes[LogOnFields.ConsolidatedUserBuffer] = sessionId;
+            tmpAttributes[LogOnFields.ActualDMSOperator] = username;
+            tmpAttributes[LogOnFields.ActualUserLanguage] = System.Globalization.CultureInfo.CurrentUICulture.Name;
             return this.webservice.LogOff(tmpAttributes);
         }
 

@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.XPath;
 using Belrera.Common;
-using Belrera.Common.Log;
+using static Belrera.Common.Log;
 using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
 

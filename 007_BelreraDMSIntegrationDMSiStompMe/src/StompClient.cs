@@ -310,7 +310,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
             {
                 try
                 {
-                    Common.Log.Warn.Write(exc.ToString());
+                    Belrera.Common.Log.Warn.Write(exc.ToString());
 
                     // Drops the half-opened connection. Disconnected then clears the consumer
                     // references and raises OnServerDisconnected. Connect's finally block
@@ -351,7 +351,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
                 }
                 catch (System.Exception)
                 {
-                    Common.Log.Warn.Write("Does not recongize the data struction from the companies header: " + companiesValue);
+                    Belrera.Common.Log.Warn.Write("Does not recongize the data struction from the companies header: " + companiesValue);
                 }
             }
 
@@ -409,7 +409,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
                 {
                     [StompClient.InstallationIdHeader] = ClientConfig.key.ToString(),
                     [StompClient.ConnectionTypeHeader] = ClientConfig.IsService ? ConnectionTypeServiceValue : ( ClientConfig.ConnectsToService ? ConnectionTypeAdminValue : ConnectionTypeLocalValue),
-                    [StompClient.AuthorizationHeader] = Common.ApplicationConfigSettings.ZENNETRAToken?.Value,
+                    [StompClient.AuthorizationHeader] = Belrera.Common.ApplicationConfigSettings.ZENNETRAToken?.Value,
                 }
             };
 
@@ -418,7 +418,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
             // A new factory on every attempt picks up the current regional URL and token after a
             // flip or token change.
             this._connectionFactory = new WSConnectionFactory(ZENNETRAAuth.RegionalWebSocketURL, headers);
-            this._connectionFactory.AuthCookie = Common.ApplicationConfigSettings.ZENNETRAToken;
+            this._connectionFactory.AuthCookie = Belrera.Common.ApplicationConfigSettings.ZENNETRAToken;
 
             this._connection = _connectionFactory.CreateConnection();
             this._connection.ExceptionListener += this._connection_ExceptionListener;

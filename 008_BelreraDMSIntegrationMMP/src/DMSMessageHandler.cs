@@ -188,14 +188,14 @@ namespace Belrera.DMSIntegration.MMP
         /// <returns>The generated response message.</returns>
         public IMMPMessage ProcessMessage(IMMPMessage message, MessageHandledEventArgs handledEventArgs)
         {
-            MMPLog.Log(MMPLogType.Received, string.Empty, message);
+            MMPLog.Log(MMPLogType.Receive, string.Empty, message);
             IMMPMessage response = null;
 
             try
             {
                 // tell the responding message to handle the request, except for HEADER_REC
-                if (message.Verb != IntegrationMessageVerbs.HEADER_REC
-                    && message.Verb != IntegrationMessageVerbs.USER_REQUEST)
+                if (message.Verb != MMPVerbs.HEADER_RECEIVE
+                    && message.Verb != MMPVerbs.USER_REQUEST)
                 {
                     if (HostInitiatedMessage != null)
                     {
@@ -211,7 +211,7 @@ namespace Belrera.DMSIntegration.MMP
                 Hashtable parameters = new Hashtable();
                 // add the transaction number, which should appear in all responses.
                 parameters.Add("transactionnumber", message.TransactionNumber);
-                parameters.Add("errorstatus", MMPLogOnOffReturnCodes.SUCCESS.ToString());
+                parameters.Add("errorstatus", MMPLogOnOffReturnCodes.Successful.ToString());
                 parameters.Add(ActionAttribute, 0);
 
                 switch (message.Verb)
@@ -263,7 +263,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Sent, string.Empty, response);
+                MMPLog.Log(MMPLogType.Transmit, string.Empty, response);
             }
         }
         #endregion
@@ -333,17 +333,17 @@ namespace Belrera.DMSIntegration.MMP
 
                 if (customerNode != null)
                 {
-                    dict.Add(CustomerResultTableColumns.Name, string.Empty);
+                    dict.Add(CustomerResultTableColumns.CustomerName, string.Empty);
                     dict.Add(CustomerResultTableColumns.VIN, string.Empty);
-                    dict.Add(CustomerResultTableColumns.Rego, string.Empty);
-                    dict.Add(CustomerResultTableColumns.Chassis, string.Empty);
-                    dict.Add(CustomerResultTableColumns.Sido, string.Empty);
-                    dict.Add(CustomerResultTableColumns.VehicleLinePublication, string.Empty);
+                    dict.Add(CustomerResultTableColumns.RegistrationNumber, string.Empty);
+                    dict.Add(CustomerResultTableColumns.ChassisNumber, string.Empty);
+                    dict.Add(CustomerResultTableColumns.SIDONumber, string.Empty);
+                    dict.Add(CustomerResultTableColumns.VehicleLine, string.Empty);
                     dict.Add(CustomerResultTableColumns.TaxCode, string.Empty);
                     dict.Add(CustomerResultTableColumns.TaxNumber, string.Empty);
 
                     if (customerNode.HasAttribute("name"))  {
-                        dict[CustomerResultTableColumns.Name] = customerNode.GetAttribute("name");
+                        dict[CustomerResultTableColumns.CustomerName] = customerNode.GetAttribute("name");
                     }
                     if (customerNode.HasAttribute(VINAttribute))
                     {
@@ -351,19 +351,19 @@ namespace Belrera.DMSIntegration.MMP
                     }
                     if (customerNode.HasAttribute(RegistrationNumberAttribute))
                     {
-                        dict[CustomerResultTableColumns.Rego] = customerNode.GetAttribute(RegistrationNumberAttribute);
+                        dict[CustomerResultTableColumns.RegistrationNumber] = customerNode.GetAttribute(RegistrationNumberAttribute);
                     }
                     if (customerNode.HasAttribute(ChassisNumberAttribute))
                     {
-                        dict[CustomerResultTableColumns.Chassis] = customerNode.GetAttribute(ChassisNumberAttribute);
+                        dict[CustomerResultTableColumns.ChassisNumber] = customerNode.GetAttribute(ChassisNumberAttribute);
                     }
                     if (customerNode.HasAttribute(SidoNumberAttribute))
                     {
-                        dict[CustomerResultTableColumns.Sido] = customerNode.GetAttribute(SidoNumberAttribute);
+                        dict[CustomerResultTableColumns.SIDONumber] = customerNode.GetAttribute(SidoNumberAttribute);
                     }
                     if (customerNode.HasAttribute(VehicleLineAttribute))
                     {
-                        dict[CustomerResultTableColumns.VehicleLinePublication] = customerNode.GetAttribute(VehicleLineAttribute);
+                        dict[CustomerResultTableColumns.VehicleLine] = customerNode.GetAttribute(VehicleLineAttribute);
                     }
                     if (customerNode.HasAttribute("taxcode"))
                     {
@@ -427,14 +427,14 @@ namespace Belrera.DMSIntegration.MMP
             System.Collections.Hashtable parameters = new System.Collections.Hashtable();
             parameters.Add("transactionnumber", sequenceNumber--);
             parameters["salesmanidnumber"] = salesmanId;
-            parameters[OrderTransferStartFields.ordernumber.ToString().ToLower()] = orderNumber;
-            parameters[OrderTransferStartFields.pickingslipnumber.ToString().ToLower()] = pickingSlipNumber;
-            parameters[OrderTransferStartFields.ordertype.ToString().ToLower()] = orderType;
-            parameters["errorstatus"] = MMPSystemInquiryReturnCodes.SUCCESS.ToString();
+            parameters[OrderTransferStartFields.OrderNumber.ToString().ToLower()] = orderNumber;
+            parameters[OrderTransferStartFields.PickingSlipNumber.ToString().ToLower()] = pickingSlipNumber;
+            parameters[OrderTransferStartFields.OrderType.ToString().ToLower()] = orderType;
+            parameters["errorstatus"] = MMPSystemInquiryReturnCodes.Successful.ToString();
             parameters[ActionAttribute] = action;
             parameters["actiontext"] = actionText;
 
-            IMMPMessage message = this.specification.CreateMessage(MessageType.Send, "HEADER_REC", parameters);
+            IMMPMessage message = this.specification.CreateMessage(MessageType.Request, "HEADER_REC", parameters);
 
             // Now set up the message fields which aren't just the simple attributes.
             if (customerNodes != null && customerNodes.Count > 0)
@@ -542,12 +542,12 @@ namespace Belrera.DMSIntegration.MMP
             System.Collections.Hashtable parameters = new System.Collections.Hashtable();
             parameters.Add("transactionnumber", sequenceNumber--);
 
-            IMMPMessage message = this.specification.CreateMessage(MessageType.Send, "USER_REQUEST", parameters);
+            IMMPMessage message = this.specification.CreateMessage(MessageType.Request, "USER_REQUEST", parameters);
 
             MessageField errorField = MessageUtils.GetField(message, "errorstatus");
             if (errorField != null)
             {
-                errorField.Value = MMPSystemInquiryReturnCodes.SUCCESS.ToString();
+                errorField.Value = MMPSystemInquiryReturnCodes.Successful.ToString();
             }
 
             MessageUtils.GetField(message, "question").Value = requestType;
@@ -669,15 +669,15 @@ namespace Belrera.DMSIntegration.MMP
                     int action = int.Parse(message[ActionAttribute].Value.ToString());
                     if (isLastOrderCancelled())   //Send Warning
                     {
-                        message2Return["errorstatus"].Value = MMPFinaliseOrderReturnCodes.WARNING_ORDER_CANCELLED.ToString();
+                        message2Return["errorstatus"].Value = MMPFinaliseOrderReturnCodes.OrderCancelled.ToString();
                     }
                     else if (action == FinaliseOrderCancel) //Send error
                     {
-                        message2Return["errorstatus"].Value = MMPFinaliseOrderReturnCodes.ERROR_ORDER_NOT_CANCELLED.ToString();
+                        message2Return["errorstatus"].Value = MMPFinaliseOrderReturnCodes.FinaliseCancelRequired.ToString();
                     }
                     else   //Send success
                     {
-                        message2Return["errorstatus"].Value = MMPFinaliseOrderReturnCodes.SUCCESS.ToString();
+                        message2Return["errorstatus"].Value = MMPFinaliseOrderReturnCodes.Successful.ToString();
                     }
                     break;
             }
@@ -721,12 +721,12 @@ namespace Belrera.DMSIntegration.MMP
 
                     if (nameFromXMLFile == string.Empty)
                     {
-                        parameters["errorstatus"] = MMPLogOnOffReturnCodes.INVALIDUSER_SPECIFIED.ToString();
+                        parameters["errorstatus"] = MMPLogOnOffReturnCodes.UnknownUser.ToString();
                         message2Return = specification.CreateMessage(MessageType.Response, message.Verb, parameters);
                     }
                     else if (password == string.Empty || password != passwordFromXMLFile)
                     {
-                        parameters["errorstatus"] = MMPLogOnOffReturnCodes.INVALID_PASSWORD.ToString();
+                        parameters["errorstatus"] = MMPLogOnOffReturnCodes.IncorrectLogonPassword.ToString();
                         message2Return = specification.CreateMessage(MessageType.Response, message.Verb, parameters);
                     }
                     else
@@ -775,12 +775,12 @@ namespace Belrera.DMSIntegration.MMP
 
                     if (nameFromXMLFile == string.Empty)
                     {
-                        parameters["errorstatus"] = MMPLogOnOffReturnCodes.INVALIDUSER_SPECIFIED.ToString();
+                        parameters["errorstatus"] = MMPLogOnOffReturnCodes.UnknownUser.ToString();
                         message2Return = specification.CreateMessage(MessageType.Response, message.Verb, parameters);
                     }
                     else if (password == string.Empty || password != passwordFromXMLFile)
                     {
-                        parameters["errorstatus"] = MMPLogOnOffReturnCodes.INVALID_PASSWORD.ToString();
+                        parameters["errorstatus"] = MMPLogOnOffReturnCodes.IncorrectLogonPassword.ToString();
                         message2Return = specification.CreateMessage(MessageType.Response, message.Verb, parameters);
                     }
                     else
@@ -812,7 +812,7 @@ namespace Belrera.DMSIntegration.MMP
                         ((XmlDocument)dataDocuments[XmlResponsesData]).DocumentElement,
                         ResponseSearch + message.Verb + "']", "value");
 
-                    if (errorOption == MMPOrderTransferReturnCodes.SUCCESS.ToString())
+                    if (errorOption == MMPOrderTransferReturnCodes.Successful.ToString())
                     {
                         message2Return = this.orderTransferResponse(message, parameters, responseMode);
                     }
@@ -1079,18 +1079,18 @@ namespace Belrera.DMSIntegration.MMP
             if (order == null && orderType == 3)
             {
                 value = false;
-                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.ERROR_NONEXISTING_DRAFT.ToString();
+                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.OrderNotFound.ToString();
             }
             else if (orderType == 3 && closed != string.Empty && Boolean.Parse(closed))
             {
                 value = false;
-                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.ERROR_ORDER_NUMBERED_CLOSED.ToString();
+                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.OrderClosed.ToString();
             }
 
             else if (cancelled != string.Empty && bool.Parse(cancelled))
             {
                 value = false;
-                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.ERROR_ORDER_ALREADY_CANCELLED.ToString();
+                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.OrderCancelled.ToString();
             }
 
             return value;
@@ -1126,7 +1126,7 @@ namespace Belrera.DMSIntegration.MMP
 
             if (customerNodes == null || customerNodes.Count == 0)
             {
-                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.ERROR_INVALID_CUSTOMER.ToString();
+                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.CustomerNotFound.ToString();
                 return false;
             }
 
@@ -1136,7 +1136,7 @@ namespace Belrera.DMSIntegration.MMP
 
             if (invoiceOpen != string.Empty && bool.Parse(invoiceOpen))
             {
-                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.ERROR_OPENINVOICEFLAG_SET.ToString();
+                MessageUtils.GetField(result, "errorstatus").Value = MMPOrderTransferReturnCodes.CustomerOnOpenInvoice.ToString();
                 return false;
             }
 
@@ -1238,20 +1238,20 @@ namespace Belrera.DMSIntegration.MMP
 
                     message2Return = specification.CreateMessage(MessageType.Response, message.Verb, parameters);
 
-                    CustomerInquiryTypes inquiryType = CustomerInquiryTypes.CustomerName;
+                    CustomerInquiryTypes inquiryType = CustomerInquiryTypes.Name;
                     string inquiryText = string.Empty;
 
-                    if (message.Verb == IntegrationMessageVerbs.CUSTOMER_ENQ)
+                    if (message.Verb == MMPVerbs.CUSTOMER_ENQUIRY)
                     {
                         inquiryType = (CustomerInquiryTypes)(int)(double)MessageUtils.GetField(message, "inquirytype").Value;
                         inquiryText = (string)MessageUtils.GetField(message, "inquirytext");
                     }
-                    else if (message.Verb == IntegrationMessageVerbs.CUSTENQ_PAR)
+                    else if (message.Verb == MMPVerbs.CUSTOMER_Name_ENQUIRY)
                     {
-                        inquiryType = CustomerInquiryTypes.CustomerName;
+                        inquiryType = CustomerInquiryTypes.Name;
                         inquiryText = (string)MessageUtils.GetField(message, "customername");
                     }
-                    else if (message.Verb == IntegrationMessageVerbs.CUSTENQ_ACC)
+                    else if (message.Verb == MMPVerbs.CUSTOMER_Account_ENQUIRY)
                     {
                         inquiryType = CustomerInquiryTypes.AccountNumber;
                         inquiryText = (string)MessageUtils.GetField(message, "customeraccountnumber");
@@ -1357,7 +1357,7 @@ namespace Belrera.DMSIntegration.MMP
                     // Response should not have been sent with 0 records.
                     if (((MessageRecordCollection)MessageUtils.GetField(message2Return, "customerrecords").Value).Count == 0)
                     {
-                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPCustomerInquiryReturnCodes.ERROR_RECORD_NOT_FOUND.ToString();
+                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPCustomerInquiryReturnCodes.CustomerNotFound.ToString();
                     }
 
                     break;
@@ -1433,10 +1433,10 @@ namespace Belrera.DMSIntegration.MMP
 
                     switch (message.Verb)
                     {
-                        case IntegrationMessageVerbs.PARTENQ_GEN:
+                        case MMPVerbs.PARTENQUIRY_GENERAL:
                             break;
-                        case IntegrationMessageVerbs.PART_ENQ:
-                        case IntegrationMessageVerbs.PARTENQ_ACC:
+                        case MMPVerbs.PARTENQUIRY:
+                        case MMPVerbs.PARTENQUIRY_WITHACCOUNT:
                             customerAccount = (string)MessageUtils.GetField(message, "customeraccountnumber");
                             break;
                     }
@@ -1459,7 +1459,7 @@ namespace Belrera.DMSIntegration.MMP
                         double markupPriceExc = GlobalizationHelper.ConvertToDouble(XmlUtils.GetAttribute(itemNode, "markuppriceexc"));
 
                         MessageUtils.GetField(message2Return, "partnumber").Value = partNumber;
-                        MessageUtils.GetField(message2Return, "partstatus").Value = MMPSystemInquiryReturnCodes.SUCCESS.ToString();
+                        MessageUtils.GetField(message2Return, "partstatus").Value = MMPSystemInquiryReturnCodes.Successful.ToString();
                         MessageUtils.GetField(message2Return, "description").Value = XmlUtils.GetAttribute(itemNode, "description");
 
                         this.setPrice(message2Return, "Retail", 531, "pricelevelname1", "priceexctax1", "priceinctax1", retailPriceExc, taxRate);
@@ -1516,15 +1516,15 @@ namespace Belrera.DMSIntegration.MMP
                     // Report any errors to DMS
                     if (itemNodes.Count == 0)
                     {
-                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPPartInquiryErrors.ERROR_PART_NOT_FOUND.ToString();
+                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPPartInquiryErrors.UnknownPart.ToString();
                     }
                     else if (!partExistsInManufacturerMasterFile)
                     {
-                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPPartInquiryErrors.ERROR_PART_NOT_IN_MASTER_FILE.ToString();
+                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPPartInquiryErrors.NotInMasterFile.ToString();
                     }
                     else if (!partExistsInCustomerMasterFile && customerAccount != null && customerAccount.Length > 0)
                     {
-                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPPartInquiryErrors.ERROR_PART_NOT_IN_CUSTOMERS_FILE.ToString();
+                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPPartInquiryErrors.PartUnavailable.ToString();
                     }
 
                     break;
@@ -1545,7 +1545,7 @@ namespace Belrera.DMSIntegration.MMP
 
             switch (inquiryType)
             {
-                case CustomerInquiryTypes.CustomerName: // Name
+                case CustomerInquiryTypes.Name: // Name
                     returnNodes = customerDoc.SelectNodes(
                         string.Format("//customer[contains(translate(@name,'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz'),translate({0},'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz'))]",
                         xpathLiteral(inquiryText))); // Return all records containing the search term
@@ -1579,15 +1579,15 @@ namespace Belrera.DMSIntegration.MMP
                     returnNodes = vehiclesDoc.SelectNodes(
                         string.Format("//vehicle[@vin={0}]", xpathLiteral(inquiryText)));
                     break;
-                case VehicleSearchFields.Rego:
+                case VehicleSearchFields.RegistrationNumber:
                     returnNodes = vehiclesDoc.SelectNodes(
                         string.Format("//vehicle[@registrationnumber={0}]", xpathLiteral(inquiryText)));
                     break;
-                case VehicleSearchFields.Chassis:
+                case VehicleSearchFields.ChassisNumber:
                     returnNodes = vehiclesDoc.SelectNodes(
                         string.Format("//vehicle[@chassisnumber={0}]", xpathLiteral(inquiryText)));
                     break;
-                case VehicleSearchFields.Sido:
+                case VehicleSearchFields.SidoNumber:
                     returnNodes = vehiclesDoc.SelectNodes(
                         string.Format("//vehicle[@sidonumber={0}]", xpathLiteral(inquiryText)));
                     break;
@@ -1665,15 +1665,15 @@ namespace Belrera.DMSIntegration.MMP
                     }
                     else if (registrationNumberField != null && registrationNumberField.Value.ToString() != string.Empty)
                     {
-                        vehicleNodes = this.getVehicles(VehicleSearchFields.Rego, registrationNumberField.Value.ToString());
+                        vehicleNodes = this.getVehicles(VehicleSearchFields.RegistrationNumber, registrationNumberField.Value.ToString());
                     }
                     else if (chassisField != null && chassisField.Value.ToString() != string.Empty)
                     {
-                        vehicleNodes = this.getVehicles(VehicleSearchFields.Chassis, chassisField.Value.ToString());
+                        vehicleNodes = this.getVehicles(VehicleSearchFields.ChassisNumber, chassisField.Value.ToString());
                     }
                     else if (sidoField != null && sidoField.Value.ToString() != string.Empty)
                     {
-                        vehicleNodes = this.getVehicles(VehicleSearchFields.Sido, sidoField.Value.ToString());
+                        vehicleNodes = this.getVehicles(VehicleSearchFields.SidoNumber, sidoField.Value.ToString());
                     }
 
                     if (vehicleNodes != null && vehicleNodes.Count > 0)
@@ -1755,7 +1755,7 @@ namespace Belrera.DMSIntegration.MMP
                     else
                     {
                         parameters["recordcount"] = 0;
-                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPVehicleInquiryReturnCodes.ERROR_RECORD_NOT_FOUND.ToString();
+                        MessageUtils.GetField(message2Return, "errorstatus").Value = MMPVehicleInquiryReturnCodes.VehicleNotFound.ToString();
                     }
                     break;
             }

@@ -42,7 +42,7 @@ namespace Belrera.DMSIntegration.MMP
                           string endSequence)
         {
             MMPLog.Log(
-                MMPLogType.Enter,
+                MMPLogType.EnterMethod,
                 string.Empty,
                 startSequence,
                 fieldSequence,
@@ -72,7 +72,7 @@ namespace Belrera.DMSIntegration.MMP
             finally
             {
                 MMPLog.Log(
-                    MMPLogType.Exit,
+                    MMPLogType.ExitMethod,
                     string.Empty,
                     this.startDelimiter,
                     this.fieldDelimiter,
@@ -263,7 +263,7 @@ namespace Belrera.DMSIntegration.MMP
 
         private string convertSequence(string sequence)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, sequence);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, sequence);
 
             string charList = string.Empty;
             try
@@ -292,7 +292,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty, charList);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, charList);
             }
         }
 

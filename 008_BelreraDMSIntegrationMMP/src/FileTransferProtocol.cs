@@ -134,7 +134,7 @@ namespace Belrera.DMSIntegration.MMP
             // Hydrate the file content into the request message object.
             try
             {
-                var retMessage = MessageUtils.Hydrate(specification, new Hashtable(), MessageType.Send, data);
+                var retMessage = MessageUtils.Hydrate(specification, new Hashtable(), MessageType.Request, data);
 
                 MMPLog.Log(specification, specification.Direction, MMPLogType.Receive, retMessage, string.Empty, 0);
 
@@ -366,7 +366,7 @@ namespace Belrera.DMSIntegration.MMP
                         if (messageIsResponse(requestMessage, data))
                         {
                             // Hydrate the file content into the request message object.
-                            IMMPMessage retMessage = MessageUtils.Hydrate(specification, new Hashtable(), MessageType.Receive, data);
+                            IMMPMessage retMessage = MessageUtils.Hydrate(specification, new Hashtable(), MessageType.Response, data);
 
                             MMPLog.Log(specification, specification.Direction, MMPLogType.Receive, retMessage, string.Empty, 0);
 
@@ -376,7 +376,7 @@ namespace Belrera.DMSIntegration.MMP
                         else
                         {
                             // Hydrate the file content into the request message object.
-                            IMMPMessage retMessage = MessageUtils.Hydrate(specification, new Hashtable(), MessageType.Send, data);
+                            IMMPMessage retMessage = MessageUtils.Hydrate(specification, new Hashtable(), MessageType.Request, data);
 
                             MMPLog.Log(specification, specification.Direction, MMPLogType.Receive, retMessage, string.Empty, 0);
 

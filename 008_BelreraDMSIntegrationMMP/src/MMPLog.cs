@@ -152,7 +152,7 @@ namespace Belrera.DMSIntegration.MMP
         /// <param name="logType">The type of log message.</param>
         /// <param name="message">General message information.</param>
         /// <param name="extraDetail">Detailed information relating to the message, e.g. date & time, transaction id.</param>
-        public static void Log(MMPLogType logType, string message, params object[] extraDetail)
+        public static void Log(MMPLogType logType, string message = null, params object[] extraDetail)
         {
             StringBuilder logText = null;
 

@@ -22,7 +22,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public Message(XmlElement messageDefinition, string name, string verb, bool systemInquiryRequired, Hashtable parameters)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, messageDefinition, verb, parameters);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, messageDefinition, verb, parameters);
             try
             {
                 this.verb = verb;
@@ -68,7 +68,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty, this.fields);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, this.fields);
             }
         }
 

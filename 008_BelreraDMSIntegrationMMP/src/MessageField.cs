@@ -50,7 +50,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public MessageField(IMMPMessage parentMessage, XmlElement fieldDefinition)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, parentMessage, fieldDefinition);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, parentMessage, fieldDefinition);
             try
             {
                 this.parentMessage = parentMessage;
@@ -164,7 +164,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty, this.name, this.type, this.maximumLength, this.minimumValue, this.maximumValue, this.source);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, this.name, this.type, this.maximumLength, this.minimumValue, this.maximumValue, this.source);
             }
         }
 
@@ -280,7 +280,7 @@ namespace Belrera.DMSIntegration.MMP
 
             set
             {
-                MMPLog.Log(MMPLogType.Enter, string.Empty, value);
+                MMPLog.Log(MMPLogType.EnterMethod, string.Empty, value);
                 try
                 {
                     this.validatePossibleValue(value);
@@ -303,7 +303,7 @@ namespace Belrera.DMSIntegration.MMP
                 }
                 finally
                 {
-                    MMPLog.Log(MMPLogType.Exit, string.Empty, this.value);
+                    MMPLog.Log(MMPLogType.ExitMethod, string.Empty, this.value);
                 }
             }
         }

@@ -16,7 +16,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public MessageRecordCollection(MessageField[] initialBlankRecord, String recordName)
         {
-            MMPLog.Log(MMPLogType.Start, "", initialBlankRecord);
+            MMPLog.Log(MMPLogType.EnterMethod, "", initialBlankRecord);
             try
             {
                 if (recordName == null || recordName.Length == 0)
@@ -33,7 +33,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.End, "", arraySize, recordTemplate);
+                MMPLog.Log(MMPLogType.ExitMethod, "", arraySize, recordTemplate);
             }
         }
 
@@ -45,7 +45,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public MessageField[] AddRecord()
         {
-            MMPLog.Log(MMPLogType.Start, "");
+            MMPLog.Log(MMPLogType.EnterMethod, "");
             try
             {
                 MessageField[] tempMsgArray = new MessageField[this.recordTemplate.Length];
@@ -58,7 +58,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.End, "");
+                MMPLog.Log(MMPLogType.ExitMethod, "");
             }
         }
 

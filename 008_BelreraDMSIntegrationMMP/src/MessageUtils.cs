@@ -11,7 +11,6 @@ namespace Belrera.DMSIntegration.MMP
   using Belrera.Common;
   using Belrera.DMSIntegration.Data;
 
-  using Belrera.Common.Log;
   using Belrera.Common.Languages;
 
   /// <summary>
@@ -91,7 +90,7 @@ namespace Belrera.DMSIntegration.MMP
     /// fields that are specified within the specification</returns>
     public static string Dehydrate(IMMPMessage message, Specification specification)
     {
-      MMPLog.Log(MMPLogType.EnteringMethod, "MessageUtils", 
+      MMPLog.Log(MMPLogType.EnterMethod, "MessageUtils", 
         message, specification);
 
       string messageString = string.Empty;
@@ -109,7 +108,7 @@ namespace Belrera.DMSIntegration.MMP
       }
       finally
       {
-        MMPLog.Log(MMPLogType.ExitingMethod, "MessageUtils", messageString);
+        MMPLog.Log(MMPLogType.ExitMethod, "MessageUtils", messageString);
       }
     }
 
@@ -185,7 +184,7 @@ namespace Belrera.DMSIntegration.MMP
     public static IMMPMessage Hydrate(Specification specification, Hashtable parameters, 
       MessageType messageType, string messageData)
     {
-      MMPLog.Log(MMPLogType.EnteringMethod, "MessageUtils", 
+      MMPLog.Log(MMPLogType.EnterMethod, "MessageUtils", 
         specification, specification.Delimiters, parameters, messageType, messageData);
 
       IMMPMessage message = null;
@@ -205,7 +204,7 @@ namespace Belrera.DMSIntegration.MMP
       }
       finally
       {
-        MMPLog.Log(MMPLogType.ExitingMethod, "MessageUtils", message);
+        MMPLog.Log(MMPLogType.ExitMethod, "MessageUtils", message);
       }
     }
 
@@ -222,7 +221,7 @@ namespace Belrera.DMSIntegration.MMP
     public static object ResolveFieldSource(
       string sourceName, MessageFieldTypes sourceType, IMMPMessage message)
     {
-      MMPLog.Log(MMPLogType.EnteringMethod, "MessageUtils", 
+      MMPLog.Log(MMPLogType.EnterMethod, "MessageUtils", 
         sourceName, sourceType, message);
 
       object value = null;
@@ -236,7 +235,7 @@ namespace Belrera.DMSIntegration.MMP
       }
       finally
       {
-        MMPLog.Log(MMPLogType.ExitingMethod, "MessageUtils", value);
+        MMPLog.Log(MMPLogType.ExitMethod, "MessageUtils", value);
       }
     }
 
@@ -368,7 +367,7 @@ namespace Belrera.DMSIntegration.MMP
       MessageField[] destinationFields, int destinationStart, 
       Delimiters delimiters, string messageType, MessageType type)
     {
-      MMPLog.Log(MMPLogType.EnteringMethod, "MessageUtils", 
+      MMPLog.Log(MMPLogType.EnterMethod, "MessageUtils", 
         sourceFields, start, count, destinationFields, destinationStart, delimiters);
 
       try
@@ -385,7 +384,7 @@ namespace Belrera.DMSIntegration.MMP
         {
           switch (destinationFields[destinationFieldIndex].MessageFieldType)
           {
-            case MessageFieldTypes.StructuredFieldType:
+            case MessageFieldTypes.Structured:
               if (sourceFields[sourceFieldIndex].Length > 0)
               {
                 string[] structuredFieldValues
@@ -419,7 +418,7 @@ namespace Belrera.DMSIntegration.MMP
                 }
               }
               break;
-            case MessageFieldTypes.RecordType:
+            case MessageFieldTypes.RecordCollection:
               MessageRecordCollection records = 
                 (MessageRecordCollection) destinationFields[destinationFieldIndex].Value;
               bool first = true;
@@ -446,7 +445,7 @@ namespace Belrera.DMSIntegration.MMP
                 first = false;
               }
               break;
-            case MessageFieldTypes.RecordArrayType:
+            case MessageFieldTypes.StaticRecordCollection:
               MessageRecordCollection recordArray = 
                 (MessageRecordCollection) destinationFields[destinationFieldIndex].Value;
 
@@ -492,7 +491,7 @@ namespace Belrera.DMSIntegration.MMP
                 }
               }
               break;
-            case MessageFieldTypes.StringType:
+            case MessageFieldTypes.String:
               // Store raw string.
               destinationFields[destinationFieldIndex].Value
                   = sourceFields[sourceFieldIndex];
@@ -515,14 +514,14 @@ namespace Belrera.DMSIntegration.MMP
       }
       finally
       {
-        MMPLog.Log(MMPLogType.ExitingMethod, "MessageUtils", destinationFields);
+        MMPLog.Log(MMPLogType.ExitMethod, "MessageUtils", destinationFields);
       }
     }
 
     private static void addFields(StringBuilder message,
       MessageField[] fields, Delimiters delimiters)
     {
-      MMPLog.Log(MMPLogType.EnteringMethod, "MessageUtils", 
+      MMPLog.Log(MMPLogType.EnterMethod, "MessageUtils", 
         message, fields, delimiters);
       
       try
@@ -531,7 +530,7 @@ namespace Belrera.DMSIntegration.MMP
         {
           switch (field.MessageFieldType)
           {
-            case MessageFieldTypes.StructuredFieldType:
+            case MessageFieldTypes.Structured:
               MessageField[] structuredFields = (MessageField[]) field.Value;
               for (int j = 0; j < structuredFields.Length; j++)
               {
@@ -548,7 +547,7 @@ namespace Belrera.DMSIntegration.MMP
               }
               message.Append(delimiters.FieldDelimiter);
               break;
-            case MessageFieldTypes.RecordType:
+            case MessageFieldTypes.RecordCollection:
               MessageRecordCollection records = (MessageRecordCollection)
                 field.Value;
               for (int i = 0; i < records.Count; i++)
@@ -558,7 +557,7 @@ namespace Belrera.DMSIntegration.MMP
                 message.Append(delimiters.RecordDelimiter);
               }
               break;
-            case MessageFieldTypes.RecordArrayType:
+            case MessageFieldTypes.StaticRecordCollection:
               MessageRecordCollection recordArray = (MessageRecordCollection)
                 field.Value;
               for (int i = 0; i < recordArray.Count; i++)
@@ -581,14 +580,14 @@ namespace Belrera.DMSIntegration.MMP
       }
       finally
       {
-        MMPLog.Log(MMPLogType.ExitingMethod, "MessageUtils", message);
+        MMPLog.Log(MMPLogType.ExitMethod, "MessageUtils", message);
       }
     }
 
     private static void writeXmlFields(XmlWriter xmlWriter, MessageField[] fields, 
       XmlNodeType writeAs)
     {
-      MMPLog.Log(MMPLogType.EnteringMethod, "MessageUtils", 
+      MMPLog.Log(MMPLogType.EnterMethod, "MessageUtils", 
         xmlWriter, fields);
 
       try
@@ -599,8 +598,8 @@ namespace Belrera.DMSIntegration.MMP
           {
             switch (field.MessageFieldType)
             {
-              case MessageFieldTypes.RecordType:
-              case MessageFieldTypes.RecordArrayType:
+              case MessageFieldTypes.RecordCollection:
+              case MessageFieldTypes.StaticRecordCollection:
                 MessageRecordCollection records = (MessageRecordCollection)field.Value;
                 xmlWriter.WriteStartElement(field.Name);
 
@@ -616,7 +615,7 @@ namespace Belrera.DMSIntegration.MMP
 
                 xmlWriter.WriteEndElement();
                 break;
-              case MessageFieldTypes.StructuredFieldType:
+              case MessageFieldTypes.Structured:
                 xmlWriter.WriteStartElement(field.Name);
                 MessageField[] structuredFields = (MessageField[]) field.Value;
                 for (int j = 0; j < structuredFields.Length; j++)
@@ -635,14 +634,14 @@ namespace Belrera.DMSIntegration.MMP
       }
       finally
       {
-        MMPLog.Log(MMPLogType.ExitingMethod, "MessageUtils", xmlWriter);
+        MMPLog.Log(MMPLogType.ExitMethod, "MessageUtils", xmlWriter);
       }
     }
 
     private static void writeXmlField(XmlWriter xmlWriter, MessageField field, 
       XmlNodeType writeAs)
     {
-      MMPLog.Log(MMPLogType.EnteringMethod, "MessageUtils", 
+      MMPLog.Log(MMPLogType.EnterMethod, "MessageUtils", 
         xmlWriter, field);
       
       try
@@ -661,7 +660,7 @@ namespace Belrera.DMSIntegration.MMP
       }
       finally
       {
-        MMPLog.Log(MMPLogType.ExitingMethod, "MessageUtils");
+        MMPLog.Log(MMPLogType.ExitMethod, "MessageUtils");
       }
     }
 
@@ -672,7 +671,7 @@ namespace Belrera.DMSIntegration.MMP
         return string.Empty;
       }
 
-      if (field.MessageFieldType == MessageFieldTypes.DoubleType)
+      if (field.MessageFieldType == MessageFieldTypes.Decimal)
       {
         return ((double)field.Value).ToString();
       }
@@ -683,7 +682,7 @@ namespace Belrera.DMSIntegration.MMP
     private static void addField(StringBuilder message, 
       MessageField field, string delimiter)
     {
-      MMPLog.Log(MMPLogType.EnteringMethod, "MessageUtils", 
+      MMPLog.Log(MMPLogType.EnterMethod, "MessageUtils", 
         message, field, delimiter);
 
       try
@@ -695,7 +694,7 @@ namespace Belrera.DMSIntegration.MMP
       }
       finally
       {
-        MMPLog.Log(MMPLogType.ExitingMethod, "MessageUtils", message);
+        MMPLog.Log(MMPLogType.ExitMethod, "MessageUtils", message);
       }
     }
 
@@ -824,15 +823,15 @@ namespace Belrera.DMSIntegration.MMP
 
             switch (messageField.MessageFieldType)
             {
-              case MessageFieldTypes.StringType:
-              case MessageFieldTypes.IntegerType:
-              case MessageFieldTypes.DoubleType:
-              case MessageFieldTypes.DateTimeType:
-              case MessageFieldTypes.TimeStampType:
+              case MessageFieldTypes.String:
+              case MessageFieldTypes.Int:
+              case MessageFieldTypes.Decimal:
+              case MessageFieldTypes.Short:
+              case MessageFieldTypes.Float:
                 messageField.Value = fieldNavigator.Value;
                 break;
-              case MessageFieldTypes.RecordType:
-              case MessageFieldTypes.RecordArrayType:
+              case MessageFieldTypes.RecordCollection:
+              case MessageFieldTypes.StaticRecordCollection:
                 MessageRecordCollection records = (MessageRecordCollection) messageField.Value;
                 if(fieldNavigator.HasChildren)
                 {
@@ -856,7 +855,7 @@ namespace Belrera.DMSIntegration.MMP
                   }
                 }
                 break;
-              case MessageFieldTypes.StructuredFieldType:
+              case MessageFieldTypes.Structured:
                 MessageField[] structuredFields = (MessageField[]) messageField.Value;
                 foreach (MessageField structuredField in structuredFields)
                 {

@@ -6,7 +6,6 @@ using Belrera.Common.Communications;
 using Belrera.DMSIntegration.Common;
 using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
-using Utils = Belrera.DMSIntegration.Core.Utils;
 
 namespace Belrera.DMSIntegration.MMP
 {

@@ -31,7 +31,7 @@ namespace Belrera.DMSIntegration.MMP
 			: base(processMessage, clientDisconnected, encoding, specification.Delimiters.StartDelimiter, 
 			specification.Delimiters.FieldDelimiter, specification.Delimiters.EndDelimiter, clientIndex)
         {
-			MMPLog.Log( MMPLogType.Entering, string.Empty, mmpMessageProcessor, processMessage, clientDisconnected, encoding, startdelimiter, fielddelimiter, enddelimiter, clientIndex );
+			MMPLog.Log( MMPLogType.EnterMethod, string.Empty, mmpMessageProcessor, processMessage, clientDisconnected, encoding, startdelimiter, fielddelimiter, enddelimiter, clientIndex );
 			try
 			{
 				this.mmpMessageProcessor = mmpMessageProcessor;
@@ -39,7 +39,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log( MMPLogType.Leaving, string.Empty );
+				MMPLog.Log( MMPLogType.ExitMethod, string.Empty );
 			}
         }
 
@@ -51,7 +51,7 @@ namespace Belrera.DMSIntegration.MMP
 		/// <param name="serverPort">The serverport of the connecting client</param>
 		public override void Attach(TcpClient client, string serverName, int serverPort)
 		{
-			MMPLog.Log( MMPLogType.Entering, string.Empty, client );
+			MMPLog.Log( MMPLogType.EnterMethod, string.Empty, client );
 			try
 			{
 				mmpMessageProcessor.HostConnectionReceived(this);
@@ -59,7 +59,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log( MMPLogType.Leaving, string.Empty );
+				MMPLog.Log( MMPLogType.ExitMethod, string.Empty );
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace Belrera.DMSIntegration.MMP
 		private void processMessage(object messageObject)
 		{
 			string message = (string)messageObject;
-			MMPLog.Log( MMPLogType.Entering, string.Empty, message );
+			MMPLog.Log( MMPLogType.EnterMethod, string.Empty, message );
 			string response = null;
 			try
 			{
@@ -101,7 +101,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log( MMPLogType.Leaving, string.Empty, response );
+				MMPLog.Log( MMPLogType.ExitMethod, string.Empty, response );
 			}
 		}
 
@@ -113,7 +113,7 @@ namespace Belrera.DMSIntegration.MMP
 		/// <returns>True if the received message is in response to the request sent otherwise false</returns>
 		protected override bool MessageIsResponse(string requestMessage, string responseMessage)
 		{
-			MMPLog.Log( MMPLogType.Entering, string.Empty, requestMessage, responseMessage );
+			MMPLog.Log( MMPLogType.EnterMethod, string.Empty, requestMessage, responseMessage );
 			bool isResponse = false;
 			try
 			{
@@ -122,7 +122,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log( MMPLogType.Leaving, string.Empty, isResponse );
+				MMPLog.Log( MMPLogType.ExitMethod, string.Empty, isResponse );
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IMMPMessage ProcessMessage(IMMPMessage message, MessageHandledEventArgs handledEventArgs)
         {
-            MMPLog.Log(MMPLogType.Start, "", message);
+            MMPLog.Log(MMPLogType.EnterMethod, "", message);
             IMMPMessage response = null;
 
             try
@@ -44,7 +44,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.End, "", response);
+                MMPLog.Log(MMPLogType.ExitMethod, "", response);
             }
         }
 

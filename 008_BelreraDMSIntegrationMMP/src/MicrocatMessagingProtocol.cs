@@ -85,12 +85,12 @@ namespace Belrera.DMSIntegration.MMP
 
             for (int i = 0; i < values.Length; i++)
             {
-                DmsOrderType orderType = new DmsOrderType((int)values[i], (Enum)(values[i]), values[i] == DMSOrderTypeValue.Service);
+                DmsOrderType orderType = new DmsOrderType((int)values[i], (Enum)(values[i]), values[i] == DMSOrderTypeValue.RONumber);
 
                 dmsOrderTypes.Add(orderType);
             }
 
-            dmsOrderTypes.Default = dmsOrderTypes.FindByValue((int)DMSOrderTypeValue.Service);
+            dmsOrderTypes.Default = dmsOrderTypes.FindByValue((int)DMSOrderTypeValue.RONumber);
         }
 
         public static Specification GetSpecification(DmsConnection settings, MMPDirections direction)
@@ -142,9 +142,9 @@ namespace Belrera.DMSIntegration.MMP
                         messageHandler = new MicrocatMessageHandler(currentSpecification, currentProtocol);
                         messageHandler.HostInitiatedMessage += new HostInitiatedMessageDelegate(messageHandler_HostInitiatedMessage);
 
-                        var protocolType = this.settings.GetConnectionType(DmsConnectionTypes._MMPConnection);
+                        var protocolType = this.settings.GetConnectionType(DmsConnectionTypes.None);
 
-                        if (protocolType == DmsConnectionTypes.TCPIP_Entry)
+                        if (protocolType == DmsConnectionTypes.MmpListenForConnection)
                         {
                             var connected = currentProtocol.IsConnected;
 
@@ -153,7 +153,7 @@ namespace Belrera.DMSIntegration.MMP
 
                         break;
 
-                    case MMPDirections.DMS:
+                    case MMPDirections.DMS2MicroCAT:
 
                         messageHandler = new DMSMessageHandler(currentSpecification, currentProtocol);
                         messageHandler.HostInitiatedMessage += new HostInitiatedMessageDelegate(DmsMessageHandler_HostInitiatedMessage);
@@ -182,14 +182,14 @@ namespace Belrera.DMSIntegration.MMP
         private IMMPProtocol getCurrentProtocol(Specification specification)
         {
 
-            DmsConnectionTypes protocolType = this.settings.GetConnectionType(DmsConnectionTypes._MMPConnection);
+            DmsConnectionTypes protocolType = this.settings.GetConnectionType(DmsConnectionTypes.None);
 
             switch (protocolType) {
 
-                case DmsConnectionTypes.TCPIP_GoldNet:
-                case DmsConnectionTypes.TCPIP_Entry:
+                case DmsConnectionTypes.MmpConnectToServer:
+                case DmsConnectionTypes.MmpListenForConnection:
                     return TCPIPPool.Instance.Get(specification, microcatUserName);
-                case DmsConnectionTypes.FTP:
+                case DmsConnectionTypes.MmpFileTransfer:
                     return new FileTransferProtocol(specification);
             }
 
@@ -261,7 +261,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IntegrationResult Connect()
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty);
 
             IntegrationResult returnResult = null;
 
@@ -280,7 +280,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty, returnResult);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, returnResult);
             }
         }
 
@@ -308,7 +308,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IntegrationResult Disconnect()
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty);
 
             IntegrationResult result = null;
 
@@ -342,19 +342,19 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty, result);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, result);
             }
         }
 
         public IntegrationResult LogOn(Hashtable parameters)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, parameters);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, parameters);
 
             isLoggedOn = false;
 
             IntegrationResult returnResult = null;
 
-            LogonDetails logonDetails = EnumHelper.StringToEnum(settings.MmpSettings[0].LogonDetails, LogonDetails.UseSupplied);
+            LogonDetails logonDetails = EnumHelper.StringToEnum(settings.MmpSettings[0].LogonDetails, LogonDetails.UseMicrocatDetails);
 
             try
             {
@@ -365,7 +365,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty, returnResult);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, returnResult);
             }
         }
 
@@ -380,14 +380,14 @@ namespace Belrera.DMSIntegration.MMP
             bool logOnOk = true;
             switch (logonDetails)
             {
-                case LogonDetails.PromptUser:
+                case LogonDetails.AskEveryTime:
                     using (Logon logon = new Logon())
                     {
                         try
                         {
                             if (logon.ShowDialog() == DialogResult.OK)
                             {
-                                parameters[LogOnFields.Username] = logon.UserName;
+                                parameters[LogOnFields.UserName] = logon.UserName;
                                 parameters[LogOnFields.Password] = logon.Password;
                             }
                             else
@@ -402,8 +402,8 @@ namespace Belrera.DMSIntegration.MMP
                     }
 
                     break;
-                case LogonDetails.UseLoaded:
-                    parameters[LogOnFields.Username] = settings.MmpSettings[0].Username;
+                case LogonDetails.UseFixedDetails:
+                    parameters[LogOnFields.UserName] = settings.MmpSettings[0].Username;
                     parameters[LogOnFields.Password] = PasswordSettingHelper.DecryptPassword(settings.MmpSettings[0].Password);
                     break;
             }
@@ -431,7 +431,7 @@ namespace Belrera.DMSIntegration.MMP
 
                         if (connectionStatusCallback != null)
                         {
-                            connectionStatusCallback(CurrentConnectionStatus.SignedOnToMmp, MmpMessages.Logon, string.Empty);
+                            connectionStatusCallback(CurrentConnectionStatus.LoggedIn, MmpMessages.Logon, string.Empty);
                         }
                     }
                     else
@@ -454,7 +454,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IntegrationResult LogOff()
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty);
 
             IntegrationResult returnResult = null;
 
@@ -480,7 +480,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty, returnResult);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, returnResult);
             }
         }
 
@@ -510,7 +510,7 @@ namespace Belrera.DMSIntegration.MMP
 
                     if (connectionStatusCallback != null)
                     {
-                        connectionStatusCallback(CurrentConnectionStatus.LoggedOffFromMmp, MmpMessages.Logoff, string.Empty);
+                        connectionStatusCallback(CurrentConnectionStatus.LoggedOut, MmpMessages.Logoff, string.Empty);
                     }
                 }
                 else
@@ -527,7 +527,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IntegrationResult PartInquiry(DataTable result, Hashtable parameters)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, result, parameters);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, result, parameters);
 
             try
             {
@@ -538,7 +538,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
@@ -581,7 +581,7 @@ namespace Belrera.DMSIntegration.MMP
 
             if (currentSpecification.Rules != null && currentSpecification.Rules.FindRule("1") != null)
             {
-                string accNo = (string)parameters[PartSearchFields.AccNo];
+                string accNo = (string)parameters[PartSearchFields.AccountNumber];
                 verb = "PARTENQ_ACC";
 
                 if (accNo == null || accNo == string.Empty)
@@ -661,7 +661,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IntegrationResult CustomerInquiry(DataTable result, Hashtable parameters)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, result, parameters);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, result, parameters);
 
             try
             {
@@ -672,7 +672,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
@@ -722,7 +722,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IntegrationResult VehicleInquiry(DataTable result, Hashtable parameters)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, result, parameters);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, result, parameters);
 
             try
             {
@@ -733,7 +733,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
@@ -786,7 +786,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IntegrationResult OrderTransfer(DataTable result, Hashtable startFields, ArrayList itemsList, Hashtable endFields)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, result, startFields, itemsList, endFields);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, result, startFields, itemsList, endFields);
 
             try
             {
@@ -797,7 +797,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
@@ -923,7 +923,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public IntegrationResult FinaliseOrder(DataTable result, Hashtable parameters)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, result, parameters);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, result, parameters);
 
             try
             {
@@ -934,7 +934,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
@@ -944,7 +944,7 @@ namespace Belrera.DMSIntegration.MMP
 
 
             Hashtable messageParameters = new Hashtable();
-            messageParameters.Add("action", parameters[FinaliseOrderSearchFields.FinaliseAction]);
+            messageParameters.Add("action", parameters[FinaliseOrderSearchFields.Finalise]);
 
             if(!messageParameters.Contains("transactionnumber"))
             {
@@ -978,7 +978,7 @@ namespace Belrera.DMSIntegration.MMP
 
         public DmsOrderTypeCollection GetAvailableDMSOrderTypes()
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty);
 
             try
             {
@@ -986,13 +986,13 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
         public void Activate(ConnectionStatusDelegate connectionStatusCallback, StartNewOrderDelegate startNewOrderCallback, UserRequestDelegate userRequestCallback)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, connectionStatusCallback, startNewOrderCallback, userRequestCallback);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, connectionStatusCallback, startNewOrderCallback, userRequestCallback);
 
             try
             {
@@ -1005,7 +1005,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
@@ -1013,7 +1013,7 @@ namespace Belrera.DMSIntegration.MMP
         {
             get
             {
-                MMPLog.Log(MMPLogType.Enter, string.Empty);
+                MMPLog.Log(MMPLogType.EnterMethod, string.Empty);
                 bool isLoggedOn = false;
 
                 try
@@ -1023,14 +1023,14 @@ namespace Belrera.DMSIntegration.MMP
                 }
                 finally
                 {
-                    MMPLog.Log(MMPLogType.Exit, string.Empty, isLoggedOn);
+                    MMPLog.Log(MMPLogType.ExitMethod, string.Empty, isLoggedOn);
                 }
             }
         }
 
         public void Deactivate()
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty);
 
             try
             {
@@ -1046,13 +1046,13 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
         public void Dispose()
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty);
 
             try
             {
@@ -1064,7 +1064,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty);
             }
         }
 
@@ -1299,15 +1299,15 @@ namespace Belrera.DMSIntegration.MMP
             string verb = "";
             string customerName = "";
             string actNo = "";
-            if(parameters[CustomerSearchFields.KeyCode] != null)
+            if(parameters[CustomerSearchFields.AccountNumber] != null)
             {
                 verb = "CUSTENQ_ACC";
-                actNo = (string)parameters[CustomerSearchFields.KeyCode];
+                actNo = (string)parameters[CustomerSearchFields.AccountNumber];
             }
-            else if(parameters[CustomerSearchFields.CustomerName] != null)
+            else if(parameters[CustomerSearchFields.Name] != null)
             {
                 verb = "CUSTENQ_PAR";
-                customerName = (string)parameters[CustomerSearchFields.CustomerName];
+                customerName = (string)parameters[CustomerSearchFields.Name];
             }
             else
             {
@@ -1333,15 +1333,15 @@ namespace Belrera.DMSIntegration.MMP
             // Get the message type.
             double inquiryType;
             string inquiryText;
-            if (parameters[CustomerSearchFields.KeyCode] != null)
+            if (parameters[CustomerSearchFields.AccountNumber] != null)
             {
                 inquiryType = 0;
-                inquiryText = (string)parameters[CustomerSearchFields.KeyCode];
+                inquiryText = (string)parameters[CustomerSearchFields.AccountNumber];
             }
-            else if(parameters[CustomerSearchFields.CustomerName] != null)
+            else if(parameters[CustomerSearchFields.Name] != null)
             {
                 inquiryType = 1;
-                inquiryText = (string)parameters[CustomerSearchFields.CustomerName];
+                inquiryText = (string)parameters[CustomerSearchFields.Name];
             }
             else if(parameters[CustomerSearchFields.PhoneNumber] != null)
             {
@@ -1369,7 +1369,7 @@ namespace Belrera.DMSIntegration.MMP
 
         private IMMPMessage messageHandler_HostInitiatedMessage(IMMPMessage message, MessageHandledEventArgs handledEventArgs)
         {
-            MMPLog.Log(MMPLogType.Enter, string.Empty, message);
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, message);
             
             IMMPMessage returnMessage = null;
 
@@ -1393,7 +1393,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Exit, string.Empty, returnMessage);
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, returnMessage);
             }
         }
         private void currentProtocol_ProtocolEvent(ProtocolEvents protocolEvent, string message)
@@ -1415,7 +1415,7 @@ namespace Belrera.DMSIntegration.MMP
 
                         if (currentProtocol is FileTransferProtocol)
                         {
-                            connectionType = CurrentConnectionStatus.DMSConnectedFindGood;
+                            connectionType = CurrentConnectionStatus.Connected;
                         }
 
                         connectionStatusCallback(connectionType, MmpMessages.RetrieveFromXmlProgram, string.Empty);

@@ -340,7 +340,7 @@ namespace Belrera.DMSIntegration.MMP
                 string version = XmlUtils.GetAttribute(doc.DocumentElement, "version");
                 string def = XmlUtils.GetAttribute(doc.DocumentElement, "default");
                 bool isDefault = def != null && String.Compare(def, bool.TrueString, true) == 0;
-                MmpFormat fmt = EnumHelper.StringToEnum<MmpFormat>(XmlUtils.GetAttribute(doc.DocumentElement, "format"), MmpFormat.Symbol);
+                MmpFormat fmt = EnumHelper.StringToEnum<MmpFormat>(XmlUtils.GetAttribute(doc.DocumentElement, "format"), MmpFormat.Delimited);
 
                 string defaultStartSequence = string.Empty;
                 string defaultFieldSequence = string.Empty;
@@ -349,7 +349,7 @@ namespace Belrera.DMSIntegration.MMP
                 string defaultRepeatRecordSequence = string.Empty;
                 string defaultEndSequence = string.Empty;
 
-                if (fmt == MmpFormat.Symbol)
+                if (fmt == MmpFormat.Delimited)
                 {
                     // Get the start, end and other delimiters.
                     XmlElement delimitersNode = XmlUtils.GetChildElement(doc.DocumentElement, "delimiters");
@@ -367,14 +367,14 @@ namespace Belrera.DMSIntegration.MMP
 
                 // Which versions of the specs have the salesman ID as part of the logon?
                 bool hasSalesmanIdOnLogon = false;
-                string xpath = @"//messages//messagegroup[@name='" + MMPDirections.DMS2MicroCAT.ToString().ToLower() + @"']//message[@verb='USR_LOGON']//" + MessageType.Send.ToString().ToLower() + @"//fields//salesid";
+                string xpath = @"//messages//messagegroup[@name='" + MMPDirections.DMS2MicroCAT.ToString().ToLower() + @"']//message[@verb='USR_LOGON']//" + MessageType.Request.ToString().ToLower() + @"//fields//salesid";
                 if (XmlUtils.GetChildElement(doc.DocumentElement, xpath) != null)
                 {
                     hasSalesmanIdOnLogon = true;
                 }
 
                 bool hasHostNameOnLogon = false;
-                xpath = @"//messages//messagegroup[@name='" + MMPDirections.DMS2MicroCAT.ToString().ToLower() + @"']//message[@verb='USR_LOGON']//" + MessageType.Send.ToString().ToLower() + @"//fields//hostname";
+                xpath = @"//messages//messagegroup[@name='" + MMPDirections.DMS2MicroCAT.ToString().ToLower() + @"']//message[@verb='USR_LOGON']//" + MessageType.Request.ToString().ToLower() + @"//fields//hostname";
                 if (XmlUtils.GetChildElement(doc.DocumentElement, xpath) != null)
                 {
                     hasHostNameOnLogon = true;
@@ -382,7 +382,7 @@ namespace Belrera.DMSIntegration.MMP
 
                 // Which versions of the specs have the salesman ID as part of the order?
                 bool hasSalesmanIdOnOrderTransfer = false;
-                xpath = @"//messages//messagegroup[@name='" + MMPDirections.DMS2MicroCAT.ToString().ToLower() + @"']//message[@verb='ORDER_TRA']//" + MessageType.Send.ToString().ToLower() + @"//fields//salesmanidnumber";
+                xpath = @"//messages//messagegroup[@name='" + MMPDirections.DMS2MicroCAT.ToString().ToLower() + @"']//message[@verb='ORDER_TRA']//" + MessageType.Request.ToString().ToLower() + @"//fields//salesmanidnumber";
                 if (XmlUtils.GetChildElement(doc.DocumentElement, xpath) != null)
                 {
                     hasSalesmanIdOnOrderTransfer = true;

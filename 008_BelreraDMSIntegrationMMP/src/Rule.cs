@@ -7,7 +7,7 @@ namespace Belrera.DMSIntegration.MMP
 	{
 		public Rule(string type, string value, Hashtable results)
 		{
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { type, value, results });
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { type, value, results });
 
 			try
 			{
@@ -17,7 +17,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { this.type, this.value, this.results });
+				MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { this.type, this.value, this.results });
 			}
 		}
 
@@ -34,7 +34,7 @@ namespace Belrera.DMSIntegration.MMP
 
 		public string Execute(string option)
 		{
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { option });
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { option });
 
 			string resultValue = string.Empty;
 
@@ -70,7 +70,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { resultValue });
+				MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { resultValue });
 			}
 		}
 

@@ -9,7 +9,7 @@ namespace Belrera.DMSIntegration.MMP
 		private Hashtable rules;
 		public Rules(XmlElement rules)
 		{
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { rules });
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { rules });
 
 			try
 			{
@@ -43,14 +43,14 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down);
+				MMPLog.Log(MMPLogType.ExitMethod);
 			}
 		}
 
 		#region IMMPRules Members
         public string ProcessRule(string ruleId, Hashtable parameters)
         {
-            MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { ruleId, parameters });
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { ruleId, parameters });
 
             string resultValue = string.Empty;
 
@@ -73,13 +73,13 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { resultValue });
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { resultValue });
             }
         }
 
 		public Rule FindRule(string ruleId)
 		{
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { ruleId });
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { ruleId });
 
 			Rule rule = null;
 			try
@@ -92,7 +92,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { rule });
+				MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { rule });
 			}
 		}
 		#endregion

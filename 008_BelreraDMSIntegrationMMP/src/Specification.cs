@@ -13,7 +13,7 @@ namespace Belrera.DMSIntegration.MMP
 
 		public Specification(DmsConnection settings, MmpVersionInfo mmpVersionInfo, MMPDirections direction)
 		{
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { mmpSpecification, direction });
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { mmpSpecification, direction });
 
 			try
 			{
@@ -34,7 +34,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down);
+				MMPLog.Log(MMPLogType.ExitMethod);
 			}
 		}
 
@@ -43,7 +43,7 @@ namespace Belrera.DMSIntegration.MMP
 		#region Public Methods
         public IMMPMessage CreateMessage(MessageType messageType, string verb, Hashtable parameters)
         {
-            MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { messageType, verb, parameters });
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { messageType, verb, parameters });
 
             IMMPMessage message = null;
             try
@@ -80,7 +80,7 @@ namespace Belrera.DMSIntegration.MMP
             }
             finally
             {
-                MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { message });
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { message });
             }
         }
 
@@ -156,7 +156,7 @@ namespace Belrera.DMSIntegration.MMP
 		{
 			get
 			{
-				MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { rules });
+				MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { rules });
 
 				try
 				{
@@ -164,7 +164,7 @@ namespace Belrera.DMSIntegration.MMP
 				}
 				finally
                 {
-					MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { rules });
+					MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { rules });
                 }
 			}
 		}
@@ -203,7 +203,7 @@ namespace Belrera.DMSIntegration.MMP
 
 		private XmlElement getMessage(string messageVerb)
 		{
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { messageVerb } );
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { messageVerb } );
 
 			XmlElement result = null;
 			try
@@ -228,14 +228,14 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { result } );
+				MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { result } );
 			}
 
 		}
 
 		private bool matchesPossibileVerbs(XmlElement message, string verb)
 		{
-            MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { message, verb } );
+            MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { message, verb } );
 
 			bool result = false;
 
@@ -264,7 +264,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
             {
-                MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { result });
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { result });
             }
 		}
 

@@ -87,7 +87,7 @@ using System;
 			/// <param name="user">user</param>
 			public TCPIP(Specification specification, string user)
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty );
 				try
 				{
                     initialised = false;
@@ -104,7 +104,7 @@ using System;
 					listenport = listenPortForUser;
 
 
-					if ( EnumHelper.StringToEnum<DmsConnectionTypes>( specification.Settings.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.Other ) == DmsConnectionTypes.DMSServer )
+					if ( EnumHelper.StringToEnum<DmsConnectionTypes>( specification.Settings.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.None ) == DmsConnectionTypes.MmpListenForConnection )
 					{
 						automaticallyStartListening = true;
 					}
@@ -115,7 +115,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty );
 				}
 			}
 
@@ -168,7 +168,7 @@ using System;
 			/// </summary>
 			public void Initialise()
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty );
 				try
 				{
 					// JIRA 85355 - need a count of how many initialise / cleanup pairs we return so that we only shut
@@ -189,7 +189,7 @@ using System;
 							{
 								throw new Exception("Unable to start listening for connections");
 							}
-							MMPLog.Log( LogEntry.Event, $"Started listening for connections on port {port}." );
+							MMPLog.Log( LogEntry.Information, $"Started listening for connections on port {port}." );
 						}
 					}
 
@@ -198,11 +198,11 @@ using System;
 				}
 				catch (Exception e)
 				{
-					MMPLog.Log(LogEntry.Leaving, e.Message);
+					MMPLog.Log(LogEntry.ExitMethod, e.Message);
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty );
 				}
 			}
 
@@ -219,7 +219,7 @@ using System;
 
 			public void CleanUp(IMMPMessageHandler handler)
 			{
-				MMPLog.Log(LogEntry.Entering, string.Empty);
+				MMPLog.Log(LogEntry.EnterMethod, string.Empty);
 				try
 				{
 					bool successfulendintlogging = false;
@@ -264,7 +264,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log(LogEntry.Leaving, string.Empty);
+					MMPLog.Log(LogEntry.ExitMethod, string.Empty);
 				}
 			}
 
@@ -273,7 +273,7 @@ using System;
 			/// </summary>
 			public void ForceCleanUp()
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty );
 				try
 				{
 					owners.Clear();
@@ -285,7 +285,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty );
 				}
 			}
 
@@ -318,7 +318,7 @@ using System;
 			/// <param name="messageHandler">Message handler to attach to the protocol to unhydrate messages</param>
 			public void Attach(IMMPMessageHandler messageHandler)
 			{
-                MMPLog.Log(LogEntry.Entering, string.Empty, messageHandler);
+                MMPLog.Log(LogEntry.EnterMethod, string.Empty, messageHandler);
                 try
 				{
 					// JIRA 85355 - we need to keep a list of all our message handlers so that we know when we can close the connection
@@ -330,7 +330,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log(LogEntry.Leaving, string.Empty);
+					MMPLog.Log(LogEntry.ExitMethod, string.Empty);
 				}
 			}
 
@@ -340,7 +340,7 @@ using System;
 			/// <param name="message">The message object to send</param>
 			public void SendMessage(IMMPMessage message)
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty, message );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty, message );
 				try
 				{
 					if ( currentConnections == null
@@ -351,7 +351,7 @@ using System;
 					}
 
 					string messageString = MessageUtils.Dehydrate(message, specification);
-					MMPLog.Log(specification, specification.Direction, LogEntry.Leaving, message, currentConnections[0].ServerName, currentConnections[0].ServerPort);
+					MMPLog.Log(specification, specification.Direction, LogEntry.Transmit, message, currentConnections[0].ServerName, currentConnections[0].ServerPort);
 
 					// before sending the message, put it on the history queue
 					if ( messageHandler != null )
@@ -363,7 +363,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty );
 				}
 			}
 
@@ -374,7 +374,7 @@ using System;
 			/// <returns>The response message from the host</returns>
 			public IMMPMessage SendMessageAndWait(IMMPMessage message)
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty, message );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty, message );
 				IMMPMessage responseMessage = null;
 				try
 				{
@@ -386,14 +386,14 @@ using System;
 					}
 
 					string messageString = MessageUtils.Dehydrate(message, specification);
-					MMPLog.Log(specification, specification.Direction, LogEntry.Leaving, message, currentConnections[0].ServerName, currentConnections[0].ServerPort);
+					MMPLog.Log(specification, specification.Direction, LogEntry.Transmit, message, currentConnections[0].ServerName, currentConnections[0].ServerPort);
 
 					string messageResponse = currentConnections[0].SendMessageAndWait(messageString);
 
 					if ( messageResponse != null && messageResponse != string.Empty )
 					{
 						responseMessage = MessageUtils.Hydrate(specification, new Hashtable(), MessageType.Response, messageResponse);
-					    MMPLog.Log(specification, specification.Direction, LogEntry.Entering, responseMessage, currentConnections[0].ServerName, currentConnections[0].ServerPort);
+					    MMPLog.Log(specification, specification.Direction, LogEntry.Receive, responseMessage, currentConnections[0].ServerName, currentConnections[0].ServerPort);
 					}
 
 					// after the response is received, put the message on the history queue
@@ -406,7 +406,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty, responseMessage );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty, responseMessage );
 				}
 			}
 
@@ -433,14 +433,14 @@ using System;
 			/// </summary>
 			public void Disconnect()
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty );
 				try
 				{
 					Log.Info.Write( "Disconnect: "+new System.Diagnostics.StackTrace().ToString() );
 
 					// A listening server that exchanges messages in both directions keeps its connection
 					// so that it stays in sync with the POS
-					if ( IsServer && specification.Direction == MMPDirections.Both )
+					if ( IsServer && specification.Direction == MMPDirections.Microcat )
 					{
 						return;
 					}
@@ -462,7 +462,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty );
 				}
 			}
 
@@ -471,7 +471,7 @@ using System;
 			/// </summary>
 			public void Connect()
 			{
-				MMPLog.Log(LogEntry.Entering, string.Empty);
+				MMPLog.Log(LogEntry.EnterMethod, string.Empty);
 				try
 				{
 					if (hostport != "" && hostname != "")
@@ -504,7 +504,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log(LogEntry.Leaving, string.Empty);
+					MMPLog.Log(LogEntry.ExitMethod, string.Empty);
 				}
 			}
 
@@ -515,7 +515,7 @@ using System;
 			/// <returns>The response message</returns>
 			public string ProcessMessage(string message)
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty, message );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty, message );
 				string toReturn = string.Empty;
 				try
 				{
@@ -524,7 +524,7 @@ using System;
 						// Create a message objet from the data received
 						IMMPMessage messageFromString = MessageUtils.Hydrate(specification, new Hashtable(), MessageType.Request, message);
 
-						MMPLog.Log(specification, specification.Direction, LogEntry.Entering, messageFromString, currentConnections[0].ServerName, currentConnections[0].ServerPort);
+						MMPLog.Log(specification, specification.Direction, LogEntry.Receive, messageFromString, currentConnections[0].ServerName, currentConnections[0].ServerPort);
 
 						// Pass message to message handler for processing
 						MessageHandledEventArgs e = new MessageHandledEventArgs();
@@ -538,7 +538,7 @@ using System;
 								{
 									// put the response on the return stream
 									toReturn = MessageUtils.Dehydrate(responseMessage, specification);
-									MMPLog.Log(specification, specification.Direction, LogEntry.Leaving, responseMessage, currentConnections[0].ServerName, currentConnections[0].ServerPort);
+									MMPLog.Log(specification, specification.Direction, LogEntry.Transmit, responseMessage, currentConnections[0].ServerName, currentConnections[0].ServerPort);
 								}
 								// add original received msg to history queue
 								owner.AddMessageToHistory(messageFromString, responseMessage);
@@ -550,11 +550,11 @@ using System;
 				catch (Exception e)
 				{
 					toReturn = null;
-					MMPLog.Log(LogEntry.Leaving, e.ToString(), currentConnections[ 0 ].ServerName, currentConnections[ 0 ].ServerPort);
+					MMPLog.Log(LogEntry.ExitMethod, e.ToString(), currentConnections[ 0 ].ServerName, currentConnections[ 0 ].ServerPort);
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty, toReturn );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty, toReturn );
 				}
 				// Return the response
 				return toReturn;
@@ -568,7 +568,7 @@ using System;
 			/// <returns>True if the message received is a response to the request sent; otherwise false</returns>
 			public bool MessageIsResponse(string requestMessage, string receivedData)
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty, requestMessage, receivedData );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty, requestMessage, receivedData );
 				bool isResponse = false;
 				try
 				{
@@ -577,12 +577,12 @@ using System;
 				}
 				catch ( Exception e )
 				{
-					MMPLog.Log(LogEntry.Event, e.ToString(), isResponse);
+					MMPLog.Log(LogEntry.Information, e.ToString(), isResponse);
 					return isResponse;
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty, isResponse );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty, isResponse );
 				}
 			}
 
@@ -592,7 +592,7 @@ using System;
 			/// <param name="client">The connected client</param>
 			public void HostConnectionReceived(IMessagingClient client)
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty );
 				try
 				{
 					// Alert any listeners to the server connecting event
@@ -617,7 +617,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty );
 				}
 			}
 
@@ -644,7 +644,7 @@ using System;
 			{
 				get
 				{
-					MMPLog.Log(LogEntry.Entering, string.Empty);
+					MMPLog.Log(LogEntry.EnterMethod, string.Empty);
 					bool ret = false;
 					try
 					{
@@ -663,7 +663,7 @@ using System;
 					}
 					finally
 					{
-						MMPLog.Log(LogEntry.Leaving, string.Empty, ret);
+						MMPLog.Log(LogEntry.ExitMethod, string.Empty, ret);
 					}
 				}
 			}
@@ -674,7 +674,7 @@ using System;
 			/// <param name="client">The disconnected client</param>
 			public void HostConnectionDropped(IMessagingClient client)
 			{
-				MMPLog.Log( LogEntry.Entering, string.Empty );
+				MMPLog.Log( LogEntry.EnterMethod, string.Empty );
 				try
 				{
 					// Alert any listeners to the server disconnecting event
@@ -691,7 +691,7 @@ using System;
 				}
 				finally
 				{
-					MMPLog.Log( LogEntry.Leaving, string.Empty );
+					MMPLog.Log( LogEntry.ExitMethod, string.Empty );
 				}
 			}
 

@@ -23,12 +23,12 @@ namespace Belrera.DMSIntegration.MMP
 
 		public static TCPIPPool Instance { get { return _instance.Value; } }
 
-		public void Reload(List<DmsConnection> connections, string defaultUserName, MMPDirections direction = MMPDirections.Both)
+		public void Reload(List<DmsConnection> connections, string defaultUserName, MMPDirections direction = MMPDirections.Microcat)
 		{
 			Log.Debug.Write("Start new server and drop unused ones begin.");
 			try
 			{
-				if (ClientConfig.ConnectsToService || direction != MMPDirections.Both)
+				if (ClientConfig.ConnectsToService || direction != MMPDirections.Microcat)
 				{
 					// Listening servers are only pooled for two-way connections when not connecting through the service
 					return;
@@ -36,7 +36,7 @@ namespace Belrera.DMSIntegration.MMP
 
 				// the current configurations of the listening connections
 				var configsAsSpec = connections
-					.Where(connection => connection.GetConnectionType(DmsConnectionTypes.Other) == DmsConnectionTypes.DMSServer)
+					.Where(connection => connection.GetConnectionType(DmsConnectionTypes.None) == DmsConnectionTypes.MmpListenForConnection)
 					.Select(connection => MicrocatMessagingProtocol.GetSpecification(connection, direction))
 					.ToDictionary(item => GetKey(item, defaultUserName));
 
@@ -108,7 +108,7 @@ namespace Belrera.DMSIntegration.MMP
 			{
 				var tcp = new TCPIP(specification, userName);
 
-				if (tcp.IsServer == false || specification.Direction != MMPDirections.Both)
+				if (tcp.IsServer == false || specification.Direction != MMPDirections.Microcat)
 				{
 					// If connection configurations are not for the POS server
 					// don't cache (don't pool) it to keep the original creation-rule.

@@ -22,7 +22,7 @@ namespace Belrera.DMSIntegration.MMP
 		{
 			XmlElement childElement = null;
 
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { parent, childElementQuery } );
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { parent, childElementQuery } );
 			try
 			{
 				XmlNode result = parent.SelectSingleNode(childElementQuery);
@@ -34,7 +34,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-                MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { childElement });
+                MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { childElement });
 			}
 		}
 
@@ -48,7 +48,7 @@ namespace Belrera.DMSIntegration.MMP
 		public static string GetChildElementAttribute(XmlElement parent, string childElementQuery, string attributeName)
 		{
 			string rv = string.Empty;
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { parent, childElementQuery });
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { parent, childElementQuery });
 			try
 			{
 				XmlNode result = parent.SelectSingleNode(childElementQuery);
@@ -60,7 +60,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { rv });
+				MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { rv });
 			}
 		}
 
@@ -75,7 +75,7 @@ namespace Belrera.DMSIntegration.MMP
 		public static string ResolveAttribute(Specification specification, Hashtable parameters, XmlElement element, string attributeName)
 		{
 			string rv = string.Empty;
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { specification, parameters, element, attributeName });
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { specification, parameters, element, attributeName });
 			try
 			{
 				rv = GetAttribute(element, attributeName);
@@ -100,7 +100,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { rv });
+				MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { rv });
 			}
 		}
 
@@ -113,7 +113,7 @@ namespace Belrera.DMSIntegration.MMP
 		public static string GetAttribute(XmlElement element, string attributeName)
 		{
 			string rv = string.Empty;
-			MMPLog.Log(MMPLogType.Up, string.Empty, new object[] { element, attributeName });
+			MMPLog.Log(MMPLogType.EnterMethod, string.Empty, new object[] { element, attributeName });
 			try
 			{
 				XmlAttribute attr = element.Attributes[attributeName];
@@ -125,7 +125,7 @@ namespace Belrera.DMSIntegration.MMP
 			}
 			finally
 			{
-				MMPLog.Log(MMPLogType.Down, string.Empty, new object[] { rv });
+				MMPLog.Log(MMPLogType.ExitMethod, string.Empty, new object[] { rv });
 			}
 		}
 

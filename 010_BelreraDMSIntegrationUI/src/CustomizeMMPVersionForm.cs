@@ -178,27 +178,27 @@ namespace Belrera.DMSIntegration.UI
 			hasValidationErrors = true;
 			switch(validationError)
 			{
-				case CustomizeMMPVersionValidationErrors.InvalidStartSequence:
+				case CustomizeMMPVersionValidationErrors.StartSequenceError:
 					errorProvider.SetError(startSequenceTextBox, validationError.GetLexiconizedDescription());
 					break;
 
-				case CustomizeMMPVersionValidationErrors.InvalidEndSequence:
+				case CustomizeMMPVersionValidationErrors.EndSequenceError:
 					errorProvider.SetError(endSequenceTextBox, validationError.GetLexiconizedDescription());
 					break;
 
-				case CustomizeMMPVersionValidationErrors.InvalidFieldDelimiter:
+				case CustomizeMMPVersionValidationErrors.FieldDelimiterError:
 					errorProvider.SetError(fieldDelimiterTextBox, validationError.GetLexiconizedDescription());
 					break;
 
-				case CustomizeMMPVersionValidationErrors.InvalidRepeatFieldDelimiter:
+				case CustomizeMMPVersionValidationErrors.RepeatFieldDelimiterError:
 					errorProvider.SetError(repeatFieldDelimiterTextBox, validationError.GetLexiconizedDescription());
 					break;
 
-				case CustomizeMMPVersionValidationErrors.InvalidRecordDelimiter:
+				case CustomizeMMPVersionValidationErrors.RecordDelimiterError:
 					errorProvider.SetError(recordDelimiterTextBox, validationError.GetLexiconizedDescription());
 					break;
 
-				case CustomizeMMPVersionValidationErrors.InvalidRepeatRecordDelimiter:
+				case CustomizeMMPVersionValidationErrors.RepeatRecordDelimiterError:
 					errorProvider.SetError(repeatRecordDelimiterTextBox, validationError.GetLexiconizedDescription());
 					break;
 			}

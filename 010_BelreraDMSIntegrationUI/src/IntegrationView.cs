@@ -75,12 +75,12 @@ namespace Belrera.DMSIntegration.UI
 
 		public bool ShowYesNoDialog(string message)
         {
-			return MessageBoxTranslated.BaseInstance.ShowDialog(mainForm, message, null, MessageBoxTranslated.ButtonModeEnum.YesNo, System.Windows.Forms.MessageBoxIcon.None, true) == DialogResult.Yes;
+			return MessageBoxTranslated.BaseInstance.ShowDialog(mainForm, message, null, MessageBoxTranslated.ButtonModeEnum.Yes_No, System.Windows.Forms.MessageBoxIcon.None, true) == DialogResult.Yes;
         }
 
         public void ShowOkDialog(string message)
         {
-			MessageBoxTranslated.BaseInstance.ShowDialog(mainForm, message, null, MessageBoxTranslated.ButtonModeEnum.Ok, System.Windows.Forms.MessageBoxIcon.None, true);
+			MessageBoxTranslated.BaseInstance.ShowDialog(mainForm, message, null, MessageBoxTranslated.ButtonModeEnum.OK, System.Windows.Forms.MessageBoxIcon.None, true);
         }
 
         private delegate void showTransferWindowDelegate(DmsConnection dmsConnection, Order order, ITransferElement header, List<ITransferItemElement> items, ITransferElement footer);

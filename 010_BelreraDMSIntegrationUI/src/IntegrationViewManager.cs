@@ -9,9 +9,9 @@ namespace Belrera.DMSIntegration.UI
 	using System.Diagnostics;
 	using System.Windows.Forms;
 	using UI.SetupWizard;
-	using Common;
-	using Common.Languages;
-	using Common.UI;
+	using Belrera.Common;
+	using Belrera.Common.Languages;
+	using Belrera.Common.UI;
 	using BOM;
 
     public class IntegrationViewManager : IIntegrationView
@@ -128,12 +128,12 @@ namespace Belrera.DMSIntegration.UI
 
 		public bool ShowYesNoDialog(string message)
 		{
-			return MessageBoxTranslated.BaseInstance.ShowDialog(mainForm, message, null, MessageBoxTranslated.ButtonModeEnum.YesNo, MessageBoxIcon.None, true) == DialogResult.Yes;
+			return MessageBoxTranslated.BaseInstance.ShowDialog(mainForm, message, null, MessageBoxTranslated.ButtonModeEnum.Yes_No, MessageBoxIcon.None, true) == DialogResult.Yes;
 		}
 
 		public void ShowOkDialog(string message)
 		{
-			MessageBoxTranslated.BaseInstance.ShowDialog(mainForm, message, null, MessageBoxTranslated.ButtonModeEnum.OkOnly, MessageBoxIcon.None, true);
+			MessageBoxTranslated.BaseInstance.ShowDialog(mainForm, message, null, MessageBoxTranslated.ButtonModeEnum.OK, MessageBoxIcon.None, true);
 		}
 		private Belrera.DMSIntegration.Core.DmsManager _dmsManager;
 		private Belrera.DMSIntegration.Core.PortsMapping _portsMapping;
@@ -496,7 +496,7 @@ namespace Belrera.DMSIntegration.UI
                         var control = new SsmKeystrokeBatchSettingsControl();
                         view.ConnectionDetailsView = control;
 
-                        var presenter                 = new KeystrokeSettingsPresenter(control, model);
+                        var presenter                 = new SsmKeystrokeSettingsPresenter(control, model);
                         presenter.SelectDMSApplication += keystrokeConnectionPresenter_SelectDMSApplication;
                         presenter.GetApplicationPath   += keystrokeConnectionPresenter_GetApplicationPath;
                         
@@ -555,7 +555,7 @@ namespace Belrera.DMSIntegration.UI
 			var keyStrokecontrol = new KeystrokeBatchSettingsControl(type);
 			view.ConnectionDetailsView = keyStrokecontrol;
 
-			var keystrokePresenter = new KeystrokeSettingsPresenter(keyStrokecontrol, model);
+			var keystrokePresenter = new SsmKeystrokeSettingsPresenter(keyStrokecontrol, model);
 			keystrokePresenter.SelectDMSApplication += keystrokeConnectionPresenter_SelectDMSApplication;
 			keystrokePresenter.GetApplicationPath += keystrokeConnectionPresenter_GetApplicationPath;
 
@@ -626,7 +626,7 @@ namespace Belrera.DMSIntegration.UI
 			using (var view = new AddField())
 			{
 				var model = new AddFieldModel(fieldRow);
-				var config = new Configuration(FieldType.Mmp);
+				var config = new Configuration(FieldType.ItemNumber);
 				var presenter = new AddFieldPresenter(this.FranchiseCode, view, model, config, true);
 				presenter.FieldLayoutInvoke += showAddFieldLayout;
 				dr = ShowChild(view);
@@ -639,9 +639,9 @@ namespace Belrera.DMSIntegration.UI
 		private void mmpConnectSettingsPresenter_TestConnectionResult(bool success)
 		{
 			if (success)
-				MessageBoxTranslated.BaseInstance.ShowDialog(LexiconDescriptionAttribute.GetLexiconizedDescription(IntegrationViewManager.LexiconText.TestConnectionSuccess), MessageBoxTranslated.ButtonModeEnum.OkOnly, true);
+				MessageBoxTranslated.BaseInstance.ShowDialog(LexiconDescriptionAttribute.GetLexiconizedDescription(IntegrationViewManager.LexiconText.TestConnectionSuccess), MessageBoxTranslated.ButtonModeEnum.OK, true);
 			else
-				MessageBoxTranslated.BaseInstance.ShowDialog(LexiconDescriptionAttribute.GetLexiconizedDescription(IntegrationViewManager.LexiconText.TestConnectionFailed), MessageBoxTranslated.ButtonModeEnum.OkOnly, true); 
+				MessageBoxTranslated.BaseInstance.ShowDialog(LexiconDescriptionAttribute.GetLexiconizedDescription(IntegrationViewManager.LexiconText.TestConnectionFailed), MessageBoxTranslated.ButtonModeEnum.OK, true); 
 		}
 
 		private bool mmpConnectSettingsPresenter_ChooseServer(out string path)
@@ -714,7 +714,7 @@ namespace Belrera.DMSIntegration.UI
 				var model = new AddFieldModel(fieldRow);
 
                 FieldType  fieldCat;
-                fieldCat = EnumHelper.StringToEnum<FieldType>(fieldRow.FieldType, FieldType.Screen);
+                fieldCat = EnumHelper.StringToEnum<FieldType>(fieldRow.FieldType, FieldType.ItemNumber);
 
                 var config = new Configuration(connectionType, fieldCat);
 
@@ -737,7 +737,7 @@ namespace Belrera.DMSIntegration.UI
 				var model = new AddFieldModel(fieldRow);
 
 				FieldGroup fieldCat;
-				fieldCat = EnumHelper.StringToEnum<FieldGroup>(fieldRow.Group, FieldGroup.Miscellaneous);
+				fieldCat = EnumHelper.StringToEnum<FieldGroup>(fieldRow.Group, FieldGroup.LineItem);
 
 				var config = new Configuration(connectionType, fieldCat);
 
@@ -759,7 +759,7 @@ namespace Belrera.DMSIntegration.UI
 				var model = new AddFieldModel(fieldRow);
 
 				FieldGroup fieldCat;
-				fieldCat = EnumHelper.StringToEnum<FieldGroup>(fieldRow.Group, FieldGroup.Miscellaneous);
+				fieldCat = EnumHelper.StringToEnum<FieldGroup>(fieldRow.Group, FieldGroup.LineItem);
 
 				var config = new Configuration(connectionType, fieldCat);
 
@@ -793,13 +793,13 @@ namespace Belrera.DMSIntegration.UI
 		private bool dmsPreferencesPresenter_ConfirmRemoveConnection()
 		{
 			var message = LexiconDescriptionAttribute.GetLexiconizedDescription(IntegrationViewManager.LexiconText.ConfirmRemoveDMS);
-			var dr = MessageBoxTranslated.BaseInstance.ShowDialog(message, MessageBoxTranslated.ButtonModeEnum.OkCancel, true);
+			var dr = MessageBoxTranslated.BaseInstance.ShowDialog(message, MessageBoxTranslated.ButtonModeEnum.OK_Cancel, true);
 			return dr == DialogResult.OK;
 		}
 
 		private void dmsPreferencesPresenter_ReportError(string error)
 		{
-			MessageBoxTranslated.BaseInstance.ShowDialog(error, MessageBoxTranslated.ButtonModeEnum.OkOnly, true);
+			MessageBoxTranslated.BaseInstance.ShowDialog(error, MessageBoxTranslated.ButtonModeEnum.OK, true);
 		}
 
 		private DmsManager dmsPreferencesPresenter_ChangeFranchise(string franchise)

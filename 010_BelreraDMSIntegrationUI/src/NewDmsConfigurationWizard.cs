@@ -1,4 +1,3 @@
-using Belrera.Common.Forms;
 using Belrera.Common.Languages;
 using System;
 using System.Configuration;

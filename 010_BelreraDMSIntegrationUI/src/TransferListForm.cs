@@ -271,7 +271,7 @@ namespace Belrera.DMSIntegration.UI
         public void PostionToolBars(WindowMode windowMode)
         {
             // Transfer Toolbar
-            if (windowMode == WindowMode.Modal)
+            if (windowMode == WindowMode.Portrait)
                 dotNetBarManager.Bars["barTransfer"].DockLine = 2;
             else
                 dotNetBarManager.Bars["barTransfer"].DockLine = 1;

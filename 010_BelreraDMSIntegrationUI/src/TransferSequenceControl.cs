@@ -142,7 +142,7 @@ namespace Belrera.DMSIntegration.UI
 			buttonFieldTypes = new Dictionary<Button, FieldType>();
 
 			buttonFieldTypes.Add(buttonVIN, FieldType.VIN);
-			buttonFieldTypes.Add(buttonNumber, FieldType.Number);
+			buttonFieldTypes.Add(buttonNumber, FieldType.ItemNumber);
 			buttonFieldTypes.Add(buttonQuantity, FieldType.QuantityToOrder);
 			buttonFieldTypes.Add(buttonDescription, FieldType.Description);
 			buttonFieldTypes.Add(buttonText, FieldType.Text);
@@ -188,7 +188,7 @@ namespace Belrera.DMSIntegration.UI
 	    }
 
 
-        private FieldGroup fieldGroup = FieldGroup.Part;
+        private FieldGroup fieldGroup = FieldGroup.LineItem;
 
 		private bool updatingList;
 
@@ -453,12 +453,12 @@ namespace Belrera.DMSIntegration.UI
 		}
         private void updateFieldButtons()
 	    {
-            // Customer and Vehicle show the same buttons. Any other group leaves the panel as it
+            // Header and Footer show the same buttons. Any other group leaves the panel as it
             // is.
             switch (fieldGroup)
             {
-                case FieldGroup.Customer:
-                case FieldGroup.Vehicle:
+                case FieldGroup.Header:
+                case FieldGroup.Footer:
 					// insertAt skips buttons that are already shown, so they keep their current
 					// position.
 					insertAt(buttonVIN, 0);
@@ -471,7 +471,7 @@ namespace Belrera.DMSIntegration.UI
 					remove(buttonDescription);
 
                     break;
-                case FieldGroup.Part:
+                case FieldGroup.LineItem:
 					insertAt(buttonNumber, 0);
 					insertAt(buttonQuantity, 1);
 					insertAt(buttonDescription, 2);
@@ -486,8 +486,8 @@ namespace Belrera.DMSIntegration.UI
 
 			switch (dmsConnectionType)
 			{
-				case DmsConnectionTypes.Socket:
-				case DmsConnectionTypes.Port:
+				case DmsConnectionTypes.KeystrokeLineByLine:
+				case DmsConnectionTypes.KeystrokeBatch:
 					// Comma is never removed here, so Delay always has an anchor and lands right
 					// after it.
 					insertAt(buttonDelay, flowLayoutPanelButtons.Controls.GetChildIndex(buttonComma) + 1);

@@ -1,5 +1,4 @@
 using Belrera.Common.Languages;
-using Belrera.Common.Log;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.WebServices.LanromexEurope;
 using System;
@@ -13,7 +12,7 @@ namespace Belrera.DMSIntegration.WebServices
     {
         public enum LexiconText
         {
-            [LexiconDescription(167u, "None")]
+            [LexiconDescription(167, "None")]
             None
         }
 

@@ -8,7 +8,7 @@ namespace Belrera.DMSIntegration.WebServices
     public class WebServiceState : DmsState
     {
         public WebServiceState(string providerName, string name, IDmsCapabilities capabilities)
-            : base(name, DmsConnectionTypes.ReadWriteLogOn, providerName, capabilities)
+            : base(name, DmsConnectionTypes.WebServices, providerName, capabilities)
         {
         }
 

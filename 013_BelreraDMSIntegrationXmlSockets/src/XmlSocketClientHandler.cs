@@ -14,7 +14,7 @@ namespace Belrera.DMSIntegration.XmlSockets
 	/// Handles an indivudal XmlSocket client connection.  Each complete null-terminated message received from the client is parsed
 	/// on its own thread and handed to the virtual ProcessServerMessage function.
 	/// </summary>
-	public class XmlSocketClientHandler : Common.Communications.TCPMessagingServerClientHandler
+	public class XmlSocketClientHandler : Belrera.Common.Communications.TCPMessagingServerClientHandler
 	{
 		protected const string policyMessageElement = "policy-file-request";
 		protected const string endDelimiter = "\0";

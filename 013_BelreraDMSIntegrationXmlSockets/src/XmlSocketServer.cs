@@ -15,8 +15,8 @@ namespace Belrera.DMSIntegration.XmlSockets
 		{
 		}
 
-		protected override Common.Communications.TCPMessagingServerClientHandler CreateClientHandler(Common.Communications.TCPMessagingServerClientHandler.ProcessMessageHandler processMessage,
-			Common.Communications.TCPMessagingServerClientHandler.ClientDisconnectedHandler clientDisconnected,
+		protected override Belrera.Common.Communications.TCPMessagingServerClientHandler CreateClientHandler(Belrera.Common.Communications.TCPMessagingServerClientHandler.ProcessMessageHandler processMessage,
+			Belrera.Common.Communications.TCPMessagingServerClientHandler.ClientDisconnectedHandler clientDisconnected,
 			System.Text.Encoding encoding, string startdelimiter, string fielddelimiter,
 			string enddelimiter, int clientIndex)
 		{

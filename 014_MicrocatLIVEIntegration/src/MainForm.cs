@@ -169,7 +169,7 @@ namespace MicrocatLIVEIntegration
       catch (Exception ex)
       {
         Log.Error.Exception("Error on startup", ex);
-        MessageBoxTranslated.BaseInstance.ShowDialog(String.Format("RenneLia server failed to start. Error: {0}. Please contact Customer Service.", ex.ToString()), MessageBoxTranslated.ButtonModeEnum.Ok, true);
+        MessageBoxTranslated.BaseInstance.ShowDialog(String.Format("RenneLia server failed to start. Error: {0}. Please contact Customer Service.", ex.ToString()), MessageBoxTranslated.ButtonModeEnum.OK, true);
       }
     }
 
@@ -630,12 +630,12 @@ namespace MicrocatLIVEIntegration
           {
             string exceptionMessage = LexiconText.PortAlreadyInUse.GetLexiconizedDescription().Replace("[x]", port);
             Log.Error.Write(exceptionMessage);
-            MessageBoxTranslated.BaseInstance.ShowDialog(exceptionMessage, MessageBoxTranslated.ButtonModeEnum.Ok, true);
+            MessageBoxTranslated.BaseInstance.ShowDialog(exceptionMessage, MessageBoxTranslated.ButtonModeEnum.OK, true);
           }
           else
           {
             Log.Error.Write(String.Format("RenneLia failed to start. Error: {0}. Please contact Customer Service.", ex.SocketErrorCode.ToString()));
-            MessageBoxTranslated.BaseInstance.ShowDialog(String.Format("RenneLia failed to start. Error: {0}. Please contact Customer Service.", ex.SocketErrorCode.ToString()), MessageBoxTranslated.ButtonModeEnum.Ok, true);
+            MessageBoxTranslated.BaseInstance.ShowDialog(String.Format("RenneLia failed to start. Error: {0}. Please contact Customer Service.", ex.SocketErrorCode.ToString()), MessageBoxTranslated.ButtonModeEnum.OK, true);
           }
 
           shutdownSocketServers();
@@ -730,7 +730,7 @@ namespace MicrocatLIVEIntegration
       {
         string exceptionMessage = LexiconText.PortAlreadyInUse.GetLexiconizedDescription().Replace("[x]", ex.Message);
         Log.Error.Write(exceptionMessage);
-        MessageBoxTranslated.BaseInstance.ShowDialog(exceptionMessage, MessageBoxTranslated.ButtonModeEnum.Ok, true);
+        MessageBoxTranslated.BaseInstance.ShowDialog(exceptionMessage, MessageBoxTranslated.ButtonModeEnum.OK, true);
         shutdownSocketServers();
       }
       catch (HTTPSBindingException ex)
@@ -738,14 +738,14 @@ namespace MicrocatLIVEIntegration
         string exceptionMessage = "RenneLia failed to start. The current certificate is not valid or the IP address is incorrect. Please check the certificate and/or your IP address and try again. If the problem persists, contact Customer Service.";
         Log.Error.Write(exceptionMessage);
         Log.Error.Exception(ex);
-        MessageBoxTranslated.BaseInstance.ShowDialog(exceptionMessage, MessageBoxTranslated.ButtonModeEnum.Ok, true);
+        MessageBoxTranslated.BaseInstance.ShowDialog(exceptionMessage, MessageBoxTranslated.ButtonModeEnum.OK, true);
         shutdownSocketServers();
       }
       catch (Exception ex)
       {
         Log.Error.Write(string.Format("The RenneLia HTTP server failed to start. Please contact Customer Service."));
         Log.Error.Exception(ex);
-        MessageBoxTranslated.BaseInstance.ShowDialog(String.Format("The RenneLia HTTP server failed to start. Error: {0}. Please contact Customer Service.", ex.ToString()), MessageBoxTranslated.ButtonModeEnum.Ok, true);
+        MessageBoxTranslated.BaseInstance.ShowDialog(String.Format("The RenneLia HTTP server failed to start. Error: {0}. Please contact Customer Service.", ex.ToString()), MessageBoxTranslated.ButtonModeEnum.OK, true);
         shutdownSocketServers();
       }
     }
@@ -1013,7 +1013,7 @@ namespace MicrocatLIVEIntegration
       {
         Log.Error.Write(string.Format("RenneLia failed to start. Please contact Customer Service."));
         Log.Error.Exception(ex);
-        MessageBoxTranslated.BaseInstance.ShowDialog(String.Format("RenneLia failed to start. Error: {0}. Please contact Customer Service.", ex.ToString()), MessageBoxTranslated.ButtonModeEnum.Ok, true);
+        MessageBoxTranslated.BaseInstance.ShowDialog(String.Format("RenneLia failed to start. Error: {0}. Please contact Customer Service.", ex.ToString()), MessageBoxTranslated.ButtonModeEnum.OK, true);
 
         shutdownSocketServers();
       }

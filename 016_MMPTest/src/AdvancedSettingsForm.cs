@@ -407,7 +407,7 @@ namespace MMPTest
 		{
 
 			MmpVersionInfo mmpVersion = comboBoxMMPVersion.SelectedItem as MmpVersionInfo;
-			buttonDelimiters.Enabled = (mmpVersion.MmpFormat == MmpFormat.Custom);
+			buttonDelimiters.Enabled = (mmpVersion.MmpFormat == MmpFormat.Delimited);
 			if (mmpVersion != null && settings.MmpSettings[0].Version != mmpVersion.Version)
 			{
 				settings.MmpSettings[0].Version = mmpVersion.Version; 	

@@ -227,7 +227,7 @@ namespace MMPTest
             {
                 if (info.Version == mmpVer)
                 {
-                    specification = new Belrera.DMSIntegration.MMP.Specification(settings, info, Belrera.DMSIntegration.Data.MMPDirections.Emulator);
+                    specification = new Belrera.DMSIntegration.MMP.Specification(settings, info, Belrera.DMSIntegration.Data.MMPDirections.DMS2MicroCAT);
                 }
             }
 
@@ -361,7 +361,7 @@ namespace MMPTest
                 { "actiontext", actionText }
             };
 
-            var message = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Outbound, "HEADER_REC", param);
+            var message = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Request, "HEADER_REC", param);
 
             if (customer != null && customer.Length > 0)
             {
@@ -429,7 +429,7 @@ namespace MMPTest
             param.Add("questiontitle", requestTitle);
             param.Add("errorstatus", "OK");
 
-            var msg = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Outbound, "USER_REQUEST", param);
+            var msg = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Request, "USER_REQUEST", param);
             var msgType = (Belrera.DMSIntegration.MMP.MessageField[])Belrera.DMSIntegration.MMP.MessageUtils.GetField(msg, "questionresponse").Value;
             msgType[0].Value = option1;
             msgType[1].Value = option2;
@@ -511,7 +511,7 @@ namespace MMPTest
                 System.Threading.Thread.CurrentThread.Name = "DMS Message Processor";
             }
             handledEventArgs.Handled = true;
-            Belrera.DMSIntegration.MMP.MMPLog.Log(Belrera.DMSIntegration.Data.MMPLogType.Inbound, string.Empty, message);
+            Belrera.DMSIntegration.MMP.MMPLog.Log(Belrera.DMSIntegration.Data.MMPLogType.Receive, string.Empty, message);
 
 
             respondEvent.Reset();
@@ -529,7 +529,7 @@ namespace MMPTest
 
                 var param = new System.Collections.Hashtable();
                 param.Add("transactionnumber", message.TransactionNumber);
-                param.Add("errorstatus", Belrera.DMSIntegration.Data.MMPLogOnOffReturnCodes.OK.ToString());
+                param.Add("errorstatus", Belrera.DMSIntegration.Data.MMPLogOnOffReturnCodes.Successful.ToString());
                 param.Add(
                           ActionAttribute,
                           0);
@@ -570,7 +570,7 @@ namespace MMPTest
                         result = finaliseOrder(message, param);
                         break;
                     default:
-                        result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, param);
+                        result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, param);
                         break;
                 }
 
@@ -598,7 +598,7 @@ namespace MMPTest
             }
             finally
             {
-                Belrera.DMSIntegration.MMP.MMPLog.Log(Belrera.DMSIntegration.Data.MMPLogType.Outbound, string.Empty, result);
+                Belrera.DMSIntegration.MMP.MMPLog.Log(Belrera.DMSIntegration.Data.MMPLogType.Transmit, string.Empty, result);
             }
         }
 
@@ -696,7 +696,7 @@ namespace MMPTest
             if (users == null || users.Length == 0)
             {
                 parameters["errorstatus"] = Belrera.DMSIntegration.Data.MMPLogOnOffReturnCodes.UnknownUser.ToString();
-                response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+                response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
             }
             else
             {
@@ -706,11 +706,11 @@ namespace MMPTest
                     if (password == string.Empty || password != user.Password)
                     {
                         parameters["errorstatus"] = Belrera.DMSIntegration.Data.MMPLogOnOffReturnCodes.IncorrectLogonPassword.ToString();
-                        response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+                        response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
                     }
                     else
                     {
-                        response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+                        response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
                     }
                 }
             }
@@ -733,7 +733,7 @@ namespace MMPTest
             if (users == null || users.Length == 0)
             {
                 parameters["errorstatus"] = Belrera.DMSIntegration.Data.MMPLogOnOffReturnCodes.UnknownUser.ToString();
-                response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+                response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
             }
             else
             {
@@ -741,11 +741,11 @@ namespace MMPTest
                 if (password == string.Empty || password != user.Password)
                 {
                     parameters["errorstatus"] = Belrera.DMSIntegration.Data.MMPLogOnOffReturnCodes.IncorrectLogonPassword.ToString();
-                    response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+                    response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
                 }
                 else
                 {
-                    response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+                    response = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
                 }
             }
             return response;
@@ -759,7 +759,7 @@ namespace MMPTest
         /// <returns></returns>
         private Belrera.DMSIntegration.MMP.IMMPMessage systemInquiryMessage(Belrera.DMSIntegration.MMP.IMMPMessage message, System.Collections.Hashtable parameters)
         {
-            return specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+            return specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
         }
 
         /// <summary>
@@ -772,7 +772,7 @@ namespace MMPTest
         {
             Belrera.DMSIntegration.MMP.IMMPMessage result = null;
 
-            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
 
             Belrera.DMSIntegration.Data.CustomerInquiryTypes type = Belrera.DMSIntegration.Data.CustomerInquiryTypes.Name;
             string inquryText = string.Empty;
@@ -910,7 +910,7 @@ namespace MMPTest
         {
             Belrera.DMSIntegration.MMP.IMMPMessage result = null;
 
-            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
 
             string partNumber = (string)Belrera.DMSIntegration.MMP.MessageUtils.GetField(message, "partnumber");
             string customerAccountNumber = null;
@@ -934,7 +934,7 @@ namespace MMPTest
                 var item = items[0] as Data.DmsData.ItemsRow;
                 partExists = item.MasterFile;
                 Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "partnumber").Value = partNumber;
-                Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "partstatus").Value = Belrera.DMSIntegration.Data.MMPSystemInquiryReturnCodes.OK.ToString();
+                Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "partstatus").Value = Belrera.DMSIntegration.Data.MMPSystemInquiryReturnCodes.Successful.ToString();
                 Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "description").Value = item.Description;
                 Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "binlocation1").Value = item.Bin1;
                 Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "binlocation2").Value = item.Bin2;
@@ -1092,7 +1092,7 @@ namespace MMPTest
 
         private Belrera.DMSIntegration.MMP.IMMPMessage orderTransferORCAResponse(Belrera.DMSIntegration.MMP.IMMPMessage message, System.Collections.Hashtable parameters)
         {
-            Belrera.DMSIntegration.MMP.IMMPMessage result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+            Belrera.DMSIntegration.MMP.IMMPMessage result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
             Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, ActionAttribute).Value = 0;
             Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "errorstatus").Value = "ORCA";
             return result;
@@ -1102,7 +1102,7 @@ namespace MMPTest
         {
 
             Belrera.DMSIntegration.MMP.IMMPMessage result = null;
-            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
 
             var orderType = System.Convert.ToInt32((double)(Belrera.DMSIntegration.MMP.MessageUtils.GetField(message, "ordertype").Value));
             string salesmanId = (Belrera.DMSIntegration.MMP.MessageUtils.GetField(message, "salesmanidnumber").Value).ToString();
@@ -1401,7 +1401,7 @@ namespace MMPTest
         {
             Belrera.DMSIntegration.MMP.IMMPMessage result = null;
 
-            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
 
             Data.DmsData.VehiclesRow[] vehicles = null;
 
@@ -1414,7 +1414,7 @@ namespace MMPTest
             }
             else if (regoNum != string.Empty)
             {
-                vehicles = getVehicles(Belrera.DMSIntegration.Data.VehicleSearchFields.Registration, regoNum);
+                vehicles = getVehicles(Belrera.DMSIntegration.Data.VehicleSearchFields.RegistrationNumber, regoNum);
             }
 
             if (vehicles != null && vehicles.Length > 0)
@@ -1493,7 +1493,7 @@ namespace MMPTest
         {
             Belrera.DMSIntegration.MMP.IMMPMessage result = null;
 
-            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Inbound, message.Verb, parameters);
+            result = specification.CreateMessage(Belrera.DMSIntegration.Data.MessageType.Response, message.Verb, parameters);
 
             int action = int.Parse((message[ActionAttribute].Value).ToString());
 
@@ -1507,7 +1507,7 @@ namespace MMPTest
             }
             else
             {
-                result["errorstatus"].Value = Belrera.DMSIntegration.Data.MMPFinaliseOrderReturnCodes.OK.ToString();
+                result["errorstatus"].Value = Belrera.DMSIntegration.Data.MMPFinaliseOrderReturnCodes.Successful.ToString();
             }
             return result;
         }

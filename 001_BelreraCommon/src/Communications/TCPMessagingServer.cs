@@ -160,7 +160,7 @@ namespace Belrera.Common.Communications
 						int activeConnections = 0;
 						foreach (TCPMessagingServerClientHandler client in this.clientConnections)
 						{
-							if (client.ClientState == TCPMessagingServerClientHandler.ClientThreadState.Connected)
+							if (client.ClientState == TCPMessagingServerClientHandler.State.Connected)
 							{
 								activeConnections++;
 							}
@@ -228,7 +228,7 @@ namespace Belrera.Common.Communications
 				{
 					try
 					{
-						if (client.ClientState == TCPMessagingServerClientHandler.ClientThreadState.Connected)
+						if (client.ClientState == TCPMessagingServerClientHandler.State.Connected)
 						{
 							client.SendMessage(message);
 						}
@@ -409,7 +409,7 @@ namespace Belrera.Common.Communications
 				TCPMessagingServerClientHandler clientHandler = null;
 				foreach (TCPMessagingServerClientHandler client in clientConnections)
 				{
-					if (client.ClientState != TCPMessagingServerClientHandler.ClientThreadState.Connected)
+					if (client.ClientState != TCPMessagingServerClientHandler.State.Connected)
 					{
 						clientHandler = client;
 						break;

@@ -1,6 +1,3 @@
-using Belrera.Lexicon;
-using Belrera.Common.Logging;
-
 namespace Belrera.Common.Locations 
 {
     public enum Countries

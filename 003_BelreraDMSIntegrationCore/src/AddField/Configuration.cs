@@ -22,7 +22,7 @@ namespace Belrera.DMSIntegration.Core.AddField
         /// </summary>
         private static Dictionary<FieldType, ComboItem[]> singleItemLists = new Dictionary<FieldType, ComboItem[]>();
         /// <summary>
-        /// Only FixedWidthVanConnection maps to true.
+        /// Only BatchFileFixed maps to true.
         /// </summary>
         private static Dictionary<DmsConnectionTypes, bool> fixedWidthMap = new Dictionary<DmsConnectionTypes, bool>();
         /// <summary>
@@ -38,7 +38,7 @@ namespace Belrera.DMSIntegration.Core.AddField
         {
             string fieldTypeOptionsMapKey = getFieldTypeOptionsKey(connectionType, fieldGroup);
             // The indexer throws KeyNotFoundException when the pair has no entry. That happens for
-            // RowColKswin, CannedTextSupport and CannedTextLaborPaint with any group, and for the
+            // the MMP, web-service, SSM file and None types with any group, and for the
             // delimited, fixed and keystroke kinds with any group other than Header, Footer or
             // LineItem. The lookup runs before defaultConfig, so nothing is assigned when it
             // throws.
@@ -199,32 +199,26 @@ namespace Belrera.DMSIntegration.Core.AddField
             /* END - Parse Kind Specific Combo Lists */
 
             /* START - Parse Fixed Width Map */
-            fixedWidthMap.Add(DmsConnectionTypes.DmsConnectionSimpleNetworkMessage, false);
+            fixedWidthMap.Add(DmsConnectionTypes.BatchFileDelimited, false);
             // The only fixed-width connection type. Its option lists are also the only ones that
             // carry BlankField.
-            fixedWidthMap.Add(DmsConnectionTypes.FixedWidthVanConnection, true);
+            fixedWidthMap.Add(DmsConnectionTypes.BatchFileFixed, true);
             fixedWidthMap.Add(DmsConnectionTypes.KeystrokeLineByLine, false);
             fixedWidthMap.Add(DmsConnectionTypes.KeystrokeBatch, false);
-            fixedWidthMap.Add(DmsConnectionTypes.SsmKeystroke, false);
-            fixedWidthMap.Add(DmsConnectionTypes.SsmDatabase, false);
-            // RowColKswin, CannedTextSupport and CannedTextLaborPaint have a width entry but no
-            // option-list entry. Only the constructor taking a connection type and a field type
-            // can be used with them.
-            fixedWidthMap.Add(DmsConnectionTypes.RowColKswin, false);
-            fixedWidthMap.Add(DmsConnectionTypes.CannedTextSupport, false);
-            fixedWidthMap.Add(DmsConnectionTypes.CannedTextLaborPaint, false);
+            fixedWidthMap.Add(DmsConnectionTypes.SsmKeystrokeLineByLine, false);
+            fixedWidthMap.Add(DmsConnectionTypes.SsmKeystrokeBatch, false);
             /* END - Parse Fixed Width Map */
 
             /* START - Parse Field Type Options Map */
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.DmsConnectionSimpleNetworkMessage, FieldGroup.Header), FieldTypeOptionList.BatchFileDelimitedHeaderFooter);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.BatchFileDelimited, FieldGroup.Header), FieldTypeOptionList.BatchFileDelimitedHeaderFooter);
             // Header and Footer map to the same kind, so both sections receive the same array
             // instance.
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.DmsConnectionSimpleNetworkMessage, FieldGroup.Footer), FieldTypeOptionList.BatchFileDelimitedHeaderFooter);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.DmsConnectionSimpleNetworkMessage, FieldGroup.LineItem), FieldTypeOptionList.BatchFileDelimitedLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.BatchFileDelimited, FieldGroup.Footer), FieldTypeOptionList.BatchFileDelimitedHeaderFooter);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.BatchFileDelimited, FieldGroup.LineItem), FieldTypeOptionList.BatchFileDelimitedLineItem);
 
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.FixedWidthVanConnection, FieldGroup.Header), FieldTypeOptionList.BatchFileFixedHeaderFooter);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.FixedWidthVanConnection, FieldGroup.Footer), FieldTypeOptionList.BatchFileFixedHeaderFooter);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.FixedWidthVanConnection, FieldGroup.LineItem), FieldTypeOptionList.BatchFileFixedLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.BatchFileFixed, FieldGroup.Header), FieldTypeOptionList.BatchFileFixedHeaderFooter);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.BatchFileFixed, FieldGroup.Footer), FieldTypeOptionList.BatchFileFixedHeaderFooter);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.BatchFileFixed, FieldGroup.LineItem), FieldTypeOptionList.BatchFileFixedLineItem);
 
             fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.KeystrokeLineByLine, FieldGroup.Header), FieldTypeOptionList.KeystrokeLineByLineHeaderFooter);
             fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.KeystrokeLineByLine, FieldGroup.Footer), FieldTypeOptionList.KeystrokeLineByLineHeaderFooter);
@@ -235,27 +229,27 @@ namespace Belrera.DMSIntegration.Core.AddField
             fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.KeystrokeBatch, FieldGroup.LineItem), FieldTypeOptionList.KeystrokeBatchLineItem);
 
             // The SSM kinds accept extra line-item groups. LineItem here maps to the part list.
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.Header), FieldTypeOptionList.SsmKeystrokeHeaderFooter);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.Footer), FieldTypeOptionList.SsmKeystrokeHeaderFooter);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.OperationLineItem), FieldTypeOptionList.SsmKeystrokeOperationLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.JobLineItem), FieldTypeOptionList.SsmKeystrokeJobLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.LineItem), FieldTypeOptionList.SsmKeystrokePartLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.SundryLineItem), FieldTypeOptionList.SsmKeystrokeSundryLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.SubletLineItem), FieldTypeOptionList.SsmKeystrokeSubletLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.SymptomLineItem), FieldTypeOptionList.SsmKeystrokeSymptomLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystroke, FieldGroup.NoteLineItem), FieldTypeOptionList.SsmKeystrokeNoteLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.Header), FieldTypeOptionList.SsmKeystrokeHeaderFooter);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.Footer), FieldTypeOptionList.SsmKeystrokeHeaderFooter);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.OperationLineItem), FieldTypeOptionList.SsmKeystrokeOperationLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.JobLineItem), FieldTypeOptionList.SsmKeystrokeJobLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.LineItem), FieldTypeOptionList.SsmKeystrokePartLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.SundryLineItem), FieldTypeOptionList.SsmKeystrokeSundryLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.SubletLineItem), FieldTypeOptionList.SsmKeystrokeSubletLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.SymptomLineItem), FieldTypeOptionList.SsmKeystrokeSymptomLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeLineByLine, FieldGroup.NoteLineItem), FieldTypeOptionList.SsmKeystrokeNoteLineItem);
 
-            // SsmDatabase reuses the SsmKeystroke kinds, so both connection types share the same
+            // SsmKeystrokeBatch reuses the SsmKeystrokeLineByLine kinds, so both connection types share the same
             // array instances. A change to one SSM list applies to both.
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.Header), FieldTypeOptionList.SsmKeystrokeHeaderFooter);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.Footer), FieldTypeOptionList.SsmKeystrokeHeaderFooter);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.OperationLineItem), FieldTypeOptionList.SsmKeystrokeOperationLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.JobLineItem), FieldTypeOptionList.SsmKeystrokeJobLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.LineItem), FieldTypeOptionList.SsmKeystrokePartLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.SundryLineItem), FieldTypeOptionList.SsmKeystrokeSundryLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.SubletLineItem), FieldTypeOptionList.SsmKeystrokeSubletLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.SymptomLineItem), FieldTypeOptionList.SsmKeystrokeSymptomLineItem);
-            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmDatabase, FieldGroup.NoteLineItem), FieldTypeOptionList.SsmKeystrokeNoteLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.Header), FieldTypeOptionList.SsmKeystrokeHeaderFooter);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.Footer), FieldTypeOptionList.SsmKeystrokeHeaderFooter);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.OperationLineItem), FieldTypeOptionList.SsmKeystrokeOperationLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.JobLineItem), FieldTypeOptionList.SsmKeystrokeJobLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.LineItem), FieldTypeOptionList.SsmKeystrokePartLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.SundryLineItem), FieldTypeOptionList.SsmKeystrokeSundryLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.SubletLineItem), FieldTypeOptionList.SsmKeystrokeSubletLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.SymptomLineItem), FieldTypeOptionList.SsmKeystrokeSymptomLineItem);
+            fieldTypeOptionsMap.Add(getFieldTypeOptionsKey(DmsConnectionTypes.SsmKeystrokeBatch, FieldGroup.NoteLineItem), FieldTypeOptionList.SsmKeystrokeNoteLineItem);
 
             /* END - Parse Field Type Options Map */
         }

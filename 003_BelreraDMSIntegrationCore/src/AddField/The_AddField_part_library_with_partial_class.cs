@@ -1,5 +1,5 @@
 using Belrera.Common.Languages;
-using Belrera.DMSIntegration.Data.DmsConnection;
+using static Belrera.DMSIntegration.Data.DmsConnection;
 
 
 namespace Belrera.DMSIntegration.Core.AddField

@@ -48,7 +48,7 @@ namespace Belrera.DMSIntegration.Core.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized string holding the comma separated list of DMS franchises.
+        ///   Looks up the XML that maps franchise codes to the franchise names the DMS uses.
         /// </summary>
         internal static string DmsFranchises {
             get {

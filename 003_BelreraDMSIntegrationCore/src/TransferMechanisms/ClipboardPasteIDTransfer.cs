@@ -6,8 +6,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 
 using Belrera.Common.Languages;
-using Belrera.Common.Log;
-using Belrera.DMSIntegration.Data.Properties;
 
 namespace Belrera.DMSIntegration.Core.TransferMechanisms
 {

@@ -2,7 +2,7 @@ using System;
 
 using System.Windows.Forms;
 using System.Threading;
-using Belrera.Common.Log;
+using static Belrera.Common.Log;
 using System.Reflection;
 using Belrera.Common;
 

@@ -29,6 +29,11 @@ public class DmsState : IDmsState, IDmsCapabilities
         updateChangeTimer = new System.Threading.Timer(RaiseStateChanged, null, Timeout.Infinite, Timeout.Infinite);
     }
 
+    public DmsState(DmsConnection settings, IDmsCapabilities capabilities)
+        : this(settings.Name, settings.GetConnectionType(), settings.WebServiceProviderName, capabilities)
+    {
+    }
+
     public DmsConnectionTypes RealConnectionType { get; private set; }
     public string ConnectionType { get; }
     public string ConnectionName { get; private set; }
@@ -135,7 +140,7 @@ public class DmsState : IDmsState, IDmsCapabilities
         return Equals(lastState);
     }
 
-    private bool Equals(DmsState lastState)
+    protected bool Equals(DmsState lastState)
     {
         return lastState != null
                && lastState.isActive == isActive

@@ -31,7 +31,9 @@ namespace Belrera.DMSIntegration.Data
         VIN,
         CustomerTag,
         RegistrationNum,
-        SessionId
+        SessionId,
+        PhoneNumber,
+        ConsolidatedUserBuffer
 	}
 	#endregion
 
@@ -106,7 +108,9 @@ namespace Belrera.DMSIntegration.Data
 		[IntegrationResultTable( typeof(string),  255 )]
 		Undefined3,
 		[IntegrationResultTable( typeof(string),  255 )]
-		Undefined4
+		Undefined4,
+		[IntegrationResultTable( typeof(string),  50 )]
+		UniqueKey
 		
 	}
 	#endregion 

@@ -31,6 +31,44 @@ namespace Belrera.DMSIntegration.Data
 		/// </summary>
 		[LexiconDescription(13285, "This message is not supported by the DMSi. The minimum version supported is: {0}.")] //This message is not supported by the DMSi. The minimum version supported is: {0}.
 		MessageTypeNotSupported,
+		[LexiconDescription(-1, "Success")]
+		Success,
+		[LexiconDescription(-1, "Successful")]
+		Successful,
+		[LexiconDescription(-1, "Failed")]
+		Failed,
+		[LexiconDescription(-1, "General error")]
+		Generalerror,
+		[LexiconDescription(-1, "Unknown error")]
+		UnknownError,
+		[LexiconDescription(-1, "Unexpected error")]
+		UnexpectedError,
+		[LexiconDescription(-1, "Exception")]
+		Exception,
+		[LexiconDescription(-1, "No response received")]
+		NoResponseReceived,
+		[LexiconDescription(-1, "Cancelled by the user")]
+		UserCanceled,
+		[LexiconDescription(-1, "Rejected")]
+		Rejected,
+		[LexiconDescription(-1, "Bad format")]
+		BadFormat,
+		[LexiconDescription(-1, "Validation errors")]
+		ValidationErrors,
+		[LexiconDescription(-1, "No rows found")]
+		NoRowsFound,
+		[LexiconDescription(-1, "The transfer timed out")]
+		TransferTimeOut,
+		[LexiconDescription(-1, "The transaction failed and a message was returned")]
+		TransactionFailedMessageReturned,
+		[LexiconDescription(-1, "The DMS application could not be activated")]
+		AppActivationFailed,
+		[LexiconDescription(-1, "The DMS executable was not found")]
+		DMSExecutableNotFound,
+		[LexiconDescription(-1, "The DMS failed to launch")]
+		DMSFailedToLaunch,
+		[LexiconDescription(-1, "The DMS is not running")]
+		DMSNotRunning,
 	}
 
 	/// <summary>

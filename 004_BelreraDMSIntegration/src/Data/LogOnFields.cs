@@ -7,12 +7,17 @@ namespace Belrera.DMSIntegration.Data
 		Password,
 		SalesId,
 		HostName,
-		DMSSessionId
+		DMSSessionId,
+		ActualDMSOperator,
+		ActualUserLanguage,
+		ConsolidatedUserBuffer
 	}
 
 	public enum LogInResultTableColumns
 	{
 		[IntegrationResultTable( typeof(string), 256 )]
-		SessionId = 0
+		SessionId = 0,
+		[IntegrationResultTable( typeof(string) )]
+		XMLContent
 	}
 }

@@ -157,7 +157,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Connectivity
                         }
                         catch (Exception ex)
                         {
-                            Common.Log.Warn.Write("Error when disconnect and drop the app(" + app.ClientId + ", " + app.ConnectionId + "):\r\n" + ex.ToString());
+                            Belrera.Common.Log.Warn.Write("Error when disconnect and drop the app(" + app.ClientId + ", " + app.ConnectionId + "):\r\n" + ex.ToString());
                         }
                     }
                 }

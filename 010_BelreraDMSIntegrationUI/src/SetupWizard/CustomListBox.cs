@@ -2,11 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using Belrera.Common.Languages;
-using Belrera.Common.WinForms;
-using Belrera.DMSIntegration.Common.WinForms;
 using Belrera.DMSIntegration.Core.AddField;
 using Belrera.DMSIntegration.BOM;
-using Belrera.DMSIntegration.Common.Language;
 
 namespace Belrera.DMSIntegration.UI.SetupWizard
 {

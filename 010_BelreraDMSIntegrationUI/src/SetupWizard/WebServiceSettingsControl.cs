@@ -572,12 +572,12 @@ namespace Belrera.DMSIntegration.UI.SetupWizard
 		}
 		#endregion
 		/// <summary>
-		/// Only NoProvider is shown. The error icon goes next to the market dropdown and the
+		/// Only MarketEmpty is shown. The error icon goes next to the market dropdown and the
 		/// General tab is brought forward; other values are ignored.
 		/// </summary>
 		public void SetValidationError(WebServiceConnectionValidationErrors validationError)
 		{
-			if (validationError == WebServiceConnectionValidationErrors.NoProvider)
+			if (validationError == WebServiceConnectionValidationErrors.MarketEmpty)
 			{
 				errorProvider.SetError(comboBoxMarket, validationError.GetLexiconizedDescription());
 				tabControl.SelectedTab = tabPageGeneral;

@@ -152,9 +152,9 @@ namespace Belrera.DMSIntegration.WebServices.Arkona
                     msgToSend = createCustomerLookupMessage(providersettings, parameters[CustomerSearchFields.AccountNumber] as string);
                     integrationResult = ProcessCustomerMessage(result, msgToSend);
                 }
-                else if (parameters[CustomerSearchFields.FullName] != null)
+                else if (parameters[CustomerSearchFields.Name] != null)
                 {
-                    string[] names = ((string)parameters[CustomerSearchFields.FullName]).Split(' ');
+                    string[] names = ((string)parameters[CustomerSearchFields.Name]).Split(' ');
 
                     if (names.Length > 1)
                     {
@@ -173,22 +173,22 @@ namespace Belrera.DMSIntegration.WebServices.Arkona
                         }
                     }
                 }
-                else if (parameters[CustomerSearchFields.FullName] == null)
+                else if (parameters[CustomerSearchFields.Name] == null)
                 {
-                    if (!(string.IsNullOrEmpty(parameters[CustomerSearchFields.FirstName].ToString()))
-                        && !(string.IsNullOrEmpty(parameters[CustomerSearchFields.LastName].ToString())))
+                    if (!(string.IsNullOrEmpty(parameters[CustomerSearchFields.CustomerFirstName].ToString()))
+                        && !(string.IsNullOrEmpty(parameters[CustomerSearchFields.CustomerLastName].ToString())))
                     {
-                        msgToSend = createCustomerSearchMessage(providersettings, parameters[CustomerSearchFields.FirstName].ToString(), parameters[CustomerSearchFields.LastName].ToString());
+                        msgToSend = createCustomerSearchMessage(providersettings, parameters[CustomerSearchFields.CustomerFirstName].ToString(), parameters[CustomerSearchFields.CustomerLastName].ToString());
                         integrationResult = ProcessCustomerMessage(result, msgToSend);
                     }
                     else
                     {
-                        msgToSend = createCustomerSearchMessage(providersettings, null, parameters[CustomerSearchFields.FirstName].ToString());
+                        msgToSend = createCustomerSearchMessage(providersettings, null, parameters[CustomerSearchFields.CustomerFirstName].ToString());
                         integrationResult = ProcessCustomerMessage(result, msgToSend);
 
                         if (integrationResult.Code == IntegrationReturnCodes.NoRowsFound)
                         {
-                            msgToSend = createCustomerSearchMessage(providersettings, parameters[CustomerSearchFields.FirstName].ToString(), "%");
+                            msgToSend = createCustomerSearchMessage(providersettings, parameters[CustomerSearchFields.CustomerFirstName].ToString(), "%");
                             integrationResult = ProcessCustomerMessage(result, msgToSend);
                         }
                     }

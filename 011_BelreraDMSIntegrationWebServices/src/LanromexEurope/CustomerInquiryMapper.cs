@@ -7,12 +7,12 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
     {
         public CustomerInquiryMapper()
         {
-            RegisterField(CustomerResultTableColumns.LastName);
-            RegisterField(CustomerResultTableColumns.FirstName);
+            RegisterField("*:LastName", CustomerResultTableColumns.CustomerLastName);
+            RegisterField("*:FirstName", CustomerResultTableColumns.CustomerFirstName);
             RegisterField("*:AccountNumber", CustomerResultTableColumns.UniqueKey);
-            RegisterField(GetCustomerName, CustomerResultTableColumns.FullName);
-            RegisterField($".//*:VIN", CustomerResultTableColumns.VehicleVin);
-            RegisterField($".//*:Registration", CustomerResultTableColumns.VehicleRegistrationNumber);
+            RegisterField(GetCustomerName, CustomerResultTableColumns.CustomerName);
+            RegisterField($".//*:VIN", CustomerResultTableColumns.VIN);
+            RegisterField($".//*:Registration", CustomerResultTableColumns.RegistrationNumber);
         }
 
         private static string GetCustomerName(XmlElement lanromexXml)

@@ -397,12 +397,12 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
                                         CustomerSearchFields.AccountNumber,
                                         CustomerSearchFields.VIN, 
                                         CustomerSearchFields.ConsolidatedUserBuffer, 
-                                        CustomerSearchFields.RegistrationNumber);
+                                        CustomerSearchFields.RegistrationNum);
 
 
-            string cn = (string)parameters[CustomerSearchFields.CustomerName];
-            string firstName = parameters[CustomerSearchFields.CustomerNameFirst] as string;
-            string lastName = parameters[CustomerSearchFields.CustomerNameLast] as string;
+            string cn = (string)parameters[CustomerSearchFields.Name];
+            string firstName = parameters[CustomerSearchFields.CustomerFirstName] as string;
+            string lastName = parameters[CustomerSearchFields.CustomerLastName] as string;
             if(string.IsNullOrEmpty(firstName) && string.IsNullOrEmpty(lastName))
             {
                 var names = cn.Split(_NameSplitter, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -410,8 +410,8 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
                 lastName = names.Length > 1 ? names[1] : null;
             }
 
-            xml = xml.ReplaceWithKeyValue(CustomerSearchFields.CustomerNameFirst.ToString(), firstName);
-            xml = xml.ReplaceWithKeyValue(CustomerSearchFields.CustomerNameLast.ToString(), lastName);
+            xml = xml.ReplaceWithKeyValue(CustomerSearchFields.CustomerFirstName.ToString(), firstName);
+            xml = xml.ReplaceWithKeyValue(CustomerSearchFields.CustomerLastName.ToString(), lastName);
 
             xml = xml.ApplyXMLEncoding(this._xmlEncoding);
             return Post(xml, "getCustomerData",

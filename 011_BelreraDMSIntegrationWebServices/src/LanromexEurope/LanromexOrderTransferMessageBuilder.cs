@@ -66,7 +66,7 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
                 { OrderItemType.TradeItem, _PartItem },
                 { OrderItemType.MerchandiseItem, _PartItem },
                 { OrderItemType.CollectionItem, _PartItem },
-                { OrderItemType.Section, _SectionItem },
+                { OrderItemType.SECT, _SectionItem },
             };
 
             public static ItemBuilder GetBulider(OrderItemType orderItemType)

@@ -1,5 +1,4 @@
 using Belrera.DMSIntegration.Data;
-using Belrera.DMSIntegration.Framework;
 using static Belrera.DMSIntegration.Data.OrderTransferResultTableColumns;
 
 namespace Belrera.DMSIntegration.WebServices.LanromexEurope

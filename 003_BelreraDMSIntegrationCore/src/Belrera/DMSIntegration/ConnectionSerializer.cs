@@ -6,7 +6,7 @@ using System.Data;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
-using Belrera.Common.Log;
+using static Belrera.Common.Log;
 
 namespace Belrera.DMSIntegration {
 
