@@ -7,10 +7,9 @@ namespace Belrera.DMSIntegration.Core
     {
         /// <summary>
         /// Members are stored in the file by name ("Red", "Amber", "Green"), so renaming one makes
-        /// existing files unreadable. The tray reads the states as the service's Stopped, Stopping
-        /// and Running, the same values; Enum.Parse accepts either name.
+        /// existing files unreadable.
         /// </summary>
-        public enum State { Red, Amber, Green, Stopped = Red, Stopping = Amber, Running = Green } // 0, 1, 2
+        public enum State { Red, Amber, Green } // 0, 1, 2
         string _filepath;
         public FileSystemWatcher serviceStateWatcher;
         FileSystemEventHandler _changedHandler;

@@ -805,7 +805,7 @@ namespace MicrocatLIVEIntegration
         this.refreshToolStripMenuItem.Visible = true;
         // ragState exists only in client mode, the only path that passes true.
         RAGState.State rag = ragState.Read();
-        if (rag == RAGState.State.Stopping)
+        if (rag == RAGState.State.Amber)
         {
           // A Stopping Issue Probably came from the server side as the service does not Stop twice.
           // The WaitForStatus (response to service stop) may be too fast.
@@ -1098,7 +1098,7 @@ namespace MicrocatLIVEIntegration
       try
       {
         RAGState.State rag = ragState.Read();
-        if (rag == RAGState.State.Stopping)
+        if (rag == RAGState.State.Amber)
         {
           // A Stopping Issue Probably came from the server side as the service does not Stop twice.
           // The WaitForStatus (response to service stop) may be too fast.
@@ -1130,13 +1130,13 @@ namespace MicrocatLIVEIntegration
     /// </summary>
     private void enableStartStopMenuItems(RAGState.State state)
     {
-      this.startToolStripMenuItem.Enabled = (state != RAGState.State.Running);
-      this.stopToolStripMenuItem.Enabled = (state == RAGState.State.Running);
-      if (state == RAGState.State.Running)
+      this.startToolStripMenuItem.Enabled = (state != RAGState.State.Green);
+      this.stopToolStripMenuItem.Enabled = (state == RAGState.State.Green);
+      if (state == RAGState.State.Green)
       {
         this.notifyIcon.Icon = global::MicrocatLIVEIntegration.Properties.Resources.Chain_Icon_green;
       }
-      else if (state == RAGState.State.Stopped)
+      else if (state == RAGState.State.Red)
       {
         this.notifyIcon.Icon = global::MicrocatLIVEIntegration.Properties.Resources.Chain_Icon_red;
       }

@@ -445,7 +445,6 @@ namespace Stomp.Net.Stomp.Transport
                 {
                     this.Next.Oneway(new KeepAliveInfo());
                     this.Wrote();
-                    Interlocked.Exchange(ref this._wroteSinceCheck, 0);
                 }
                 catch (Exception exc)
                 {
