@@ -528,16 +528,9 @@ namespace Belrera.DMSIntegration.UI
                 DmsConnectionTypes dmsType = (DmsConnectionTypes)Enum.Parse(typeof(DmsConnectionTypes), type);
                 switch (dmsType)
                 {
-                    case DmsConnectionTypes.ComPort:
-                    case DmsConnectionTypes.PosLauncher:
-                    case DmsConnectionTypes.POLOMicrocat_COM:
-                    case DmsConnectionTypes.POLOPCS_MIC_COM:
-                        gridViewConnectionsList.Rows[e.RowIndex].DefaultCellStyle.ForeColor = Color.Red;
-                        break;
                     default:
                         // Non-admins see rows with another client's key in grey. These are the
-                        // same rows the double-click handler refuses to open. The red types above
-                        // take precedence over the grey.
+                        // same rows the double-click handler refuses to open.
                         if (!ClientConfig.IsAdmin && gridViewConnectionsList.Rows[e.RowIndex].Cells[6].Value.ToString() != ClientConfig.key.ToString())
                             gridViewConnectionsList.Rows[e.RowIndex].DefaultCellStyle.ForeColor = Color.LightSlateGray;
                         break;

@@ -52,6 +52,11 @@ namespace Belrera.DMSIntegration.UI
 		}
 
 
+		public IntegrationView(System.Windows.Forms.Form owner)
+			: this(owner, 0)
+		{
+		}
+
 		public IntegrationView(System.Windows.Forms.Form owner, int serverPort)
         {
             this.mainForm = owner;

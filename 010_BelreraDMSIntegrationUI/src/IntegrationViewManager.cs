@@ -331,11 +331,11 @@ namespace Belrera.DMSIntegration.UI
             switch (dmsConnectionType)
 			{
 				case DmsConnectionTypes.KeystrokeBatch:
-				case DmsConnectionTypes.Keystroke:
+				case DmsConnectionTypes.KeystrokeLineByLine:
                     LoadKeyStrokeView(view, model, addFieldHandler, addFieldEditHandler, addSingleFieldHandler, dmsConnectionType);
 					break;
 
-				case DmsConnectionTypes.RsBatchFile:
+				case DmsConnectionTypes.BatchFileDelimited:
 					{
 						BatchFileSettingsControl batchFileSettingsControl = new BatchFileSettingsControl();
                         batchFileSettingsControl.ConnectionType = dmsConnectionType;
@@ -362,7 +362,7 @@ namespace Belrera.DMSIntegration.UI
 					}
 					break;
 
-				case DmsConnectionTypes.PbiBatchFile:
+				case DmsConnectionTypes.BatchFileFixed:
 					{
 						BatchFileSettingsControl batchFileSettingsControl = new BatchFileSettingsControl();
                         batchFileSettingsControl.ConnectionType = dmsConnectionType;
@@ -389,7 +389,7 @@ namespace Belrera.DMSIntegration.UI
 					}
 					break;
 
-				case DmsConnectionTypes.Mmp:
+				case DmsConnectionTypes.MmpConnectToServer:
 					{
 						var control = new MmpConnectSettingsControl();
 						view.ConnectionDetailsView = control;
@@ -400,7 +400,7 @@ namespace Belrera.DMSIntegration.UI
 					}
 					break;
 
-				case DmsConnectionTypes.MmpListen:
+				case DmsConnectionTypes.MmpListenForConnection:
 					{
 						var control = new MmpListenSettingsControl();
 						view.ConnectionDetailsView = control;
@@ -410,7 +410,7 @@ namespace Belrera.DMSIntegration.UI
 					}
 					break;
 
-				case DmsConnectionTypes.MmpFile:
+				case DmsConnectionTypes.MmpFileTransfer:
 					{
 						var control = new MmpFileSettingsControl();
 						view.ConnectionDetailsView = control;
@@ -421,7 +421,7 @@ namespace Belrera.DMSIntegration.UI
 					}
 					break;
 
-				case DmsConnectionTypes.WebService:
+				case DmsConnectionTypes.WebServices:
 					{
                         
 						var control = new Belrera.DMSIntegration.UI.SetupWizard.WebServiceSettingsControl(newConnection, this.FranchiseCode);
@@ -430,7 +430,7 @@ namespace Belrera.DMSIntegration.UI
 					}
 					break;
 
-                case DmsConnectionTypes.SsmFile:
+                case DmsConnectionTypes.SsmFileTransfer:
                     {
                         var control = new SsmFileSettingsControl();
                         view.ConnectionDetailsView = control;
@@ -440,7 +440,7 @@ namespace Belrera.DMSIntegration.UI
                     }
                     break;
 
-                case DmsConnectionTypes.SsmKeystroke:
+                case DmsConnectionTypes.SsmKeystrokeLineByLine:
                     {
                         var control = new SsmKeystrokeSettingsControl();
                         view.ConnectionDetailsView = control;
@@ -836,7 +836,7 @@ namespace Belrera.DMSIntegration.UI
 		private bool displaySettings(DmsConnection connection, IWin32Window owner)
 		{
 			var view = new DmsSettingsForm();
-			loadDmsView(connection.GetConnectionType(DmsConnectionTypes.Keystroke), view, connection, false);
+			loadDmsView(connection.GetConnectionType(DmsConnectionTypes.KeystrokeLineByLine), view, connection, false);
 			return view.ShowDialog() == DialogResult.OK;
 		}
 

@@ -318,7 +318,7 @@ namespace Belrera.DMSIntegration.UI
 				else if (radioButtonKeystrokeLineByLine.Checked)
 					return DmsConnectionTypes.KeystrokeLineByLine;
 				else if (radioButtonMmpConnectToServer.Checked)
-					return DmsConnectionTypes.MmpConnetToServer;
+					return DmsConnectionTypes.MmpConnectToServer;
 				else if (radioButtonMmpFileTransfer.Checked)
 					return DmsConnectionTypes.MmpFileTransfer;
 				else if (radioButtonWebServices.Checked)
@@ -343,7 +343,7 @@ namespace Belrera.DMSIntegration.UI
 					case DmsConnectionTypes.KeystrokeLineByLine:
 						radioButtonKeystrokeLineByLine.Checked = true;
 						break;
-					case DmsConnectionTypes.MmpConnetToServer:
+					case DmsConnectionTypes.MmpConnectToServer:
 						radioButtonMmpConnectToServer.Checked = true;
 						break;
 					case DmsConnectionTypes.MmpFileTransfer:
@@ -419,7 +419,7 @@ namespace Belrera.DMSIntegration.UI
 						this.wizardPageConnectionDetails.PageDescription =
 							LexiconDescriptionAttribute.GetLexiconizedDescription(LexiconText.HeadDescriptionKeystroke);
 						break;
-					case DmsConnectionTypes.MmpConnetToServer:
+					case DmsConnectionTypes.MmpConnectToServer:
 					case DmsConnectionTypes.MmpListenForConnection:
 					case DmsConnectionTypes.MmpFileTransfer:
 						this.wizardPageConnectionDetails.PageTitle =

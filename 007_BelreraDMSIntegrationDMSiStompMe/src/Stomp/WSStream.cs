@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using System.Net.WebSockets.Managed;
+using System.Net.WebSockets;
 using System.Threading;
 
 namespace Belrera.DMSIntegration.DMSiStompMessaging.Stomp

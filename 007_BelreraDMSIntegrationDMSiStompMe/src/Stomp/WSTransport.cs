@@ -1,8 +1,7 @@
 using System;
 using System.IO;
-using System.Net.WebSockets.Managed;
+using System.Net.WebSockets;
 using System.Threading;
-using Extend;
 using Stomp.Net;
 using Stomp.Net.Stomp.Commands;
 using Stomp.Net.Stomp.Transport;

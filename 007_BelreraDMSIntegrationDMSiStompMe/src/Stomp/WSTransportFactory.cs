@@ -1,8 +1,7 @@
 using System;
 using System.Net;
-using System.Net.WebSockets.Managed;
+using System.Net.WebSockets;
 using System.Threading;
-using Extend;
 using Belrera.Common;
 using Stomp.Net;
 using Stomp.Net.Stomp.Protocol;
@@ -77,7 +76,10 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Stomp
 
         public WSTransportFactory(StompConnectionSettings stompConnectionSettings)
         {
-            stompConnectionSettings.ThrowIfNull("stompConnectionSettings");
+            if (stompConnectionSettings == null)
+            {
+                throw new ArgumentNullException(nameof(stompConnectionSettings));
+            }
 
             this._stompConnectionSettings = stompConnectionSettings;
         }

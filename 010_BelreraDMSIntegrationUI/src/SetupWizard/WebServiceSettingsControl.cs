@@ -130,7 +130,7 @@ namespace Belrera.DMSIntegration.UI.SetupWizard
 
 		public DmsConnectionTypes ConnectionType
 		{
-			get { return DmsConnectionTypes.WebService; }
+			get { return DmsConnectionTypes.WebServices; }
 		}
 
 		public string CurrentFranchiseCode { get; }
@@ -643,7 +643,7 @@ namespace Belrera.DMSIntegration.UI.SetupWizard
 
 			IntegrationResult result = await service.ConnectAsync();
 
-			if (result)
+			if (result.Code == IntegrationReturnCodes.Success)
 			{
 				labelConnectionState.Text = LexiconText.ConnectionSuccessful.GetLexiconizedDescription();
 				labelConnectionState.ForeColor = Color.Green;
