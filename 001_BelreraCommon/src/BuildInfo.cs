@@ -57,7 +57,7 @@ public record BuildInfo
     /// under the name "Version".
     /// </summary>
     [XmlElement("Version")][DataMember(Name = "Version")]
-    public string VersionString => Version.ToString();
+    public string VersionString { get => Version.ToString(); private set { } }
     public static BuildInfo Instance => _instance.Value;
     /// <summary>
     /// Lazy runs the private constructor once, on first Instance access, so later settings changes

@@ -58,9 +58,9 @@ namespace Belrera.DMSIntegration.Core {
         /// is the empty GUID. An admin writes every key; anyone else writes only their own. Files
         /// of keys not listed stay as they are.
         /// </summary>
-        public void SaveConnections(Dictionary<string/*client key*/, string/*connection id*/> clientKeys) {
+        public void SaveConnections(Dictionary<string/*connection id*/, string/*client key*/> clientKeys) {
             TCPIPPool.Instance.Reload(this.connections, TemporaryStaticClass.Instance.CurrentUserName, MMPDirections.Microcat);
-            var pairs = clientKeys.Select(e => new { clientKey = e.Key, connectionID = e.Value });
+            var pairs = clientKeys.Select(e => new { clientKey = e.Value, connectionID = e.Key });
             if(!pairs.Any() && !ClientConfig.IsAdmin) {
                 if(!Guid.Empty.Equals(ClientConfig.key)) {
                     List<DmsConnection> list = new List<DmsConnection>();
@@ -71,7 +71,6 @@ namespace Belrera.DMSIntegration.Core {
 
             foreach(var clientKey in pairs.Select(e => e.clientKey).Distinct()) {
                 if(ClientConfig.IsAdmin || clientKey == ClientConfig.key.ToString()) {
-                    // A connection listed under several keys is written to each of their files.
                     var connections = this.connections.Where(e => pairs.Any(l => l.clientKey == clientKey && l.connectionID == e.UniqueId)).ToList();
                     SaveConnection(clientKey, connections);
                 }

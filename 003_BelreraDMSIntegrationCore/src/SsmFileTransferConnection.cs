@@ -335,8 +335,8 @@ namespace Belrera.DMSIntegration.Core
             // The trailing separator stops a sibling folder sharing the prefix from matching. For
             // example, "C:\out" must not accept "C:\outer\a.txt".
             string baseFull = System.IO.Path.GetFullPath(folder + "\\");
-            if (!baseFull.EndsWith("\\", StringComparison.Ordinal))
-                baseFull += "\\";
+            if (!baseFull.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal))
+                baseFull += System.IO.Path.DirectorySeparatorChar;
             string fileFull = System.IO.Path.GetFullPath(filePath);
             // The length test rejects a name that resolves to the folder itself, such as an empty
             // name. Case is ignored because Windows paths are case-insensitive. For example,

@@ -54,7 +54,7 @@ namespace Belrera.DMSIntegration.Core
 
             public DmsConnection.FieldRow Field
             {
-                get { return field; }
+                get { return this.field; }
             }
 
             public override string ToString()

@@ -12,6 +12,7 @@ using Belrera.Common;
 using System.Net;
 using System.Diagnostics;
 using System.Linq;
+using System.Collections.Generic;
 using Org.BouncyCastle.Asn1.X509;
 
 namespace Belrera.DMSIntegration.DMSiHTTPMessaging {
@@ -20,7 +21,8 @@ namespace Belrera.DMSIntegration.DMSiHTTPMessaging {
 
         private static Form ParentForm;        
         private DmsManager dmsManager = null;
-        private static WebServiceHost httpHost;
+        // One host per http address: under Mono a host with endpoints on several ports listens on the first only.
+        private static List<WebServiceHost> httpHosts = new List<WebServiceHost>();
         private static WebServiceHost httpsHost;
         private Uri[] _baseAddresses;
         private static string _subjectName;
@@ -41,7 +43,7 @@ namespace Belrera.DMSIntegration.DMSiHTTPMessaging {
 
             ParentForm = parentForm;
 
-            httpHost = new WebServiceHost(typeof(Service));
+            httpHosts = new List<WebServiceHost>();
             httpsHost = new WebServiceHost(typeof(Service));
 
             WebHttpBinding httpsBinding = new WebHttpBinding();
@@ -52,7 +54,9 @@ namespace Belrera.DMSIntegration.DMSiHTTPMessaging {
                     httpsHost.AddServiceEndpoint(typeof(IService), httpsBinding, addr.AbsoluteUri);
                 }
                 else {
+                    var httpHost = new WebServiceHost(typeof(Service));
                     httpHost.AddServiceEndpoint(typeof(IService), new WebHttpBinding(), addr.AbsoluteUri);
+                    httpHosts.Add(httpHost);
                 }
                 
                 Log.Info.Write($"Added WCF Service End Point {addr.AbsoluteUri}");
@@ -194,14 +198,14 @@ namespace Belrera.DMSIntegration.DMSiHTTPMessaging {
                 }
 
                 if (_baseAddresses.Any(e => e.AbsoluteUri.ToLower().StartsWith("http:"))) {
-                    httpHost.Open();
+                    httpHosts.ForEach(h => h.Open());
                 }
 
             }
             catch (Exception e) {
                 Log.Error.Exception(e);
                 httpsHost.Abort();
-                httpHost.Abort();
+                httpHosts.ForEach(h => h.Abort());
 
             }
         }
@@ -210,7 +214,7 @@ namespace Belrera.DMSIntegration.DMSiHTTPMessaging {
 
             Log.Info.Write($"DMSi Stopping WCF Service ");
             httpsHost.Close();
-            httpHost.Close();
+            httpHosts.ForEach(h => h.Close());
             
             if (_baseAddresses.Any(e => e.AbsoluteUri.ToLower().StartsWith("https:"))) {
                 unbindPortToCertificate(_baseAddresses);

@@ -88,19 +88,19 @@ namespace Belrera.DMSIntegration.Core
         }
 
         [DataMember]
-        public BuildInfo BuildInfo => BuildInfo.Instance;
+        public BuildInfo BuildInfo { get => BuildInfo.Instance; private set { } }
 
         [DataMember]
-        public decimal LatestMessageVersion => 1.4m;
+        public decimal LatestMessageVersion { get => 1.4m; private set { } }
 
         [DataMember]
-        public decimal MinimumMessageVersionAccepted => 1.0m;
+        public decimal MinimumMessageVersionAccepted { get => 1.0m; private set { } }
 
         [IgnoreDataMember, XmlIgnore]
         public Version MinimumDMSiVersionBackwardCompatible { get; }
 
         [DataMember(Name = nameof(MinimumDMSiVersionBackwardCompatible))]
-        public string MinimumDMSiVersionBackwardCompatibleString => this.MinimumDMSiVersionBackwardCompatible.ToString();
+        public string MinimumDMSiVersionBackwardCompatibleString { get => this.MinimumDMSiVersionBackwardCompatible.ToString(); private set { } }
 
         public (bool CanCommunicate, string CommunicationStopReason) CheckCompatibility(ClientCapabilities appCapabilities)
         {

@@ -21,6 +21,8 @@ namespace Belrera.DMSIntegration.DMSiMessaging
             this.dmsMessageCallbacks = dmsMessageCallbacks;
         }
 
+        public override decimal MessageVersion => 1.4m;
+
         protected override XPathNavigator ProcessActivateMessage(string messageType, string messageNumber,
             string version, XPathNavigator message)
         {

@@ -654,7 +654,7 @@ namespace Belrera.DMSIntegration.UI
 		private bool batchFileSettingsPresenter_SelectCustomRules(ref string customRules)
 		{
 			var view = new BatchFileCustomRulesForm();
-			var possibleCustomRules = BatchFileCustomRuleHelper.GetCustomRulesForFranchise(null);
+			var possibleCustomRules = BatchFileCustomRuleHelper.GetCustomRulesForFranchise(this.FranchiseCode);
 			view.SetData(possibleCustomRules);
 
 			var selectedCustomRules = BatchFileCustomRuleHelper.GetCustomRules(customRules);

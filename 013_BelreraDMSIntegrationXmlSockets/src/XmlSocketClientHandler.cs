@@ -57,7 +57,7 @@ namespace Belrera.DMSIntegration.XmlSockets
 			try
 			{
 				//load string into XPathdocument
-				StringReader messageStringReader = new StringReader(message);
+				StringReader messageStringReader = new StringReader(message.TrimEnd('\0'));
 
 				XmlReaderSettings readerSettings = new XmlReaderSettings();
 				readerSettings.DtdProcessing = DtdProcessing.Ignore;

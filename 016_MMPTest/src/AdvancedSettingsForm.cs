@@ -95,16 +95,16 @@ namespace MMPTest
 			// ConnectionType is stored as the enum name, as written on OK, and MMPServerListen is
 			// passed as the fallback. The switch cases must follow the order of the mode strings
 			// added above.
-			DmsConnectionTypes connType = EnumHelper.StringToEnum(settings.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.MMPServerListen);
+			DmsConnectionTypes connType = EnumHelper.StringToEnum(settings.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.MmpListenForConnection);
 			switch (connType)
 			{
-				case DmsConnectionTypes.MMPServerListen:
+				case DmsConnectionTypes.MmpListenForConnection:
 					comboBoxMmpType.SelectedIndex = 0;
 					break;
-				case DmsConnectionTypes.MMPClientConnect:
+				case DmsConnectionTypes.MmpConnectToServer:
 					comboBoxMmpType.SelectedIndex = 1;
 					break;
-				case DmsConnectionTypes.MMPFileIO:
+				case DmsConnectionTypes.MmpFileTransfer:
 					comboBoxMmpType.SelectedIndex = 2;
 					break;
 			}
@@ -227,21 +227,21 @@ namespace MMPTest
 		/// </summary>
 		private void buttonOK_Click(object sender, System.EventArgs e)
 		{
-			DmsConnectionTypes connType = DmsConnectionTypes.MMPServerListen;
+			DmsConnectionTypes connType = DmsConnectionTypes.MmpListenForConnection;
 			switch (comboBoxMmpType.SelectedIndex)
 			{
 				case 2:
-					connType = DmsConnectionTypes.MMPFileIO;
+					connType = DmsConnectionTypes.MmpFileTransfer;
 					break;
 				case 1:
-					connType = DmsConnectionTypes.MMPClientConnect;
+					connType = DmsConnectionTypes.MmpConnectToServer;
 					break;
 				case 0:
 				default:
-					connType = DmsConnectionTypes.MMPServerListen;
+					connType = DmsConnectionTypes.MmpListenForConnection;
 					break;
 			}
-			if (connType == DmsConnectionTypes.MMPClientConnect)
+			if (connType == DmsConnectionTypes.MmpConnectToServer)
 			{
 				if (ServerName == null || ServerName == string.Empty)
 				{
@@ -249,7 +249,7 @@ namespace MMPTest
 					return ;
 				}
 			}	
-			if (connType == DmsConnectionTypes.MMPFileIO)
+			if (connType == DmsConnectionTypes.MmpFileTransfer)
 			{
 				if (InFileName == null || InFileName == string.Empty || OutFileName == null || OutFileName == string.Empty 
 					|| InFolder == null || InFolder == string.Empty ||OutFolder == null || OutFolder == string.Empty)

@@ -168,7 +168,7 @@ namespace MMPTest
         /// <summary>
         /// Handles the MessageHand led event.
         /// </summary>
-        public event MessageHandledDelegate MessageHandled;
+        public event Belrera.DMSIntegration.MMP.MessageHandledDelegate MessageHandled;
 
         /// <summary>
         /// Raised when a request message arrives at this message handler.
@@ -232,7 +232,7 @@ namespace MMPTest
             }
 
             if (Belrera.Common.EnumHelper.StringToEnum<Belrera.DMSIntegration.Data.DmsConnectionTypes>(
-                settings.ConnectionSettings[0].ConnectionType, Belrera.DMSIntegration.Data.DmsConnectionTypes.TCP) == Belrera.DMSIntegration.Data.DmsConnectionTypes.FileTransfer)
+                settings.ConnectionSettings[0].ConnectionType, Belrera.DMSIntegration.Data.DmsConnectionTypes.MmpConnectToServer) == Belrera.DMSIntegration.Data.DmsConnectionTypes.MmpFileTransfer)
             {
                 protocol = new Belrera.DMSIntegration.MMP.FileTransferProtocol(specification);
             }
@@ -256,11 +256,11 @@ namespace MMPTest
         {
             var result = new System.Collections.Generic.Dictionary<Belrera.DMSIntegration.Data.CustomerResultTableColumns, string>();
 
-            Data.DmsData.CustomersRow[] customerRows = getCustomers(Belrera.DMSIntegration.Data.CustomerInquiryTypes.Account, customerAccount);
+            Data.DmsData.CustomersRow[] customerRows = getCustomers(Belrera.DMSIntegration.Data.CustomerInquiryTypes.AccountNumber, customerAccount);
 
             if (customerRows != null && customerRows.Length >= 1)
             {
-                result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.CustomerNumber, customerRows[0].Name);
+                result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.CustomerName, customerRows[0].Name);
                 result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.TaxCode, customerRows[0].TaxCode);
                 result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.TaxNumber, customerRows[0].TaxNumber);
                 result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.VIN, customerRows[0].VIN);
@@ -271,11 +271,11 @@ namespace MMPTest
                 {
                     if (vehicles[0].IsRegistrationNumberNull())
                     {
-                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.RegoNumber, string.Empty);
+                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.RegistrationNumber, string.Empty);
                     }
                     else
                     {
-                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.RegoNumber, vehicles[0].RegistrationNumber);
+                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.RegistrationNumber, vehicles[0].RegistrationNumber);
                     }
 
                     if (vehicles[0].IsChassisNumberNull())
@@ -289,20 +289,20 @@ namespace MMPTest
 
                     if (vehicles[0].IsSidoNumberNull())
                     {
-                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.SidoNumber, string.Empty);
+                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.SIDONumber, string.Empty);
                     }
                     else
                     {
-                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.SidoNumber, vehicles[0].SidoNumber);
+                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.SIDONumber, vehicles[0].SidoNumber);
                     }
 
                     if (vehicles[0].IsVehicleLineNull())
                     {
-                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.ModelName, string.Empty);
+                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.VehicleLine, string.Empty);
                     }
                     else
                     {
-                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.ModelName, vehicles[0].VehicleLine);
+                        result.Add(Belrera.DMSIntegration.Data.CustomerResultTableColumns.VehicleLine, vehicles[0].VehicleLine);
                     }
                 }
             }
@@ -343,7 +343,7 @@ namespace MMPTest
             string actionText)
         {
             // get customer
-            var customer = getCustomers(Belrera.DMSIntegration.Data.CustomerInquiryTypes.Account, customerAccountNumber);
+            var customer = getCustomers(Belrera.DMSIntegration.Data.CustomerInquiryTypes.AccountNumber, customerAccountNumber);
 
             // get onlysales vehicle if available
             var vehicle = getVehicles(Belrera.DMSIntegration.Data.VehicleSearchFields.VIN, vin);
@@ -353,7 +353,7 @@ namespace MMPTest
             {
                 { "transactionnumber", transactionNumber++ },
                 { "errorstatus", "OK" },
-                { Belrera.DMSIntegration.Data.OrderTransferStartFields.SalesmanID.ToString().ToLower(), salesmanId },
+                { "salesmanidnumber", salesmanId },
                 { Belrera.DMSIntegration.Data.OrderTransferStartFields.OrderNumber.ToString().ToLower(), orderNumber },
                 { Belrera.DMSIntegration.Data.OrderTransferStartFields.PickingSlipNumber.ToString().ToLower(), pickingSlipNumber },
                 { Belrera.DMSIntegration.Data.OrderTransferStartFields.OrderType.ToString().ToLower(), orderType },
@@ -791,7 +791,7 @@ namespace MMPTest
             }
             else if (message.Verb == "CUSTENQ_ACC")
             {
-                type = Belrera.DMSIntegration.Data.CustomerInquiryTypes.Account;
+                type = Belrera.DMSIntegration.Data.CustomerInquiryTypes.AccountNumber;
                 inquryText = (string)Belrera.DMSIntegration.MMP.MessageUtils.GetField(message, "customeraccountnumber");
             }
 
@@ -1002,7 +1002,7 @@ namespace MMPTest
                     // if not found and type is name, try the account.
                     if (inquiryType == Belrera.DMSIntegration.Data.CustomerInquiryTypes.Name)
                     {
-                        customers = dmsData.Customers.Select(string.Format("{0} like '%{1}%'", Belrera.DMSIntegration.Data.CustomerInquiryTypes.Account.ToString(), escapeLikeValue(inquiryText)));
+                        customers = dmsData.Customers.Select(string.Format("{0} like '%{1}%'", Belrera.DMSIntegration.Data.CustomerInquiryTypes.AccountNumber.ToString(), escapeLikeValue(inquiryText)));
                     }
                 }
             }
@@ -1124,7 +1124,7 @@ namespace MMPTest
 
             var messageOrderItemList = (Belrera.DMSIntegration.MMP.MessageRecordCollection)message["orderitemlist"].Value;
 
-            if (!isCorrectCustomer(Belrera.DMSIntegration.Data.CustomerInquiryTypes.Account, customerAccountNumber, messageOrderItemList, ref result))
+            if (!isCorrectCustomer(Belrera.DMSIntegration.Data.CustomerInquiryTypes.AccountNumber, customerAccountNumber, messageOrderItemList, ref result))
             {
                 return result;
             }
@@ -1334,7 +1334,7 @@ namespace MMPTest
             {
                 var order = orders[0] as Data.DmsData.OrdersRow;
 
-                if (orderType == (int)Belrera.DMSIntegration.Data.OrderType.Invoice && order.Closed)
+                if (orderType == (int)Belrera.DMSIntegration.Data.DMSOrderTypeValue.Invoice && order.Closed)
                 {
                     retValue = false;
                     Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "errorstatus").Value = Belrera.DMSIntegration.Data.MMPOrderTransferReturnCodes.OrderClosed.ToString();
@@ -1347,7 +1347,7 @@ namespace MMPTest
             }
             else
             {
-                if (orderType == (double)Belrera.DMSIntegration.Data.OrderType.Invoice)
+                if (orderType == (double)Belrera.DMSIntegration.Data.DMSOrderTypeValue.Invoice)
                 {
                     retValue = false;
                     Belrera.DMSIntegration.MMP.MessageUtils.GetField(result, "errorstatus").Value = Belrera.DMSIntegration.Data.MMPOrderTransferReturnCodes.OrderNotFound.ToString();

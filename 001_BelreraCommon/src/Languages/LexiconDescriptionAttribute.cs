@@ -46,9 +46,12 @@ namespace Belrera.Common.Languages
 		}
 
 		/// <summary>
-		/// Returns the translated text of an enum value, formatted with args when any are given. A
-		/// value without an attribute or without text gives its name.
+		/// Returns the translated text of an enum value, formatted with args when any are given: the
+		/// texts mark them as {0}, {1} or as [x], [y], [z]. A value without an attribute or without
+		/// text gives its name.
 		/// </summary>
+		private static readonly string[] markers = { "[x]", "[y]", "[z]" };
+
 		public static string GetLexiconizedDescription(object enumValue, params object[] args)
 		{
 			Enum value = enumValue as Enum;
@@ -61,6 +64,10 @@ namespace Belrera.Common.Languages
 			if (args != null && args.Length > 0)
 			{
 				text = string.Format(text, args);
+				for (int i = 0; i < args.Length && i < markers.Length; i++)
+				{
+					text = text.Replace(markers[i], Convert.ToString(args[i]));
+				}
 			}
 			return text;
 		}

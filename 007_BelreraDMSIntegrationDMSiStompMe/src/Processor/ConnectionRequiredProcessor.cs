@@ -7,7 +7,6 @@ using Belrera.Common;
 using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.DMSiMessaging;
-using Belrera.DMSIntegration.DMSiMessaging.Internal;
 using Belrera.DMSIntegration.DMSiStompMessaging.Connectivity;
 using Stomp.Net;
 using Stomp.Net.Stomp.Protocol;

@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml.XPath;
 using Belrera.Common;
 using Belrera.DMSIntegration.DMSiMessaging;
-using Belrera.DMSIntegration.DMSiMessaging.Internal;
 using Belrera.DMSIntegration.DMSiStompMessaging.Connectivity;
 using Stomp.Net;
 using Console = System.Console;

@@ -223,6 +223,8 @@ namespace RenneLia.Tests.Foundation
 		{
 			[LexiconDescription(_id: -1, _defaultText: "Moved {0} parts to {1}")]
 			WithArgs,
+			[LexiconDescription(-1, "Between [x] and [y]")]
+			WithMarkers,
 			NoAttribute
 		}
 
@@ -232,6 +234,7 @@ namespace RenneLia.Tests.Foundation
 			Assert.Equal("Moved 3 parts to DMS", Sample.WithArgs.GetLexiconizedDescription(3, "DMS"));
 			Assert.Equal("NoAttribute", LexiconDescriptionAttribute.GetLexiconizedDescription(Sample.NoAttribute));
 			Assert.EndsWith("supported is: 1.4.", IntegrationReturnCodes.MessageTypeNotSupported.GetLexiconizedDescription("1.4"));
+			Assert.Equal("Between 1 and 9", Sample.WithMarkers.GetLexiconizedDescription(1, 9));
 		}
 
 		[Fact]
