@@ -311,7 +311,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
         private static Lazy<string> _value = new(GetValue, System.Threading.LazyThreadSafetyMode.PublicationOnly);
         private static string GetValue()
         {
-            var version = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
+            var version = (System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly()).GetName().Version;
             var process = Environment.UserInteractive
                 ? ClientConfig.ConnectsToService
                     ? "ADMIN TOOL"

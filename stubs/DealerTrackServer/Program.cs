@@ -29,6 +29,7 @@ namespace DealerTrackServer
 
             using (var service = new StarTransportService(port))
             {
+                service.Log = Console.Out;
                 service.Start();
                 Console.WriteLine("DealerTrack stand-in listening; point the program's starTransport client endpoint at " + service.Url + " (basicHttpBinding), DealerTrack provider settings EnterpriseCode AA, CompanyNumber 1.");
                 stopped.WaitOne();

@@ -38,6 +38,9 @@ namespace DealerTrackServer
 
         public DealerData Data { get; } = new DealerData();
 
+        /// <summary>Where each call and its answer are written (the console when run as a program; none by default).</summary>
+        public TextWriter Log { get; set; }
+
         public StarTransportService(int port)
         {
             this.port = port;
@@ -133,7 +136,7 @@ namespace DealerTrackServer
             }
             catch (Exception ex)
             {
-                Console.WriteLine("DealerTrack stand-in: reply not sent: " + ex.Message);
+                Log?.WriteLine("DealerTrack stand-in: reply not sent: " + ex.Message);
             }
         }
 
@@ -157,7 +160,7 @@ namespace DealerTrackServer
             requests.Enqueue(request.Name.LocalName);
 
             XElement answer = Answer(request);
-            Console.WriteLine("DealerTrack stand-in: " + request.Name.LocalName + " -> " + answer.ToString(SaveOptions.DisableFormatting));
+            Log?.WriteLine("DealerTrack stand-in: " + request.Name.LocalName + " -> " + answer.ToString(SaveOptions.DisableFormatting));
 
             return Envelope(new XElement(Transport + "ProcessMessageResponse",
                 new XAttribute(XNamespace.Xmlns + "t", Transport.NamespaceName),

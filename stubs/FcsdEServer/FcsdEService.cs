@@ -47,6 +47,9 @@ namespace FcsdEServer
 
         public DmsData Data { get; } = new DmsData();
 
+        /// <summary>Where each call and its answer are written (the console when run as a program; none by default).</summary>
+        public TextWriter Log { get; set; }
+
         public FcsdEService(int port)
         {
             this.port = port;
@@ -145,7 +148,7 @@ namespace FcsdEServer
             }
             catch (Exception ex)
             {
-                Console.WriteLine("FCSD-E stand-in: reply not sent: " + ex.Message);
+                Log?.WriteLine("FCSD-E stand-in: reply not sent: " + ex.Message);
             }
         }
 
@@ -203,7 +206,7 @@ namespace FcsdEServer
                 default:
                     throw new SoapFaultException("Client", "Unknown operation '" + op + "'.");
             }
-            Console.WriteLine("FCSD-E stand-in: " + op + " -> " + (returnText.Length > 200 ? returnText.Substring(0, 200) + "..." : returnText));
+            Log?.WriteLine("FCSD-E stand-in: " + op + " -> " + (returnText.Length > 200 ? returnText.Substring(0, 200) + "..." : returnText));
 
             XNamespace urn = call.Name.Namespace;
             var response = new XElement(urn + (op + "Response"), new XElement(op + "Return", returnText));

@@ -29,6 +29,7 @@ namespace FcsdEServer
 
             using (var service = new FcsdEService(port))
             {
+                service.Log = Console.Out;
                 service.Start();
                 Console.WriteLine("FCSD-E stand-in listening; set the FCSD-E provider setting Url to " + service.Url + " (Urn DMSServer).");
                 stopped.WaitOne();

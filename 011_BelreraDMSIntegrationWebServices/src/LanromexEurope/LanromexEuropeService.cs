@@ -450,7 +450,7 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
             return Post(xmlString, "logout",
                 GetPostCallback(
                     ResponseType.logoutReturn,
-                    null,
+                    new DataTable(),
                     (XmlDocument doc, DataTable data) =>
                     {
                         _state.IsLoggedOn = false;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -40,7 +39,7 @@ namespace RenneLia.Tests.Mmp
 		public IMMPProtocol Protocol;
 		public readonly ConcurrentQueue<IMMPMessage> Received = new ConcurrentQueue<IMMPMessage>();
 		public readonly Dictionary<string, string> Status = new Dictionary<string, string>();
-		public event HostInitiatedMessageDelegate HostInitiatedMessage;
+		public event HostInitiatedMessageDelegate HostInitiatedMessage { add { } remove { } }
 		public Queue MessageHistory { get; } = new Queue();
 		public void AddMessageToHistory(IMMPMessage request, IMMPMessage response) { }
 		public bool AllowMultipleConnections => true;
@@ -293,6 +292,7 @@ namespace RenneLia.Tests.Mmp
 			order.OrderItems.Add(new OrderItem("04152-37010", "Element", 1, 30, OrderItemType.Part));
 			var transfer = manager.Transfer(order);
 			Assert.Equal(IntegrationReturnCodes.OK, transfer.Code);
+			Assert.Equal(2.0, Convert.ToDouble(transfer.ExtraInfo));
 			Assert.Equal(2, transfer.Data.Rows.Count);
 			Assert.Equal("04152-37010", transfer.Data.Rows[1]["PartNumber"]);
 			Assert.Equal(9.95, Convert.ToDouble(transfer.Data.Rows[1]["CustomerPrice"]), 3);

@@ -106,6 +106,8 @@ namespace RenneLia.Tests.WebServices
 				Assert.Equal(new[] { "FOCUS", "KUGA" }, vehicles.Select(v => (string)v["VehicleLine"]));
 				Assert.All(vehicles, v => Assert.Equal(customer["_Int_RelId"], v["_Int_RelId"]));
 				Assert.Equal("1 customer(s) found.", WebServiceConnections.Info(customers, "DMSMessage"));
+				var current = connection.CurrentCustomersInquiry(session);
+				Assert.Equal("100234", current.Data.Rows.Cast<DataRow>().Single()["UniqueKey"]);
 
 				var parts = connection.PartInquiry(session, "100234", "FEU", new PartItems { Items = { new PartItem { Number = "1738664", Type = "SPN" }, new PartItem { Number = "1119987", Type = "SPN" } } });
 				Assert.Equal(IntegrationReturnCodes.OK, parts.Code);
@@ -131,7 +133,7 @@ namespace RenneLia.Tests.WebServices
 
 				Assert.Equal(IntegrationReturnCodes.Success, connection.LogOff(session, "PARTS1", "").Code);
 				Assert.False(connection.State.IsLoggedOn);
-				Assert.Equal(new[] { "connect", "login", "getCustomerData", "getItemsData", "transferOrder", "logout" }, server.Operations);
+				Assert.Equal(new[] { "connect", "login", "getCustomerData", "getCurrentDMSSessionData", "getItemsData", "transferOrder", "logout" }, server.Operations);
 			}
 		}
 
@@ -149,6 +151,9 @@ namespace RenneLia.Tests.WebServices
 				Assert.Equal("DMS Error: INVALID_SESSION", customers.Description);
 				Assert.Equal("The session is not valid or has ended; log on again.", WebServiceConnections.Info(customers, "DMSMessage"));
 				Assert.Equal(0, customers.Data.Rows.Count);
+
+				var logOff = connection.LogOff("CUB-ENDED", "PARTS1", "");
+				Assert.Equal("DMS Error: INVALID_SESSION", logOff.Description);
 			}
 		}
 
