@@ -9,11 +9,12 @@ namespace Belrera.Common
 	public static class XPathNavigatorHelper
 	{
 		/// <summary>
-		/// The XML at the navigator's position, followed by endDelimiter when one is given.
+		/// The XML at the navigator's position, followed by endDelimiter when one is given; null for
+		/// no navigator (no reply).
 		/// </summary>
 		public static string NavigatorToString(this XPathNavigator navigator, string endDelimiter = null)
 		{
-			return navigator.OuterXml + endDelimiter;
+			return navigator == null ? null : navigator.OuterXml + endDelimiter;
 		}
 
 		/// <summary>

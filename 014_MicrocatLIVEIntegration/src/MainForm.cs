@@ -91,13 +91,21 @@ namespace MicrocatLIVEIntegration
     /// A second instance signals this one with WM_SHOWFIRSTINSTANCE; the settings window opens here
     /// instead of a second tray icon.
     /// </summary>
-    protected override void WndProc(ref Message message)
+    protected override void WndProc(ref System.Windows.Forms.Message message)
     {
       if (message.Msg == SingleInstance.WM_SHOWFIRSTINSTANCE)
       {
         showSettings();
       }
       base.WndProc(ref message);
+    }
+
+    /// <summary>
+    /// The same request where there are no window messages (Mono): SingleInstance's signal file.
+    /// </summary>
+    public void ShowFirstInstance()
+    {
+      showSettings();
     }
     #endregion
 
@@ -368,22 +376,22 @@ namespace MicrocatLIVEIntegration
     {
       BaseDmsConnection connection;
 
-      var connectionType = (DmsConnectionTypes)EnumHelper.StringToEnum(dmsConnection.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.WebAccessDirect);
+      var connectionType = (DmsConnectionTypes)EnumHelper.StringToEnum(dmsConnection.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.KeystrokeLineByLine);
       switch (connectionType)
       {
-        case DmsConnectionTypes.WebAccessDirect:
-        case DmsConnectionTypes.WebAccessClickToCall:
+        case DmsConnectionTypes.KeystrokeLineByLine:
+        case DmsConnectionTypes.KeystrokeBatch:
           connection = new KeystrokeConnection(dmsConnection, dmsManager.IntegrationView);
           break;
 
-        case DmsConnectionTypes.BatchFile:
-        case DmsConnectionTypes.File:
+        case DmsConnectionTypes.BatchFileDelimited:
+        case DmsConnectionTypes.BatchFileFixed:
           connection = new BatchFileConnection(dmsConnection, dmsManager.IntegrationView);
           break;
 
-        case DmsConnectionTypes.MmpClientMainStore:
-        case DmsConnectionTypes.MmpClientDefaultStore:
-        case DmsConnectionTypes.MmpClientTranslationReversal:
+        case DmsConnectionTypes.MmpConnectToServer:
+        case DmsConnectionTypes.MmpListenForConnection:
+        case DmsConnectionTypes.MmpFileTransfer:
           connection = new MmpConnection(dmsConnection, dmsManager.IntegrationView);
           break;
 
@@ -391,12 +399,12 @@ namespace MicrocatLIVEIntegration
           connection = new WebServicesConnection(dmsConnection, dmsManager.IntegrationView);
           break;
 
-        case DmsConnectionTypes.CIEFileTransfer:
+        case DmsConnectionTypes.SsmFileTransfer:
           connection = new SsmFileTransferConnection(dmsConnection, dmsManager.IntegrationView);
           break;
 
-        case DmsConnectionTypes.CIEWebAccessDirect:
-        case DmsConnectionTypes.CIEWebAccessClickToCall:
+        case DmsConnectionTypes.SsmKeystrokeLineByLine:
+        case DmsConnectionTypes.SsmKeystrokeBatch:
           connection = new SsmKeystrokeConnection(dmsConnection, dmsManager.IntegrationView);
           break;
 
@@ -452,13 +460,13 @@ namespace MicrocatLIVEIntegration
 
     private bool IsTestingConnectionEnabled(DmsConnection conn)
     {
-      var connectionType = (DmsConnectionTypes)EnumHelper.StringToEnum(conn.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.WebAccessDirect);
+      var connectionType = (DmsConnectionTypes)EnumHelper.StringToEnum(conn.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.KeystrokeLineByLine);
       switch (connectionType)
       {
-        case DmsConnectionTypes.WebAccessDirect:
-        case DmsConnectionTypes.WebAccessClickToCall:
-        case DmsConnectionTypes.File:
-        case DmsConnectionTypes.BatchFile:
+        case DmsConnectionTypes.KeystrokeLineByLine:
+        case DmsConnectionTypes.KeystrokeBatch:
+        case DmsConnectionTypes.BatchFileFixed:
+        case DmsConnectionTypes.BatchFileDelimited:
           return true;
       }
       return false;
@@ -470,6 +478,15 @@ namespace MicrocatLIVEIntegration
     /// </summary>
     private void StompClient_OnZENNETRATokenRequired(object sender, CancelEventArgs e)
     {
+      // Raised on a pool thread by Log In and the retries: the dialog belongs on the UI thread.
+      if (this.InvokeRequired)
+      {
+        this.Invoke((MethodInvoker)delegate
+        {
+          StompClient_OnZENNETRATokenRequired(sender, e);
+        });
+        return;
+      }
       e.Cancel = !ChallengeCredentials();
       this._autoLoginWhenPossible = !e.Cancel;
     }
@@ -660,7 +677,7 @@ namespace MicrocatLIVEIntegration
         }
         Array httpPorts = portsMapping.GetHTTPListeningPorts(uids);
         var httpsPorts = portsMapping.GetHTTPSListeningPorts(uids);
-        Uri[] baseAddress = new Uri[httpPorts.Length + httpsPorts.Count + 1];
+        Uri[] baseAddress = new Uri[httpPorts.Length + httpsPorts.Count];
         int index = 0;
 
         foreach (string port in httpPorts)
@@ -944,31 +961,31 @@ namespace MicrocatLIVEIntegration
       XmlNode partNumberNode = testOrderXML.SelectSingleNode("//part/@number");
       if (partNumberNode != null)
       {
-        var partNumberString = FieldDisplay.GetFieldExample(AddField.FieldType.PartNumber, connectionContext.DmsManager.IntegrationView.FranchiseCode);
+        var partNumberString = FieldDisplay.GetFieldExample(Belrera.DMSIntegration.Core.AddField.FieldType.PartNumber, connectionContext.DmsManager.IntegrationView.FranchiseCode);
         partNumberNode.Value = partNumberString;
       }
 
       Order testOrder = Order.Create(testOrderXML.CreateNavigator(), connectionContext.DmsManager.IntegrationView.FranchiseCode);
 
-      var connectionType = (DmsConnectionTypes)EnumHelper.StringToEnum(connectionContext.Connection.Settings.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.WebAccessDirect);
+      var connectionType = (DmsConnectionTypes)EnumHelper.StringToEnum(connectionContext.Connection.Settings.ConnectionSettings[0].ConnectionType, DmsConnectionTypes.KeystrokeLineByLine);
       // Keystroke and file connections are activated before transfer; the other known types
       // transfer as they are. An unknown type throws before anything is sent.
       switch (connectionType)
       {
-        case DmsConnectionTypes.WebAccessDirect:
-        case DmsConnectionTypes.WebAccessClickToCall:
-        case DmsConnectionTypes.File:
-        case DmsConnectionTypes.BatchFile:
+        case DmsConnectionTypes.KeystrokeLineByLine:
+        case DmsConnectionTypes.KeystrokeBatch:
+        case DmsConnectionTypes.BatchFileFixed:
+        case DmsConnectionTypes.BatchFileDelimited:
           connectionContext.Connection.Activate();
           break;
 
         case DmsConnectionTypes.WebServices:
-        case DmsConnectionTypes.MmpClientMainStore:
-        case DmsConnectionTypes.MmpClientDefaultStore:
-        case DmsConnectionTypes.MmpClientTranslationReversal:
-        case DmsConnectionTypes.CIEFileTransfer:
-        case DmsConnectionTypes.CIEWebAccessDirect:
-        case DmsConnectionTypes.CIEWebAccessClickToCall:
+        case DmsConnectionTypes.MmpConnectToServer:
+        case DmsConnectionTypes.MmpListenForConnection:
+        case DmsConnectionTypes.MmpFileTransfer:
+        case DmsConnectionTypes.SsmFileTransfer:
+        case DmsConnectionTypes.SsmKeystrokeLineByLine:
+        case DmsConnectionTypes.SsmKeystrokeBatch:
           break;
 
         default:
