@@ -18,7 +18,7 @@ namespace Belrera.Common
 		private static FileSystemWatcher signalWatcher;
 
 		/// <summary>
-		/// -1 where RegisterWindowMessage does not exist: no message then carries it.
+		/// -1 where the message can't be registered: no message then carries it.
 		/// </summary>
 		public static readonly int WM_SHOWFIRSTINSTANCE = registerMessage();
 
@@ -77,8 +77,9 @@ namespace Belrera.Common
 			{
 				return RegisterWindowMessage("WM_SHOWFIRSTINSTANCE|" + ProgramInfo.AssemblyGuid);
 			}
-			catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+			catch (Exception)
 			{
+				// No user32 (Mono), or no program assembly to name it after (a test host).
 				return -1;
 			}
 		}

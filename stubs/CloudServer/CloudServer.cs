@@ -146,21 +146,19 @@ namespace CloudStandIn
             try
             {
                 var stream = client.GetStream();
-                var request = HttpRequest.Read(stream);
-                if (request == null)
+                HttpRequest request;
+                while ((request = HttpRequest.Read(stream)) != null)
                 {
-                    return;
-                }
+                    if (string.Equals(request.Header("Upgrade"), "websocket", StringComparison.OrdinalIgnoreCase))
+                    {
+                        this.ServeWebSocket(client, stream, request);
+                        return;
+                    }
 
-                if (string.Equals(request.Header("Upgrade"), "websocket", StringComparison.OrdinalIgnoreCase))
-                {
-                    this.ServeWebSocket(client, stream, request);
-                    return;
+                    var response = this.Handle(request);
+                    this.Log($"{request.Method} {request.Path} {(int)response.Status}");
+                    response.Write(stream);
                 }
-
-                var response = this.Handle(request);
-                this.Log($"{request.Method} {request.Path} {(int)response.Status}");
-                response.Write(stream);
             }
             catch (Exception exc)
             {
@@ -412,7 +410,16 @@ namespace CloudStandIn
             var head = new List<byte>();
             while (head.Count < 4 || head[head.Count - 4] != '\r' || head[head.Count - 3] != '\n' || head[head.Count - 2] != '\r' || head[head.Count - 1] != '\n')
             {
-                var b = stream.ReadByte();
+                int b;
+                try
+                {
+                    b = stream.ReadByte();
+                }
+                catch (IOException)
+                {
+                    return null;
+                }
+
                 if (b < 0)
                 {
                     return null;
@@ -480,7 +487,6 @@ namespace CloudStandIn
             head.Append("HTTP/1.1 ").Append((int)this.Status).Append(' ').Append(this.Status).Append("\r\n");
             head.Append("Content-Type: application/json; charset=utf-8\r\n");
             head.Append("Content-Length: ").Append(body.Length).Append("\r\n");
-            head.Append("Connection: close\r\n");
             foreach (var header in this.Headers)
             {
                 head.Append(header).Append("\r\n");

@@ -37,7 +37,11 @@ namespace Belrera.DMSIntegration.Data
 		public BatchFileSettingsDataTable BatchFileSettings => (BatchFileSettingsDataTable)Tables["BatchFileSettings"];
 		public SsmFileTransferSettingsDataTable SsmFileTransferSettings => (SsmFileTransferSettingsDataTable)Tables["SsmFileTransferSettings"];
 
-		public string UniqueId => ConnectionSettings[0].UniqueId;
+		/// <summary>
+		/// Null while the connection has no settings row yet (a new connection in the wizard, whose
+		/// row is added on Finish; the MMP presenters compare other connections' ids with it).
+		/// </summary>
+		public string UniqueId => ConnectionSettings.Count > 0 ? ConnectionSettings[0].UniqueId : null;
 
 		public string Name => ConnectionSettings[0].Name;
 

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Belrera.Common;
+using Belrera.DMSIntegration;
+using Belrera.DMSIntegration.Core;
+using Belrera.DMSIntegration.Data;
+using Belrera.DMSIntegration.MMP;
+using Belrera.DMSIntegration.UI;
+using Xunit;
+
+namespace RenneLia.Tests.SettingsUi
+{
+	/// <summary>
+	/// The program's side of the settings, as 014 MainForm joins it: an IntegrationViewManager over
+	/// the main window and a PortsMapping read from the settings folder, with the franchise and
+	/// active-connection events answered. Connections the test adds are removed again on Dispose.
+	/// </summary>
+	sealed class SettingsProgram : IDisposable
+	{
+		public const string Franchise = "FEU";
+		public static string FranchiseName => Products.CodesAndProducts[Franchise];
+
+		readonly HashSet<string> before = new HashSet<string>(ConnectionSettings.Instance.Connections.Select(c => c.UniqueId));
+
+		public PortsMapping PortsMapping { get; } = new PortsMapping();
+		public IntegrationViewManager Manager { get; }
+		public List<string> ActiveConnectionChanges { get; } = new List<string>();
+
+		public const string PresetName = "Dealer batch file";
+
+		/// <summary>
+		/// The installed presets folder of the franchise (CommonData/DMS Connection Presets/FEU), with
+		/// one preset; it must be there before PresetConnectionSettings first reads the folder.
+		/// </summary>
+		static SettingsProgram()
+		{
+			var folder = Path.Combine(CommonPaths.Data, "DMS Connection Presets", Franchise);
+			Directory.CreateDirectory(folder);
+			var preset = NewConnection(DmsConnectionTypes.BatchFileDelimited, PresetName);
+			preset.BatchFileSettings.AddBatchFileSettingsRow("preset.txt", Path.GetTempPath(), 28591, false, "", false);
+			preset.WriteXml(Path.Combine(folder, "batch.xml"));
+		}
+
+		public SettingsProgram()
+		{
+			Manager = new IntegrationViewManager(Ui.Host, PortsMapping);
+			Manager.FranchiseCode = Franchise;
+			Manager.ChangeFranchise += (view, franchise) => view.FranchiseCode = franchise;
+			Manager.ChangeActiveConnection += (port, shutdown) =>
+			{
+				ActiveConnectionChanges.Add(port + (shutdown ? " shutdown" : ""));
+				return true;
+			};
+		}
+
+		/// <summary>
+		/// A connection already saved before the window opens (as the program finds it at start).
+		/// </summary>
+		public DmsConnection Seed(DmsConnection connection, string port, string protocol = "TCP")
+		{
+			ConnectionSettings.Instance.Connections.Add(connection);
+			PortsMapping.Add(FranchiseName, "jo", port, connection.UniqueId, protocol, "", ClientConfig.key.ToString());
+			PortsMapping.Save();
+			ConnectionSettings.Instance.SaveConnections(PortsMapping.GetClientKeys());
+			return connection;
+		}
+
+		public static DmsConnection NewConnection(DmsConnectionTypes type, string name)
+		{
+			var connection = new DmsConnection();
+			connection.ConnectionSettings.AddConnectionSettingsRow(name, false, type.ToString(), Guid.NewGuid().ToString("P"));
+			return connection;
+		}
+
+		/// <summary>
+		/// Opens Settings (014 MainForm's showSettings) and lets act work in the window.
+		/// </summary>
+		public void Settings(Action<IntegrationPreferencesForm> act)
+		{
+			Ui.WithDialog(() => Manager.ShowIntegrationPreferences(), act);
+		}
+
+		/// <summary>
+		/// The connections file of this client, as saved.
+		/// </summary>
+		public static List<DmsConnection> SavedConnections()
+		{
+			var file = Path.Combine(Paths.BelreraApplicationData, ConnectionSettings.DmsConnectionFileNamePrefix + ClientConfig.key + ".xml");
+			return ConnectionSerializer.Deserialize<DmsConnection>(File.ReadAllText(file));
+		}
+
+		public static DmsConnection Saved(string uniqueId)
+		{
+			return SavedConnections().SingleOrDefault(c => c.UniqueId == uniqueId);
+		}
+
+		/// <summary>
+		/// The ports-mapping entry of a connection, as saved.
+		/// </summary>
+		public static PortsMapping.MappingItem SavedMapping(string uniqueId)
+		{
+			return new PortsMapping().FindByUID(uniqueId);
+		}
+
+		public List<DmsConnection> Added()
+		{
+			return ConnectionSettings.Instance.Connections.Where(c => !before.Contains(c.UniqueId)).ToList();
+		}
+
+		public void Dispose()
+		{
+			try
+			{
+				foreach (var connection in Added())
+				{
+					ConnectionSettings.Instance.Connections.Remove(connection);
+					PortsMapping.Remove(connection.UniqueId);
+				}
+				PortsMapping.Save();
+				ConnectionSettings.Instance.SaveConnections(PortsMapping.GetClientKeys());
+			}
+			finally
+			{
+				TCPIPPool.Instance.ShutdownAll();
+			}
+		}
+
+		#region The connection list
+
+		public static DataGridView Grid(IntegrationPreferencesForm settings)
+		{
+			return Ui.Find<DataGridView>(settings, "gridViewConnectionsList");
+		}
+
+		public static DataGridViewRow Row(IntegrationPreferencesForm settings, string uniqueId)
+		{
+			return Grid(settings).Rows.Cast<DataGridViewRow>().SingleOrDefault(r => (string)r.Cells["ID"].Value == uniqueId);
+		}
+
+		/// <summary>
+		/// Selects the row as a click does. Mono's DataGridView raises RowStateChanged before it
+		/// updates SelectedRows, and with the row's whole state rather than the Selected flag, so the
+		/// list's handler is then given the Selected change as .NET's grid gives it.
+		/// </summary>
+		public static void Select(IntegrationPreferencesForm settings, string uniqueId)
+		{
+			var grid = Grid(settings);
+			var row = Row(settings, uniqueId);
+			grid.ClearSelection();
+			row.Selected = true;
+			typeof(DmsPreferencesControl).GetMethod("gridViewConnectionsList_RowStateChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(Ui.Find<DmsPreferencesControl>(settings, "dmsPreferencesControl"), new object[] { grid, new DataGridViewRowStateChangedEventArgs(row, DataGridViewElementStates.Selected) });
+		}
+
+		#endregion
+
+		#region The wizard and details pages
+
+		/// <summary>
+		/// In the Add dialog: franchise, user, TCP and port, then Add New opens the wizard.
+		/// </summary>
+		public static void FillConnectionSettings(ConnectionSettingsForm form, int port)
+		{
+			Ui.Find<ComboBox>(form, "comboBoxFranchise").SelectedItem = FranchiseName;
+			Ui.Find<TextBox>(form, "textBoxMicrocatUser").Text = "jo";
+			Ui.Find<ComboBox>(form, "comboBoxProtocol").SelectedItem = SupportedProtocols.TCP;
+			Ui.Find<NumericUpDown>(form, "numericMicrocatPort").Value = port;
+		}
+
+		/// <summary>
+		/// Settings, Add New, the Add dialog's Add New, the wizard: type, Next, details, Next, Finish.
+		/// </summary>
+		public static void AddWithWizard(IntegrationPreferencesForm settings, int port, DmsConnectionTypes type, Action<NewDmsConfigurationWizard> details)
+		{
+			Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+			{
+				FillConnectionSettings(form, port);
+				Ui.WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
+				{
+					Ui.Find<RadioButton>(wizard, "radioButton" + type).Checked = true;
+					Ui.Button(wizard, "Next").PerformClick();
+					Assert.Equal(type, wizard.ConnectionDetailsView.ConnectionType);
+					details(wizard);
+					Ui.Button(wizard, "Next").PerformClick();
+					Assert.True(Ui.Button(wizard, "Finish").Enabled, "the details page did not validate");
+					Ui.Button(wizard, "Finish").PerformClick();
+				});
+				Assert.Equal(DialogResult.OK, form.DialogResult);
+			});
+		}
+
+		/// <summary>
+		/// Brings the tab holding control forward (a hidden button cannot be clicked).
+		/// </summary>
+		public static void ShowTab(Control control)
+		{
+			for (Control parent = control.Parent; parent != null; parent = parent.Parent)
+			{
+				if (parent is TabPage page)
+					((TabControl)page.Parent).SelectedTab = page;
+			}
+		}
+
+		public static void AddField(ITransferSequenceView sequence, string button)
+		{
+			var control = (Control)sequence;
+			ShowTab(control);
+			Ui.Click(control, button);
+		}
+
+		#endregion
+	}
+}
