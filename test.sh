@@ -13,11 +13,21 @@ fi
 dotnet build RenneLia.sln -c Release
 export MONO_IOMAP=all
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)
-results=tests/RenneLia.Tests/bin/results.xml
+# Each test folder (namespace) runs in a mono process of its own: Mono's WinForms does not share
+# one process between the window threads of different parts well. Arguments (xunit filters) run once.
+dll=tests/RenneLia.Tests/bin/Release/net48/RenneLia.Tests.dll
+out=tests/RenneLia.Tests/bin/results
+rm -rf "$out" && mkdir -p "$out"
+if [ $# -gt 0 ]; then
+	groups=(all)
+else
+	groups=($(cd tests/RenneLia.Tests && ls -d */ | tr -d / | grep -vx -e bin -e obj))
+fi
 status=0
-xvfb-run -a mono "$runner/xunit.console.exe" tests/RenneLia.Tests/bin/Release/net48/RenneLia.Tests.dll -noshadow -parallel none -xml "$results" "$@" || status=$?
-passed=$(grep -o 'passed="[0-9]*"' "$results" | head -1 | tr -dc 0-9)
-failed=$(grep -o 'failed="[0-9]*"' "$results" | head -1 | tr -dc 0-9)
-skipped=$(grep -o 'skipped="[0-9]*"' "$results" | head -1 | tr -dc 0-9)
-echo "tests: ${passed:-0} passed, ${failed:-0} failed, ${skipped:-0} skipped"
+for group in "${groups[@]}"; do
+	if [ "$group" = all ]; then filter=("$@"); else filter=(-namespace "RenneLia.Tests.$group"); fi
+	xvfb-run -a mono "$runner/xunit.console.exe" "$dll" -noshadow -parallel none -xml "$out/$group.xml" "${filter[@]}" || status=1
+done
+sum() { cat "$out"/*.xml 2>/dev/null | grep -o "<assembly [^>]*" | grep -o " $1=\"[0-9]*\"" | tr -dc '0-9\n' | awk '{n+=$1} END {print n+0}'; }
+echo "tests: $(sum passed) passed, $(sum failed) failed, $(sum skipped) skipped"
 exit $status

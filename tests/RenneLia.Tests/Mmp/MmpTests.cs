@@ -325,6 +325,8 @@ namespace RenneLia.Tests.Mmp
 			{
 				Assert.Equal(IntegrationReturnCodes.Successful, link.Manager.Connect().Code);
 				Assert.True(link.Manager.DmsState.IsConnected);
+				// The DMS side accepts the connection on its own listener thread.
+				for (int i = 0; i < 100 && !link.Dms.Protocol.IsConnected; i++) System.Threading.Thread.Sleep(50);
 				runJob(link);
 			}
 		}

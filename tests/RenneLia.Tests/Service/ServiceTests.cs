@@ -1,0 +1,344 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Xml.Linq;
+using Belrera.DMSIntegration;
+using Belrera.DMSIntegration.Core;
+using Belrera.DMSIntegration.Data;
+using CloudStandIn;
+using Newtonsoft.Json.Linq;
+using RenneLia.Tests.Core;
+using Xunit;
+
+namespace RenneLia.Tests.Service
+{
+	/// <summary>
+	/// The service (015) started as README says: mono-service --no-daemon in the folder of its .exe, here a copy of
+	/// the test folder's assemblies with the service's .config pointed at this test's settings folders, control
+	/// port and cloud stand-in. Its settings files are written as the tray program leaves them. Dispose kills a
+	/// service still running and deletes the folder.
+	/// </summary>
+	sealed class ServiceRun : IDisposable
+	{
+		const string Exe = "MicrocatLiveIntegrationService.exe";
+
+		public readonly string Folder = Dms.NewFolder();
+		public readonly int ControlPort = FreePort();
+		readonly string key = ClientConfig.key.ToString();
+		Process process;
+
+		/// <param name="cloudPort">Port of the cloud stand-in (sign-in service and STOMP broker).</param>
+		public ServiceRun(int cloudPort)
+		{
+			string bin = AppDomain.CurrentDomain.BaseDirectory;
+			foreach (var file in Directory.GetFiles(bin, "*.dll").Concat(new[] { Path.Combine(bin, Exe) }))
+				File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+
+			var config = XDocument.Load(Path.Combine(bin, Exe + ".config"));
+			var settings = new NameValueCollection
+			{
+				{ "ServerPort", ControlPort.ToString() },
+				{ "BelreraApplicationData", AppData },
+				{ "BelreraUserApplicationData", Path.Combine(Folder, "data", "user") },
+				{ "CommonData", Path.Combine(Folder, "data", "common") },
+				{ "ZENNETRAAuthUrl", $"http://127.0.0.1:{cloudPort}/v1/auth/" },
+				{ "WebSocketServerUrl", $"ws://127.0.0.1:{cloudPort}/{{REGION}}/websocket" },
+			};
+			var appSettings = config.Root.Element("appSettings");
+			foreach (string name in settings)
+			{
+				appSettings.Elements("add").Where(e => (string)e.Attribute("key") == name).Remove();
+				appSettings.Add(new XElement("add", new XAttribute("key", name), new XAttribute("value", settings[name])));
+			}
+			config.Save(Path.Combine(Folder, Exe + ".config"));
+
+			// The service shares the client key of this process, so the refresh token is encrypted as it reads it.
+			Directory.CreateDirectory(AppData);
+			Directory.CreateDirectory(Path.Combine(Folder, "data", "user"));
+			File.WriteAllText(Path.Combine(Folder, "data", "user", "ClientKey.txt"), key);
+		}
+
+		public string AppData => Path.Combine(Folder, "data", "app");
+
+		/// <summary>
+		/// servicestate.rag, beside the settings folder; null while it does not exist.
+		/// </summary>
+		public string RagFile => Path.Combine(Folder, "data", "servicestate.rag");
+		public string Rag => File.Exists(RagFile) ? File.ReadAllText(RagFile) : null;
+
+		public void SaveConnections(params DmsConnection[] connections)
+		{
+			File.WriteAllText(Path.Combine(AppData, ConnectionSettings.DmsConnectionFileNamePrefix + key + ".xml"), ConnectionSerializer.Serialize(connections.ToList()));
+		}
+
+		/// <summary>
+		/// The ports mapping: the connection listened for on TCP ports[connection].
+		/// </summary>
+		public void SavePortsMapping(IDictionary<DmsConnection, int> ports)
+		{
+			new XElement("settings", ports.Select(p => new XElement("setting",
+				new XElement("Protocol", "TCP"), new XElement("listeningPort", p.Value), new XElement("name", "jo"), new XElement("franchise", "FOA"),
+				new XElement("connectionUID", p.Key.UniqueId), new XElement("ip", "127.0.0.1"), new XElement("clientKey", key))))
+				.Save(Path.Combine(AppData, PortsMapping.PortsMappingFileNamePrefix + key + ".xml"));
+		}
+
+		/// <summary>
+		/// The shared StompConfig.xml with the refresh token of a sign-in at the cloud, as the tray leaves it.
+		/// </summary>
+		public void SaveRefreshToken(int cloudPort)
+		{
+			string answer;
+			using (var client = new WebClient())
+				answer = Encoding.UTF8.GetString(client.UploadValues($"http://127.0.0.1:{cloudPort}/v1/auth/login",
+					new NameValueCollection { { "username", "demo" }, { "password", "demo" }, { "createRefreshToken", "true" } }));
+			var encrypt = typeof(StompConfig).GetMethod("Encrypt", BindingFlags.NonPublic | BindingFlags.Static);
+			new XElement("settings", new XElement("setting", new XElement("Name", "SERVICE"),
+				new XElement("RefreshToken", encrypt.Invoke(null, new object[] { (string)JObject.Parse(answer)["refreshToken"] })),
+				new XElement("SaveLoginDetails", "False")))
+				.Save(Path.Combine(AppData, StompConfig.ConfigFileNamePrefix + ".xml"));
+		}
+
+		/// <summary>
+		/// Returns once the control socket, opened last by OnStart, accepts clients.
+		/// </summary>
+		public void Start()
+		{
+			var start = new ProcessStartInfo("mono-service", $"--no-daemon -l:{Path.Combine(Folder, "service.lock")} {Exe}")
+			{
+				WorkingDirectory = Folder,
+				UseShellExecute = false,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+			};
+			process = Process.Start(start);
+			process.OutputDataReceived += (sender, e) => { };
+			process.ErrorDataReceived += (sender, e) => { };
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			Assert.True(Dms.WaitFor(() => Listening(ControlPort) || process.HasExited, 30000), "The service did not start.");
+			Assert.False(process.HasExited, "The service ended at start.");
+		}
+
+		/// <summary>
+		/// As `kill` of README: SIGTERM, which mono-service turns into OnStop.
+		/// </summary>
+		public void Stop()
+		{
+			Process.Start("kill", "-TERM " + process.Id).WaitForExit();
+			Assert.True(process.WaitForExit(20000), "The service did not stop.");
+		}
+
+		public static bool Listening(int port)
+		{
+			try
+			{
+				using (var client = new TcpClient())
+				{
+					client.Connect(IPAddress.Loopback, port);
+					return true;
+				}
+			}
+			catch (SocketException)
+			{
+				return false;
+			}
+		}
+
+		public static int FreePort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		public static DmsConnection DefaultConnection()
+		{
+			var connection = Dms.NewBatchFile(DmsConnectionTypes.BatchFileDelimited, Path.GetTempPath());
+			connection.ConnectionSettings[0].IsDefault = true;
+			return connection;
+		}
+
+		public void Dispose()
+		{
+			if (process != null && !process.HasExited)
+			{
+				process.Kill();
+				process.WaitForExit(5000);
+			}
+			Directory.Delete(Folder, true);
+		}
+	}
+
+	/// <summary>
+	/// A client of the control socket: ASCII messages, each ended by &lt;EOF&gt;.
+	/// </summary>
+	sealed class ControlClient : IDisposable
+	{
+		readonly TcpClient client = new TcpClient();
+		readonly NetworkStream stream;
+
+		public ControlClient(int port)
+		{
+			client.Connect(IPAddress.Loopback, port);
+			stream = client.GetStream();
+			stream.ReadTimeout = 10000;
+		}
+
+		/// <summary>
+		/// Sends the message and returns what comes back in one read.
+		/// </summary>
+		public string Request(string message)
+		{
+			var bytes = Encoding.ASCII.GetBytes(message);
+			stream.Write(bytes, 0, bytes.Length);
+			return Receive();
+		}
+
+		/// <summary>
+		/// What comes in one read; "" when the service has closed the socket.
+		/// </summary>
+		public string Receive()
+		{
+			var buffer = new byte[1024];
+			return Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+		}
+
+		public void Dispose()
+		{
+			client.Close();
+		}
+	}
+
+	public class ServiceTests
+	{
+		static CloudServer newCloud()
+		{
+			var cloud = new CloudServer(0);
+			cloud.Users["demo"] = "demo";
+			cloud.Companies.Add(new KeyValuePair<string, string>("demo", "Demo Company"));
+			cloud.Start();
+			return cloud;
+		}
+
+		[Fact]
+		public void StartOpensTheListenersOfTheSavedConnectionsAndTheCloudLinkThatTheRagFileFollows()
+		{
+			var cloud = newCloud();
+			try
+			{
+				using (var service = new ServiceRun(cloud.Port))
+				{
+					var connection = ServiceRun.DefaultConnection();
+					var other = Dms.NewBatchFile(DmsConnectionTypes.BatchFileDelimited, Path.GetTempPath());
+					int port = ServiceRun.FreePort(), otherPort = ServiceRun.FreePort();
+					service.SaveConnections(connection, other);
+					service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, port }, { other, otherPort } });
+					service.SaveRefreshToken(cloud.Port);
+
+					service.Start();
+
+					// Only the default connection's port is listened on.
+					Assert.True(ServiceRun.Listening(port));
+					Assert.False(ServiceRun.Listening(otherPort));
+
+					Assert.True(Dms.WaitFor(() => service.Rag == "Green", 30000), "RAG state " + service.Rag);
+					Assert.Contains(cloud.Sessions, s => s.InstallationId == ClientConfig.key.ToString());
+
+					cloud.Stop();
+					Assert.True(Dms.WaitFor(() => service.Rag == "Red", 30000), "RAG state " + service.Rag);
+				}
+			}
+			finally
+			{
+				cloud.Stop();
+			}
+		}
+
+		[Fact]
+		public void TheControlSocketAnswersIdentifyServerPingRefreshCnnAndSocketShutdown()
+		{
+			using (var service = new ServiceRun(ServiceRun.FreePort()))
+			{
+				service.Start();
+				using (var client = new ControlClient(service.ControlPort))
+				{
+					var guid = Guid.NewGuid();
+					var welcome = client.Request($"Identify:{guid}<EOF>");
+					Assert.StartsWith($"Welcome client Guid={guid} client=", welcome);
+					Assert.EndsWith(" ip=127.0.0.1<EOF>", welcome);
+
+					Assert.Equal("ServerPing<EOF>", client.Request("ServerPing<EOF>"));
+
+					// The reload writes the RAG state afresh.
+					File.Delete(service.RagFile);
+					Assert.Equal("RefreshCNN:", client.Request("RefreshCNN:<EOF>"));
+					Assert.True(Dms.WaitFor(() => service.Rag == "Red"));
+
+					Assert.Equal("SocketShutdown<EOF>", client.Request("SocketShutdown<EOF>"));
+					Assert.Equal("", client.Receive());
+				}
+			}
+		}
+
+		[Fact]
+		public void AChangedPortsMappingOrConnectionsFileReloadsTheListeners()
+		{
+			using (var service = new ServiceRun(ServiceRun.FreePort()))
+			{
+				var connection = ServiceRun.DefaultConnection();
+				int port = ServiceRun.FreePort(), newPort = ServiceRun.FreePort();
+				service.SaveConnections(connection);
+				service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, port } });
+				service.Start();
+				Assert.True(ServiceRun.Listening(port));
+
+				service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, newPort } });
+				Assert.True(Dms.WaitFor(() => ServiceRun.Listening(newPort) && !ServiceRun.Listening(port)));
+
+				// No longer the default connection: nothing to listen for.
+				connection.ConnectionSettings[0].IsDefault = false;
+				service.SaveConnections(connection);
+				Assert.True(Dms.WaitFor(() => !ServiceRun.Listening(newPort)));
+			}
+		}
+
+		[Fact]
+		public void StopClosesTheListenersAndTheCloudLinkAndLeavesTheRagFileRed()
+		{
+			var cloud = newCloud();
+			try
+			{
+				using (var service = new ServiceRun(cloud.Port))
+				{
+					var connection = ServiceRun.DefaultConnection();
+					int port = ServiceRun.FreePort();
+					service.SaveConnections(connection);
+					service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, port } });
+					service.SaveRefreshToken(cloud.Port);
+					service.Start();
+					Assert.True(Dms.WaitFor(() => service.Rag == "Green", 30000), "RAG state " + service.Rag);
+
+					service.Stop();
+
+					Assert.Equal("Red", service.Rag);
+					Assert.False(ServiceRun.Listening(port));
+					Assert.False(ServiceRun.Listening(service.ControlPort));
+					Assert.True(Dms.WaitFor(() => !cloud.Sessions.Any()));
+				}
+			}
+			finally
+			{
+				cloud.Stop();
+			}
+		}
+	}
+}

@@ -1,0 +1,466 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Belrera.Common;
+using Belrera.Common.UI;
+using Belrera.DMSIntegration.Core;
+using Belrera.DMSIntegration.Data;
+using Belrera.DMSIntegration.DMSiStompMessaging;
+using Belrera.DMSIntegration.UI;
+using RenneLia.Tests.Cloud;
+using MicrocatLIVEIntegration;
+using CloudFixture = RenneLia.Tests.Cloud.Cloud;
+using RenneLia.Tests.Messaging;
+using RenneLia.Tests.Mmp;
+using Xunit;
+
+namespace RenneLia.Tests.Tray
+{
+	/// <summary>
+	/// The tray program's MainForm as Program.Main makes it, against the cloud stand-in, with the
+	/// ZENNETRA login details saved (so the login dialog signs in by itself). Its menu is reached
+	/// through the form's own items; dialogs it opens are handled by a timer on this thread.
+	/// </summary>
+	sealed class Tray : IDisposable
+	{
+		public readonly CloudFixture Cloud = new CloudFixture();
+		public MainForm Form;
+		/// <summary>
+		/// The messages the program showed (each closed at once, so a failure can't hold the test).
+		/// </summary>
+		public readonly List<string> Messages = new List<string>();
+		readonly Form parentForm = StompClient.ParentForm;
+		readonly System.Windows.Forms.Timer messageTimer = new System.Windows.Forms.Timer { Interval = 50 };
+
+		public Tray()
+		{
+			messageTimer.Tick += (sender, e) =>
+			{
+				foreach (var box in Application.OpenForms.OfType<MessageBoxTranslated>().Where(f => f.Visible).ToList())
+				{
+					Messages.Add(box.LabelMessage);
+					box.Close();
+				}
+			};
+			messageTimer.Start();
+			StompConfig.ZENNETRAUserName = CloudFixture.User;
+			StompConfig.ZENNETRAPassword = CloudFixture.Password;
+			StompConfig.ZENNETRAAccessCode = "";
+			StompConfig.SaveLoginDetails = true;
+		}
+
+		public MainForm Start(bool connectToDmSiService = false)
+		{
+			Form = new MainForm(new List<string>(), connectToDmSiService);
+			Form.Show();
+			return Form;
+		}
+
+		public T Field<T>(string name)
+		{
+			return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+		}
+
+		public ToolStripMenuItem Item(string name) => Field<ToolStripMenuItem>(name);
+
+		/// <summary>
+		/// The tray icon's colour: green when the cloud link (or, in client mode, the service) runs.
+		/// </summary>
+		public bool IconIsGreen
+		{
+			get
+			{
+				Color pixel = Field<NotifyIcon>("notifyIcon").Icon.ToBitmap().GetPixel(8, 8);
+				return pixel.G > pixel.R;
+			}
+		}
+
+		/// <summary>
+		/// Opens the context menu as a right click does (the Test Settings entries are rebuilt then).
+		/// </summary>
+		public void OpenMenu()
+		{
+			var menu = Field<ContextMenuStrip>("contextMenuStrip");
+			menu.Show(Point.Empty);
+			menu.Close();
+		}
+
+		/// <summary>
+		/// Runs act on the first shown form of type T once it opens (a modal dialog included), from a
+		/// timer of this thread; the returned list holds the forms handled.
+		/// </summary>
+		public static List<T> WhenShown<T>(Action<T> act) where T : Form
+		{
+			var handled = new List<T>();
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (sender, e) =>
+			{
+				var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+				if (form != null)
+				{
+					timer.Stop();
+					handled.Add(form);
+					act(form);
+				}
+			};
+			timer.Start();
+			return handled;
+		}
+
+		/// <summary>
+		/// Waits with this thread's messages pumped (the form's Invoke calls land here).
+		/// </summary>
+		public static bool Pump(Func<bool> condition, int milliseconds = 15000)
+		{
+			for (int waited = 0; !condition(); waited += 20)
+			{
+				if (waited >= milliseconds)
+					return false;
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			return true;
+		}
+
+		public void Dispose()
+		{
+			messageTimer.Dispose();
+			try
+			{
+				if (Form != null && !Form.IsDisposed)
+					Form.Dispose();
+			}
+			finally
+			{
+				StompClient.ParentForm = parentForm;
+				Cloud.Dispose();
+			}
+		}
+	}
+
+	public class TrayStartTests
+	{
+		[Fact]
+		public void LocalStartOpensTheSavedConnectionsListenersLinksToTheCloudAndTurnsTheIconGreen()
+		{
+			string folder = PortSetup.NewFolder();
+			using (var tcp = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var http = new PortSetup(PortSetup.BatchFile(folder), "HTTP"))
+			using (var tray = new Tray())
+			{
+				try
+				{
+					tray.Start();
+
+					Assert.Empty(tray.Messages);
+					Assert.True(StompClient.Instance.IsConnected);
+					Assert.NotNull(tray.Cloud.Dmsi);
+					Assert.True(tray.IconIsGreen);
+					using (var client = new XmlSocketClient(tcp.Port))
+						Assert.Equal("OK", (string)client.Request("getdmscapabilities").Attribute("status"));
+					using (var web = new WebClient())
+						Assert.Contains("DMSi is configured correctly", web.DownloadString($"http://127.0.0.1:{http.Port}/TestDMSi"));
+				}
+				finally
+				{
+					PortSetup.DeleteFolder(folder);
+				}
+			}
+		}
+
+		[Fact]
+		public void WithNoSavedConnectionTheSettingsOpenAtStart()
+		{
+			var saved = ConnectionSettings.Instance.Connections.ToList();
+			ConnectionSettings.Instance.Connections.Clear();
+			try
+			{
+				using (var tray = new Tray())
+				{
+					var settings = Tray.WhenShown<IntegrationPreferencesForm>(form => form.Close());
+
+					tray.Start();
+
+					Assert.Single(settings);
+				}
+			}
+			finally
+			{
+				ConnectionSettings.Instance.Connections.AddRange(saved);
+			}
+		}
+	}
+
+	public class TrayMenuTests
+	{
+		[Fact]
+		public void SettingsCompanyAccountsAndAboutOpenTheirWindows()
+		{
+			string folder = PortSetup.NewFolder();
+			using (var tcp = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var tray = new Tray())
+			{
+				try
+				{
+					tray.Start();
+
+					var settings = Tray.WhenShown<IntegrationPreferencesForm>(form => form.Close());
+					tray.Item("showSettingsToolStripMenuItem").PerformClick();
+					Assert.Single(settings);
+
+					tray.Item("companyAccountsToolStripMenuItem").PerformClick();
+					var accounts = CompanyAccountsForm.CurrentInstance;
+					Assert.True(accounts.Visible);
+					var list = (ListView)accounts.Controls["listViewCompanies"];
+					Assert.Contains(list.Items.Cast<ListViewItem>(), item => item.SubItems[1].Text == CloudFixture.CompanyTopic && item.Text == CloudFixture.CompanyName);
+					accounts.Close();
+					Assert.NotSame(accounts, CompanyAccountsForm.CurrentInstance);
+
+					string aboutText = null;
+					var about = Tray.WhenShown<About>(form =>
+					{
+						aboutText = form.Controls["labelDetails"].Text;
+						form.Close();
+					});
+					tray.Item("toolStripMenuItemAbout").PerformClick();
+					Assert.Single(about);
+					Assert.StartsWith("RenneLia\r\n", aboutText);
+				}
+				finally
+				{
+					PortSetup.DeleteFolder(folder);
+				}
+			}
+		}
+
+		[Fact]
+		public void TestSettingsOnASavedBatchFileConnectionWritesTheSampleOrderToItsFile()
+		{
+			string folder = PortSetup.NewFolder();
+			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var tray = new Tray())
+			{
+				try
+				{
+					tray.Start();
+					tray.OpenMenu();
+					var test = tray.Item("toolStripMenuItemTestOrder");
+					var item = test.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == setup.Connection.Name);
+					Assert.True(item.Enabled);
+
+					item.PerformClick();
+
+					// The sample order's one part, its number replaced by the franchise's example.
+					string franchise = tray.Field<IntegrationViewManager>("mainIntegrationViewManager").FranchiseCode;
+					string example = FieldDisplay.GetFieldExample(Belrera.DMSIntegration.Core.AddField.FieldType.PartNumber, franchise);
+					Assert.Equal(example + "\n", setup.TransferredFile);
+				}
+				finally
+				{
+					PortSetup.DeleteFolder(folder);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A connection in use by a cloud client app is listed under its name; an MMP one transfers as it
+		/// is, logged on to its DMS.
+		/// </summary>
+		[Fact]
+		public void TestSettingsOnAnMmpConnectionInUseSendsTheSampleOrderToTheDmsPeer()
+		{
+			using (var link = new MmpLink(DmsConnectionTypes.MmpConnectToServer))
+			using (var tray = new Tray())
+			{
+				string id = link.Settings.UniqueId;
+				link.Settings.ConnectionSettings[0].IsDefault = true;
+				var mapping = new PortsMapping();
+				mapping.Add(Products.MicrocatEPCToyota, "jo", PortSetup.FreePort().ToString(), id, "WS", "127.0.0.1", ClientConfig.key.ToString());
+				mapping.Save();
+				try
+				{
+					tray.Start();
+					using (var remote = new RemoteClient())
+					{
+						remote.SendDmsiMessage(id, "<dmsimessage type='connect' version='1.4' number='1'/>");
+						Assert.Equal("OK", (string)XElement.Parse((string)remote.Receive().body["content"]).Attribute("status"));
+						remote.SendDmsiMessage(id, "<dmsimessage type='logon' version='1.4' number='2'><username>bob</username><password>pw</password></dmsimessage>");
+						Assert.Equal("OK", (string)XElement.Parse((string)remote.Receive().body["content"]).Attribute("status"));
+
+						tray.OpenMenu();
+						var item = tray.Item("toolStripMenuItemTestOrder").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == link.Settings.Name);
+						Assert.True(item.Enabled);
+						item.PerformClick();
+
+						MmpLink.Wait(() => link.Dms.Last("ORDER_TRA") != null);
+
+						// The app lets its DMS go before the peer stops, and its state change (sent a second after the
+						// last) reaches the client while the link is up.
+						remote.SendDmsiMessage(id, "<dmsimessage type='logoff' version='1.4' number='3'/>");
+						Assert.Equal("OK", (string)XElement.Parse((string)remote.Receive().body["content"]).Attribute("status"));
+						remote.SendDmsiMessage(id, "<dmsimessage type='disconnect' version='1.4' number='4'/>");
+						Assert.Equal("OK", (string)XElement.Parse((string)remote.Receive().body["content"]).Attribute("status"));
+						Assert.Equal("stateupdate", (string)XElement.Parse((string)remote.Receive().body["content"]).Attribute("type"));
+					}
+				}
+				finally
+				{
+					mapping.Remove(id);
+					mapping.Save();
+				}
+			}
+		}
+
+		[Fact]
+		public void LogOutDropsTheCloudLinkAndLogInAsksForTheLoginOnTheMenusThread()
+		{
+			string folder = PortSetup.NewFolder();
+			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var tray = new Tray())
+			{
+				try
+				{
+					tray.Start();
+					tray.OpenMenu();
+					Assert.True(tray.Item("logOutToolStripMenuItem").Enabled);
+
+					tray.Item("logOutToolStripMenuItem").PerformClick();
+
+					Assert.False(StompClient.Instance.IsConnected);
+					Assert.Null(ApplicationConfigSettings.ZENNETRAToken);
+					Assert.True(Tray.Pump(() => !tray.IconIsGreen));
+					tray.OpenMenu();
+					Assert.True(tray.Item("logInToolStripMenuItem").Enabled);
+
+					// Log In waits for the user (no auto-login): here the saved details are sent with OK.
+					bool onMenusThread = false;
+					var login = Tray.WhenShown<ZENNETRALoginForm>(form =>
+					{
+						onMenusThread = !form.InvokeRequired;
+						form.AcceptButton.PerformClick();
+					});
+					tray.Item("logInToolStripMenuItem").PerformClick();
+
+					Assert.True(Tray.Pump(() => StompClient.Instance.IsConnected && tray.IconIsGreen));
+					Assert.Single(login);
+					Assert.True(onMenusThread);
+				}
+				finally
+				{
+					PortSetup.DeleteFolder(folder);
+				}
+			}
+		}
+
+		[Fact]
+		public void ALoginRefusedShowsItsMessageAndKeepsTheDialogOpen()
+		{
+			string folder = PortSetup.NewFolder();
+			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "WS"))
+			using (var tray = new Tray())
+			{
+				try
+				{
+					StompConfig.ZENNETRAPassword = "wrong";
+					string message = null;
+					bool stayedOpen = false;
+					var login = Tray.WhenShown<ZENNETRALoginForm>(form =>
+					{
+						Tray.Pump(() => form.Controls["labelMessage"].Text.Length > 0);
+						message = form.Controls["labelMessage"].Text;
+						stayedOpen = form.Visible;
+						form.Close();
+					});
+
+					tray.Start();
+
+					Assert.Single(login);
+					Assert.StartsWith("Invalid user name or password", message);
+					Assert.True(stayedOpen);
+					Assert.False(StompClient.Instance.IsConnected);
+				}
+				finally
+				{
+					PortSetup.DeleteFolder(folder);
+				}
+			}
+		}
+
+		[Fact]
+		public void ExitClosesTheListenersAndEndsTheMessageLoop()
+		{
+			string folder = PortSetup.NewFolder();
+			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var tray = new Tray())
+			{
+				try
+				{
+					var form = new MainForm(new List<string>(), false);
+					tray.Form = form;
+					var timer = new System.Windows.Forms.Timer { Interval = 200 };
+					timer.Tick += (sender, e) =>
+					{
+						timer.Stop();
+						tray.Item("exitToolStripMenuItem").PerformClick();
+					};
+					timer.Start();
+
+					Application.Run(form);
+
+					Assert.True(form.IsDisposed);
+					Assert.False(StompClient.Instance.IsConnected);
+					Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", setup.Port).Dispose());
+				}
+				finally
+				{
+					PortSetup.DeleteFolder(folder);
+				}
+			}
+		}
+	}
+
+	public class TrayClientModeTests
+	{
+		[Fact]
+		public void TheServiceStateFileSetsIconAndMenuAndStartStopFailIntoTheirPathWithoutAServiceManager()
+		{
+			string ragFile = Path.Combine(Path.GetDirectoryName(StompConfig.ConfigFilePath), "servicestate.rag");
+			File.Delete(ragFile);
+			using (var tray = new Tray())
+			{
+				tray.Start(connectToDmSiService: true);
+				var start = tray.Item("startToolStripMenuItem");
+				var stop = tray.Item("stopToolStripMenuItem");
+
+				Assert.True(tray.Field<ContextMenuStrip>("contextMenuStrip").Enabled);
+				Assert.False(tray.Item("logInToolStripMenuItem").Available);
+				Assert.True(start.Available && stop.Available && tray.Item("refreshToolStripMenuItem").Available);
+				// No state file yet: Amber, so Start is offered.
+				Assert.True(start.Enabled);
+				Assert.False(stop.Enabled);
+
+				new RAGState(ragFile).Write(RAGState.State.Green);
+				Assert.True(Tray.Pump(() => stop.Enabled && !start.Enabled && tray.IconIsGreen));
+
+				// Mono has no service manager: the request fails, is logged, and the item waits for the state file.
+				stop.PerformClick();
+				Assert.False(stop.Enabled);
+
+				new RAGState(ragFile).Write(RAGState.State.Red);
+				Assert.True(Tray.Pump(() => start.Enabled && !stop.Enabled && !tray.IconIsGreen));
+
+				start.PerformClick();
+				Assert.False(start.Enabled);
+			}
+			File.Delete(ragFile);
+		}
+	}
+}
