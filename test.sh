@@ -15,6 +15,8 @@ export MONO_IOMAP=all
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)
 # Each test folder (namespace) runs in a mono process of its own: Mono's WinForms does not share
 # one process between the window threads of different parts well. Arguments (xunit filters) run once.
+# Mono now and then hangs unloading the tests' AppDomain after the last test: such a run is timed out
+# and made again.
 dll=tests/RenneLia.Tests/bin/Release/net48/RenneLia.Tests.dll
 out=tests/RenneLia.Tests/bin/results
 rm -rf "$out" && mkdir -p "$out"
@@ -26,7 +28,15 @@ fi
 status=0
 for group in "${groups[@]}"; do
 	if [ "$group" = all ]; then filter=("$@"); else filter=(-namespace "RenneLia.Tests.$group"); fi
-	xvfb-run -a mono "$runner/xunit.console.exe" "$dll" -noshadow -parallel none -xml "$out/$group.xml" "${filter[@]}" || status=1
+	for attempt in 1 2 3; do
+		rm -f "$out/$group.xml"
+		rm -rf "$(dirname "$dll")/data"   # the settings folders of the tests (App.config)
+		rc=0
+		timeout -k 10 300 xvfb-run -a mono "$runner/xunit.console.exe" "$dll" -noshadow -parallel none -xml "$out/$group.xml" "${filter[@]}" || rc=$?
+		[ $rc -eq 124 ] || [ $rc -eq 137 ] || break
+		echo "($group: the runner did not end; running it again)"
+	done
+	[ $rc -eq 0 ] || status=1
 done
 sum() { cat "$out"/*.xml 2>/dev/null | grep -o "<assembly [^>]*" | grep -o " $1=\"[0-9]*\"" | tr -dc '0-9\n' | awk '{n+=$1} END {print n+0}'; }
 echo "tests: $(sum passed) passed, $(sum failed) failed, $(sum skipped) skipped"

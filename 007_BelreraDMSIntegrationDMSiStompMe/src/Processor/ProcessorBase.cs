@@ -102,7 +102,8 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Processor
                 [StompMessageDefinitions.ContentEncodingField] = ContentEncoding,
             };
 
-            var message = StompClient.Instance.Session.CreateBytesMessage(Encoding.UTF8.GetBytes(body.ToString(Formatting.None)));
+            // Made without the session: while the link is down, StompSender queues it until it is back.
+            var message = new global::Stomp.Net.Stomp.Commands.BytesMessage { Content = Encoding.UTF8.GetBytes(body.ToString(Formatting.None)) };
             if (correlationId != null)
             {
                 message.Headers[CorrelationIdHeader] = correlationId;
