@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Data;
 using System.IO;
 
@@ -11,7 +10,7 @@ namespace Belrera.DMSIntegration.Data
 	/// </summary>
 	public partial class DmsConnection : DataSet, IUniqueConnectionId
 	{
-		private static DataSet schema;
+		private static DataSet schemaSet;
 
 		public DmsConnection()
 		{
@@ -55,47 +54,24 @@ namespace Belrera.DMSIntegration.Data
 			return (DmsConnection)base.Copy();
 		}
 
-		private static DataTable schemaTable(string tableName)
+		private static DataSet schema()
 		{
-			if (schema == null)
+			if (schemaSet == null)
 			{
 				DataSet loaded = new DataSet();
 				using (Stream stream = typeof(DmsConnection).Assembly.GetManifestResourceStream("Belrera.DMSIntegration.Data.DmsConnection.xsd"))
 				{
 					loaded.ReadXmlSchema(stream);
 				}
-				schema = loaded;
+				schemaSet = loaded;
 			}
-			return schema.Tables[tableName];
+			return schemaSet;
 		}
 
-		public class Table<TRow> : DataTable, IEnumerable where TRow : DataRow
+		public class Table<TRow> : TypedDataTable<TRow> where TRow : DataRow
 		{
-			protected Table(string tableName) : base(tableName)
+			protected Table(string tableName) : base(tableName, schema())
 			{
-				foreach (DataColumn column in schemaTable(tableName).Columns)
-				{
-					Columns.Add(new DataColumn(column.ColumnName, column.DataType) { DefaultValue = column.DefaultValue });
-				}
-			}
-
-			public int Count => Rows.Count;
-
-			public TRow this[int index] => (TRow)Rows[index];
-
-			public IEnumerator GetEnumerator()
-			{
-				return Rows.GetEnumerator();
-			}
-
-			protected override Type GetRowType()
-			{
-				return typeof(TRow);
-			}
-
-			protected TRow AddRow(params object[] values)
-			{
-				return (TRow)Rows.Add(values);
 			}
 		}
 

@@ -1,7 +1,7 @@
 using System;
-using System.Collections;
 using System.Data;
 using System.IO;
+using Belrera.DMSIntegration.Data;
 
 namespace MMPTest.Data
 {
@@ -12,7 +12,7 @@ namespace MMPTest.Data
 	/// </summary>
 	public class DmsData : DataSet
 	{
-		private static DataSet schema;
+		private static DataSet schemaSet;
 
 		public DmsData()
 		{
@@ -34,47 +34,24 @@ namespace MMPTest.Data
 		public ItemsDataTable Items => (ItemsDataTable)Tables["Items"];
 		public OrdersDataTable Orders => (OrdersDataTable)Tables["Orders"];
 
-		private static DataTable schemaTable(string tableName)
+		private static DataSet schema()
 		{
-			if (schema == null)
+			if (schemaSet == null)
 			{
 				DataSet loaded = new DataSet();
 				using (Stream stream = typeof(DmsData).Assembly.GetManifestResourceStream("MMPTest.Data.DmsData.xsd"))
 				{
 					loaded.ReadXmlSchema(stream);
 				}
-				schema = loaded;
+				schemaSet = loaded;
 			}
-			return schema.Tables[tableName];
+			return schemaSet;
 		}
 
-		public class Table<TRow> : DataTable, IEnumerable where TRow : DataRow
+		public class Table<TRow> : TypedDataTable<TRow> where TRow : DataRow
 		{
-			protected Table(string tableName) : base(tableName)
+			protected Table(string tableName) : base(tableName, schema())
 			{
-				DataTable source = schemaTable(tableName);
-				foreach (DataColumn column in source.Columns)
-				{
-					Columns.Add(new DataColumn(column.ColumnName, column.DataType) { DefaultValue = column.DefaultValue });
-				}
-				foreach (DataColumn column in source.PrimaryKey)
-				{
-					PrimaryKey = new[] { Columns[column.ColumnName] };
-				}
-			}
-
-			public int Count => Rows.Count;
-
-			public TRow this[int index] => (TRow)Rows[index];
-
-			public IEnumerator GetEnumerator()
-			{
-				return Rows.GetEnumerator();
-			}
-
-			protected override Type GetRowType()
-			{
-				return typeof(TRow);
 			}
 		}
 
