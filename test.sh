@@ -15,8 +15,8 @@ export MONO_IOMAP=all
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)
 # Each test folder (namespace) runs in a mono process of its own: Mono's WinForms does not share
 # one process between the window threads of different parts well. Arguments (xunit filters) run once.
-# Mono now and then hangs unloading the tests' AppDomain after the last test: such a run is timed out
-# and made again.
+# Mono now and then hangs unloading the tests' AppDomain after the last test, or its WinForms ends the
+# process from a window thread: a run that leaves no results is timed out or ended, and made again.
 dll=tests/RenneLia.Tests/bin/Release/net48/RenneLia.Tests.dll
 out=tests/RenneLia.Tests/bin/results
 rm -rf "$out" && mkdir -p "$out"
@@ -33,8 +33,8 @@ for group in "${groups[@]}"; do
 		rm -rf "$(dirname "$dll")/data"   # the settings folders of the tests (App.config)
 		rc=0
 		timeout -k 10 300 xvfb-run -a mono "$runner/xunit.console.exe" "$dll" -noshadow -parallel none -xml "$out/$group.xml" "${filter[@]}" || rc=$?
-		[ $rc -eq 124 ] || [ $rc -eq 137 ] || break
-		echo "($group: the runner did not end; running it again)"
+		[ -s "$out/$group.xml" ] && break
+		echo "($group: the runner ended without results, exit code $rc; running it again)"
 	done
 	[ $rc -eq 0 ] || status=1
 done

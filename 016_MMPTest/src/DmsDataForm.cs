@@ -28,7 +28,8 @@ namespace MMPTest
     {
       this.InitializeComponent();
 
-      // The list holds "street" and "postal", so index 0 selects "street". This keeps SelectedItem
+      // The list holds "postal" and "shipping", the address types the message handler reads, so
+      // index 0 selects "postal". This keeps SelectedItem
       // from being null when an address is added.
       this.comboBoxAddressType.SelectedIndex = 0;
 
@@ -778,8 +779,8 @@ namespace MMPTest
       comboBoxAddressType.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
       comboBoxAddressType.FormattingEnabled = true;
       comboBoxAddressType.Items.AddRange(new object[] {
-            "street",
-            "postal"});
+            "postal",
+            "shipping"});
       comboBoxAddressType.Location = new System.Drawing.Point(6, 96);
       comboBoxAddressType.Name = "comboBoxAddressType";
       comboBoxAddressType.Size = new System.Drawing.Size(127, 21);
