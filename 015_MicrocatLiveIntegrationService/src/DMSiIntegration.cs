@@ -113,7 +113,7 @@ namespace MicrocatLiveIntegrationService
 
             // Create the rag service state file
             ragState = new RAGState(Path.GetDirectoryName(StompConfig.ConfigFilePath), RAGStateFileName);
-            ragState.Write(RAGState.State.Red);
+            ragState.Write(StompClient.Instance.IsConnected ? RAGState.State.Green : RAGState.State.Red);
             ClientConfig.LoadKey();
             ConfigureStompClient();
             ConfigureAllLegacyListeners();

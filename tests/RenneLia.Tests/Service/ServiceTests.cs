@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Xml.Linq;
 using Belrera.DMSIntegration;
 using Belrera.DMSIntegration.Core;
@@ -255,6 +256,34 @@ namespace RenneLia.Tests.Service
 
 					cloud.Stop();
 					Assert.True(Dms.WaitFor(() => service.Rag == "Red", 30000), "RAG state " + service.Rag);
+				}
+			}
+			finally
+			{
+				cloud.Stop();
+			}
+		}
+
+		[Fact]
+		public void AReloadWhileTheCloudLinkIsUpLeavesTheRagFileGreen()
+		{
+			var cloud = newCloud();
+			int connects = 0;
+			cloud.Logged += line => { if (line.Contains("STOMP CONNECT")) Interlocked.Increment(ref connects); };
+			try
+			{
+				using (var service = new ServiceRun(cloud.Port))
+				{
+					service.Start();
+					// Signed in as the tray does; the service saves the refresh token its sign-in got in turn and links again.
+					service.SaveRefreshToken(cloud.Port);
+					Assert.True(Dms.WaitFor(() => connects == 2 && service.Rag == "Green", 30000), "RAG state " + service.Rag);
+
+					File.Delete(service.RagFile);
+					using (var client = new ControlClient(service.ControlPort))
+						Assert.Equal("RefreshCNN:", client.Request("RefreshCNN:<EOF>"));
+
+					Assert.True(Dms.WaitFor(() => service.Rag == "Green"), "RAG state " + service.Rag);
 				}
 			}
 			finally
