@@ -6,7 +6,7 @@ namespace Belrera.DMSIntegration.Core
 {
     /// <summary>
     /// Who this program is among the clients that share the connection, ports mapping and STOMP
-    /// settings. The client key is a GUID kept in the key file of the user's settings folder,
+    /// settings. The client key is a GUID kept in the key file of the shared settings folder,
     /// made on first use. The mode comes from the appSettings keys "IsService" (the Windows
     /// service), "ConnectToService" (the tray program drives the service instead of listening
     /// itself) and "IsAdmin" (may change the settings of every client key); each defaults to
@@ -53,7 +53,7 @@ namespace Belrera.DMSIntegration.Core
 
         public static string KeyFilePath
         {
-            get { return Path.Combine(Paths.BelreraUserApplicationData, KeyFileName); }
+            get { return Path.Combine(Paths.BelreraApplicationData, KeyFileName); }
         }
 
         /// <summary>

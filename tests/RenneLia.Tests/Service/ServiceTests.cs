@@ -62,8 +62,7 @@ namespace RenneLia.Tests.Service
 
 			// The service shares the client key of this process, so the refresh token is encrypted as it reads it.
 			Directory.CreateDirectory(AppData);
-			Directory.CreateDirectory(Path.Combine(Folder, "data", "user"));
-			File.WriteAllText(Path.Combine(Folder, "data", "user", "ClientKey.txt"), key);
+			File.WriteAllText(Path.Combine(AppData, "ClientKey.txt"), key);
 		}
 
 		public string AppData => Path.Combine(Folder, "data", "app");
