@@ -64,6 +64,8 @@ namespace Belrera.Common
 			string path = ApplicationConfigSettings.Instance[key];
 			if (!string.IsNullOrEmpty(path))
 			{
+				// A relative folder is taken from the program's folder.
+				path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
 				Directory.CreateDirectory(path);
 				return path;
 			}

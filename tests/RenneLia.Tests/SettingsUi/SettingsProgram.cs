@@ -30,20 +30,10 @@ namespace RenneLia.Tests.SettingsUi
 		public IntegrationViewManager Manager { get; }
 		public List<string> ActiveConnectionChanges { get; } = new List<string>();
 
-		public const string PresetName = "Dealer batch file";
-
 		/// <summary>
-		/// The installed presets folder of the franchise (CommonData/DMS Connection Presets/FEU), with
-		/// one preset; it must be there before PresetConnectionSettings first reads the folder.
+		/// The franchise's preset that the program ships (DMS Connection Presets/FEU).
 		/// </summary>
-		static SettingsProgram()
-		{
-			var folder = Path.Combine(CommonPaths.Data, "DMS Connection Presets", Franchise);
-			Directory.CreateDirectory(folder);
-			var preset = NewConnection(DmsConnectionTypes.BatchFileDelimited, PresetName);
-			preset.BatchFileSettings.AddBatchFileSettingsRow("preset.txt", Path.GetTempPath(), 28591, false, "", false);
-			preset.WriteXml(Path.Combine(folder, "batch.xml"));
-		}
+		public const string PresetName = "Batch file";
 
 		public SettingsProgram()
 		{
