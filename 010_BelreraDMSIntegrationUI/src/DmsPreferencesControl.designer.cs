@@ -109,7 +109,6 @@ namespace Belrera.DMSIntegration.UI
             this.groupBox2.Controls.Add(this.buttonExport);
             this.groupBox2.Controls.Add(this.buttonSettings);
             this.groupBox2.Location = new System.Drawing.Point(3, 3);
-            this.groupBox2.MaximumSize = new System.Drawing.Size(498, 437);
             this.groupBox2.Name = "groupBox2";
             this.groupBox2.Size = new System.Drawing.Size(498, 437);
             this.groupBox2.TabIndex = 17;
@@ -152,7 +151,6 @@ namespace Belrera.DMSIntegration.UI
             this.gridViewConnectionsList.EditMode = System.Windows.Forms.DataGridViewEditMode.EditProgrammatically;
             this.gridViewConnectionsList.EnableHeadersVisualStyles = false;
             this.gridViewConnectionsList.Location = new System.Drawing.Point(6, 40);
-            this.gridViewConnectionsList.MaximumSize = new System.Drawing.Size(486, 362);
             this.gridViewConnectionsList.MultiSelect = false;
             this.gridViewConnectionsList.Name = "gridViewConnectionsList";
             this.gridViewConnectionsList.ReadOnly = true;

@@ -50,7 +50,6 @@ namespace Belrera.DMSIntegration.UI
 			//
 			this.dmsPreferencesControl.Location = new System.Drawing.Point(6, 6);
 			this.dmsPreferencesControl.Name = "dmsPreferencesControl";
-			this.dmsPreferencesControl.Size = new System.Drawing.Size(504, 445);
 			this.dmsPreferencesControl.TabIndex = 0;
 			//
 			// buttonClose
@@ -63,6 +62,8 @@ namespace Belrera.DMSIntegration.UI
 			//
 			// IntegrationPreferencesForm
 			//
+			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+			this.AutoScaleMode = AutoScaleMode.Font;
 			this.AcceptButton = this.buttonClose;
 			this.CancelButton = this.buttonClose;
 			this.ClientSize = new System.Drawing.Size(516, 488);

@@ -46,6 +46,7 @@ namespace RenneLia.Tests.SettingsUi
 			{
 				Ui.Run(() => program.Settings(settings =>
 				{
+					Assert.All(Ui.All(settings).OfType<Button>(), b => Assert.True(b.Parent.ClientRectangle.Contains(b.Bounds), b.Name + " is out of sight"));
 					SettingsProgram.AddWithWizard(settings, 16101, DmsConnectionTypes.BatchFileDelimited, wizard =>
 					{
 						var details = (BatchFileSettingsControl)wizard.ConnectionDetailsView;
