@@ -454,9 +454,11 @@ namespace Belrera.DMSIntegration.UI
                 // DataGridView raises a Selected state change for the row losing selection as well
                 // as the row gaining it. Moving the selection therefore raises
                 // SelectedConnectionChanged twice.
-                if (e.StateChanged == DataGridViewElementStates.Selected)
+                if ((e.StateChanged & DataGridViewElementStates.Selected) != 0)
                 {
-                    SelectedConnectionChanged(sender, e);
+                    // Passed on once the grid is done: Mono's grid raises this with the row's
+                    // whole state and before SelectedRows holds the row.
+                    BeginInvoke(SelectedConnectionChanged, sender, e);
                 }
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Belrera.Common;
 using Belrera.DMSIntegration;
@@ -132,18 +131,13 @@ namespace RenneLia.Tests.SettingsUi
 		}
 
 		/// <summary>
-		/// Selects the row as a click does. Mono's DataGridView raises RowStateChanged before it
-		/// updates SelectedRows, and with the row's whole state rather than the Selected flag, so the
-		/// list's handler is then given the Selected change as .NET's grid gives it.
+		/// Selects the row as a click does, and lets the window handle it.
 		/// </summary>
 		public static void Select(IntegrationPreferencesForm settings, string uniqueId)
 		{
-			var grid = Grid(settings);
-			var row = Row(settings, uniqueId);
-			grid.ClearSelection();
-			row.Selected = true;
-			typeof(DmsPreferencesControl).GetMethod("gridViewConnectionsList_RowStateChanged", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(Ui.Find<DmsPreferencesControl>(settings, "dmsPreferencesControl"), new object[] { grid, new DataGridViewRowStateChangedEventArgs(row, DataGridViewElementStates.Selected) });
+			Grid(settings).ClearSelection();
+			Row(settings, uniqueId).Selected = true;
+			Application.DoEvents();
 		}
 
 		#endregion
