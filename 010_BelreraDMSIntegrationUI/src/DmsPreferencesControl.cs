@@ -363,7 +363,11 @@ namespace Belrera.DMSIntegration.UI
             // Inactive connections get an empty Status cell, and the column styles the localised
             // "Running" text in bold green.
             string active = isActive ? LexiconDescriptionAttribute.GetLexiconizedDescription(LexiconText.Running) : "";
-            gridViewConnectionsList.Rows.Add(new object[] { active, protocole, port, name, ID, connection, clientKey });
+            // The row holds its values before it is added, so RowsAdded can read them (Mono's
+            // Rows.Add(values) fills the cells only after raising it).
+            DataGridViewRow row = new DataGridViewRow();
+            row.CreateCells(gridViewConnectionsList, active, protocole, port, name, ID, connection, clientKey);
+            gridViewConnectionsList.Rows.Add(row);
             // Port is a text column, so this sort is by string. For example, "10000" sorts before
             // "8080". ConnectionListEdit does not sort again, so a changed port keeps its place
             // until the next add.

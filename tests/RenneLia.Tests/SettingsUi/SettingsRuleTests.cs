@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Belrera.Common;
 using Belrera.Common.UI;
@@ -266,6 +268,48 @@ namespace RenneLia.Tests.SettingsUi
 					Assert.Equal(("WS", ""), (mapping.protocol, mapping.listeningPort));
 					Assert.Equal("", program.ActiveConnectionChanges.Last());
 				}));
+			}
+		}
+
+		/// <summary>
+		/// With ConnectToService (the tray drives the service), Superservice Menus' SSM file preset is
+		/// added and renamed, and Settings opens again listing it.
+		/// </summary>
+		[Fact]
+		public void ServiceClientAddsAndEditsAConnectionAndReopensSettings()
+		{
+			var appSettings = (NameValueCollection)typeof(ApplicationConfigSettings).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ApplicationConfigSettings.Instance);
+			appSettings["ConnectToService"] = "true";
+			try
+			{
+				using (var program = new SettingsProgram())
+				{
+					Ui.Run(() => program.Settings(settings =>
+					{
+						Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+						{
+							SettingsProgram.FillConnectionSettings(form, 16196);
+							Ui.Find<ComboBox>(form, "comboBoxFranchise").SelectedItem = Products.SuperserviceMenusAllFranchises;
+							var presets = Ui.Find<ComboBox>(form, "comboBoxPreconfiguredConnections");
+							presets.SelectedItem = presets.Items.Cast<DmsPreferencesPresenter.ConnectionBinder>().Single(p => p.Name == "SSM file");
+							Ui.Click(form, "buttonOK");
+						});
+						var ssm = program.Added().Single();
+						Assert.Equal(DmsConnectionTypes.SsmFileTransfer, SettingsProgram.Saved(ssm.UniqueId).GetConnectionType());
+						SettingsProgram.Select(settings, ssm.UniqueId);
+						Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
+						{
+							Ui.Find<TextBox>(form, "textBoxConnectionName").Text = "Menus";
+							Ui.Click(form, "buttonOK");
+						});
+						Assert.Equal("Menus", SettingsProgram.Saved(ssm.UniqueId).Name);
+					}));
+					Ui.Run(() => program.Settings(settings => Assert.NotNull(SettingsProgram.Row(settings, program.Added().Single().UniqueId))));
+				}
+			}
+			finally
+			{
+				appSettings.Remove("ConnectToService");
 			}
 		}
 
