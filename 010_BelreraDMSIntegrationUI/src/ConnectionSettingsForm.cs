@@ -144,7 +144,13 @@ namespace Belrera.DMSIntegration.UI
 				if (item.franchise != null && this.comboBoxFranchise.Items.Contains(item.franchise))
 					this.comboBoxFranchise.SelectedItem = item.franchise;
 				else
+				{
 					this.comboBoxFranchise.SelectedIndex = -1;
+					// No franchise, no presets (those of the last one chosen would be added without one).
+					this.comboBoxPreconfiguredConnections.Items.Clear();
+				}
+				// Add New and Import name the new connection after the franchise, so they need one.
+				this.buttonAddNew.Enabled = this.buttonImport.Enabled = this.comboBoxFranchise.SelectedIndex >= 0;
 				this.textBoxMicrocatUser.Text = item.name ?? string.Empty;
 				this.comboBoxProtocol.SelectedItem = SupportedProtocols.From(item.protocol);
 				decimal port;
@@ -184,6 +190,7 @@ namespace Belrera.DMSIntegration.UI
 		{
 			if (loading)
 				return;
+			this.buttonAddNew.Enabled = this.buttonImport.Enabled = this.comboBoxFranchise.SelectedIndex >= 0;
 			// The presenter casts the sender to ComboBox and refills the preconfigured list.
 			owner.connectionSettings_FranchiseChanged(this.comboBoxFranchise, e);
 			this.comboBoxPreconfiguredConnections.Enabled = this.comboBoxPreconfiguredConnections.Items.Count > 0;

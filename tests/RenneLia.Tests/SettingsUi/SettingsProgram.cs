@@ -162,6 +162,7 @@ namespace RenneLia.Tests.SettingsUi
 		{
 			Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 			{
+				Assert.False(Ui.Find<Button>(form, "buttonAddNew").Enabled, "Add New acts without a franchise");
 				FillConnectionSettings(form, port);
 				Ui.WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
 				{
