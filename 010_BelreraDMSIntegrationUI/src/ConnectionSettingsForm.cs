@@ -413,6 +413,8 @@ namespace Belrera.DMSIntegration.UI
 			//
 			// ConnectionSettingsForm
 			//
+			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+			this.AutoScaleMode = AutoScaleMode.Font;
 			this.AcceptButton = this.buttonOK;
 			this.CancelButton = this.buttonCancel;
 			this.ClientSize = new System.Drawing.Size(480, 254);
