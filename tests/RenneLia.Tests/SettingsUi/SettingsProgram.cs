@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Belrera.Common;
 using Belrera.DMSIntegration;
@@ -30,20 +29,10 @@ namespace RenneLia.Tests.SettingsUi
 		public IntegrationViewManager Manager { get; }
 		public List<string> ActiveConnectionChanges { get; } = new List<string>();
 
-		public const string PresetName = "Dealer batch file";
-
 		/// <summary>
-		/// The installed presets folder of the franchise (CommonData/DMS Connection Presets/FEU), with
-		/// one preset; it must be there before PresetConnectionSettings first reads the folder.
+		/// The franchise's preset that the program ships (DMS Connection Presets/FEU).
 		/// </summary>
-		static SettingsProgram()
-		{
-			var folder = Path.Combine(CommonPaths.Data, "DMS Connection Presets", Franchise);
-			Directory.CreateDirectory(folder);
-			var preset = NewConnection(DmsConnectionTypes.BatchFileDelimited, PresetName);
-			preset.BatchFileSettings.AddBatchFileSettingsRow("preset.txt", Path.GetTempPath(), 28591, false, "", false);
-			preset.WriteXml(Path.Combine(folder, "batch.xml"));
-		}
+		public const string PresetName = "Batch file";
 
 		public SettingsProgram()
 		{
@@ -142,18 +131,13 @@ namespace RenneLia.Tests.SettingsUi
 		}
 
 		/// <summary>
-		/// Selects the row as a click does. Mono's DataGridView raises RowStateChanged before it
-		/// updates SelectedRows, and with the row's whole state rather than the Selected flag, so the
-		/// list's handler is then given the Selected change as .NET's grid gives it.
+		/// Selects the row as a click does, and lets the window handle it.
 		/// </summary>
 		public static void Select(IntegrationPreferencesForm settings, string uniqueId)
 		{
-			var grid = Grid(settings);
-			var row = Row(settings, uniqueId);
-			grid.ClearSelection();
-			row.Selected = true;
-			typeof(DmsPreferencesControl).GetMethod("gridViewConnectionsList_RowStateChanged", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(Ui.Find<DmsPreferencesControl>(settings, "dmsPreferencesControl"), new object[] { grid, new DataGridViewRowStateChangedEventArgs(row, DataGridViewElementStates.Selected) });
+			Grid(settings).ClearSelection();
+			Row(settings, uniqueId).Selected = true;
+			Application.DoEvents();
 		}
 
 		#endregion
@@ -178,6 +162,7 @@ namespace RenneLia.Tests.SettingsUi
 		{
 			Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 			{
+				Assert.False(Ui.Find<Button>(form, "buttonAddNew").Enabled, "Add New acts without a franchise");
 				FillConnectionSettings(form, port);
 				Ui.WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
 				{
