@@ -56,7 +56,7 @@ namespace Belrera.DMSIntegration.UI
 		public IntegrationViewManager(Form owner, PortsMapping portsMapping)
 		{
 			this.mainForm = owner;
-			this._dmsManager = new DmsManager(this, true);
+			this._dmsManager = new DmsManager(this);
 			this._portsMapping = portsMapping;
 			this._advancedPreferences = new AdvancedPreferences();
 		}

@@ -632,6 +632,7 @@ namespace MicrocatLIVEIntegration
           }
           else
           {
+            mainIntegrationViewManager.DmsManager.SetActiveConnectionToDefault();
             server = new OrderSocketServer(int.Parse(port), mainIntegrationViewManager.DmsManager);
           }
           server.PreloadConnections(2);

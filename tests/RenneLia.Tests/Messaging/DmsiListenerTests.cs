@@ -15,8 +15,6 @@ using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.DMSiHTTPMessaging;
 using Belrera.DMSIntegration.DMSiMessaging;
 using Belrera.DMSIntegration.MMP;
-using Belrera.DMSIntegration.OrderMessaging;
-using Belrera.DMSIntegration.UI;
 using RenneLia.Tests.Core;
 using RenneLia.Tests.Mmp;
 using Xunit;
@@ -354,40 +352,6 @@ namespace RenneLia.Tests.Messaging
 				client.Send($"<dmsimessage type='userrequest' version='1.4' number='{asked.Attribute("number").Value}' status='OK'><answer>No</answer></dmsimessage>");
 				Assert.Equal("No", DmsPeer.Str(answer.Result, "userresponse"));
 			});
-		}
-	}
-
-	public class OrderSocketServerTests
-	{
-		[Fact]
-		public void AnOrderIsTransferredToTheDmsAndAnsweredOk()
-		{
-			string folder = PortSetup.NewFolder();
-			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
-			{
-				// As the tray program does without DMSi: its one DMS manager, on the connection, serves the port.
-				var view = new IntegrationView(setup.Form, 0) { FranchiseCode = "TMC" };
-				view.DmsManager.SetActiveConnection(setup.Connection.UniqueId);
-				var server = new OrderSocketServer(setup.Port, view.DmsManager);
-				try
-				{
-					using (var client = new XmlSocketClient(setup.Port))
-					{
-						client.Send("<policy-file-request/>");
-						Assert.Contains("<allow-access-from domain=\"*\" to-ports=\"*\"/>", client.Receive());
-
-						client.Send(Dms.OrderXml);
-						Assert.Equal("<ok />", client.Receive());
-						Assert.Equal("F2WY 1007-A\nP2\n", setup.TransferredFile);
-					}
-				}
-				finally
-				{
-					server.Stop();
-					view.DmsManager.SetActiveConnection(null);
-					PortSetup.DeleteFolder(folder);
-				}
-			}
 		}
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -16,6 +17,7 @@ using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.DMSiStompMessaging;
 using Belrera.DMSIntegration.UI;
 using RenneLia.Tests.Cloud;
+using RenneLia.Tests.Core;
 using MicrocatLIVEIntegration;
 using CloudFixture = RenneLia.Tests.Cloud.Cloud;
 using RenneLia.Tests.Messaging;
@@ -171,6 +173,40 @@ namespace RenneLia.Tests.Tray
 				}
 				finally
 				{
+					PortSetup.DeleteFolder(folder);
+				}
+			}
+		}
+
+		[Fact]
+		public void WithoutDmsiOrdersOnTheOrderSocketAreTransferredToTheDefaultConnection()
+		{
+			string folder = PortSetup.NewFolder();
+			// The setting as Mono's configuration holds it (ConfigurationManager.AppSettings is a read-only copy).
+			var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			var appSettings = ((Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system)).AppSettings.Settings;
+			appSettings.Add("DMSiEnabled", "false");
+			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var tray = new Tray())
+			{
+				try
+				{
+					tray.Start();
+					using (var client = new XmlSocketClient(setup.Port))
+					{
+						client.Send("<policy-file-request/>");
+						Assert.Contains("<allow-access-from domain=\"*\" to-ports=\"*\"/>", client.Receive());
+						client.Send(Dms.OrderXml);
+						Assert.Equal("<ok />", client.Receive());
+						Assert.Equal("F2WY 1007-A\nP2\n", setup.TransferredFile);
+						client.Send(Dms.OrderXml.Replace("F2WY 1007-A", "K9"));
+						Assert.Equal("<ok />", client.Receive());
+						Assert.Equal("K9\nP2\n", setup.TransferredFile);
+					}
+				}
+				finally
+				{
+					appSettings.Remove("DMSiEnabled");
 					PortSetup.DeleteFolder(folder);
 				}
 			}
