@@ -97,6 +97,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
                             return malformed(messageType, messageNumber, version, "The message holds no order.");
                         // Order.Create reads the order from its own document root (/order/...).
                         Order order = Order.Create(orderElement.OuterXml.StringToNavigator(), dmsMessageHandler.IntegrationView.FranchiseCode);
+                        order.SessionId = childValue(message, "sessionid");
                         return createResponse(messageType, messageNumber, version, dmsMessageHandler.Transfer(order));
 
                     case DMSiMessageTypes.FinaliseOrderMessageType:

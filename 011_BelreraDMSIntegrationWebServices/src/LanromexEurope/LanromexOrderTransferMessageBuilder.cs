@@ -63,6 +63,7 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
                 { OrderItemType.RateTimeLabour, _LabourItem },
                 { OrderItemType.TimeCategoryLabour, _LabourItem },
                 { OrderItemType.Menu, _MenuItem },
+                { OrderItemType.Part, _PartItem },
                 { OrderItemType.TradeItem, _PartItem },
                 { OrderItemType.MerchandiseItem, _PartItem },
                 { OrderItemType.CollectionItem, _PartItem },

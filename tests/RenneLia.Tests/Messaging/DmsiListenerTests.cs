@@ -155,10 +155,10 @@ namespace RenneLia.Tests.Messaging
 
 		static string status(XElement reply) => (string)reply.Attribute("status");
 
-		static void withServer(Action<PortSetup, XmlSocketClient> test)
+		internal static void withServer(Action<PortSetup, XmlSocketClient> test, DmsConnection connection = null)
 		{
 			string folder = PortSetup.NewFolder();
-			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var setup = new PortSetup(connection ?? PortSetup.BatchFile(folder), "TCP"))
 			{
 				var server = new DMSiSocketServer(setup.Port, setup.Form);
 				try

@@ -14,6 +14,8 @@ using Belrera.DMSIntegration.WebServices;
 using ProviderSettings = Belrera.DMSIntegration.Data.ProviderSettings;
 using DealerTrackServer;
 using FcsdEServer;
+using RenneLia.Tests.Core;
+using RenneLia.Tests.Messaging;
 using Xunit;
 
 namespace RenneLia.Tests.WebServices
@@ -134,6 +136,23 @@ namespace RenneLia.Tests.WebServices
 				Assert.Equal(IntegrationReturnCodes.Success, connection.LogOff(session, "PARTS1", "").Code);
 				Assert.False(connection.State.IsLoggedOn);
 				Assert.Equal(new[] { "connect", "login", "getCustomerData", "getCurrentDMSSessionData", "getItemsData", "transferOrder", "logout" }, server.Operations);
+			}
+		}
+
+		[Fact]
+		public void AnOrderSentAsADmsiMessageIsTransferredInTheSessionOfTheLogOn()
+		{
+			using (var server = new FcsdEService(WebServiceConnections.FreePort()))
+			{
+				server.Start();
+				DmsiSocketServerTests.withServer((setup, client) =>
+				{
+					var logOn = client.Request("logon", "<username>PARTS1</username><password />");
+					string session = logOn.Descendants("XMLContent").Single().Value;
+					var transfer = client.Request("ordertransfer", $"<sessionid>{session}</sessionid>" + Dms.OrderXml.Replace("A100", "100234"));
+					// The stand-in takes the order only in a session it opened, for an account on file and with items.
+					Assert.Equal("OK", (string)transfer.Attribute("status"));
+				}, WebServiceConnections.Settings("FCSD-E", "FO", ("Url", server.Url)));
 			}
 		}
 
