@@ -75,7 +75,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
 
                     case DMSiMessageTypes.ConnectMessageType:
                         string connectionId = childValue(message, "connectionid");
-                        if (connectionId.Length > 0)
+                        if (!string.IsNullOrEmpty(connectionId))
                             dmsMessageHandler.SetActiveConnection(connectionId);
                         return createResponse(messageType, messageNumber, version, dmsMessageHandler.Connect());
 
@@ -102,7 +102,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
 
                     case DMSiMessageTypes.FinaliseOrderMessageType:
                         string finalise = childValue(message, "finalise");
-                        return createResponse(messageType, messageNumber, version, dmsMessageHandler.Finalise(finalise.Length == 0 || XmlConvert.ToBoolean(finalise)));
+                        return createResponse(messageType, messageNumber, version, dmsMessageHandler.Finalise(string.IsNullOrEmpty(finalise) || XmlConvert.ToBoolean(finalise)));
 
                     case DMSiMessageTypes.CustomerInquiryMessageType:
                         return createResponse(messageType, messageNumber, version,
@@ -323,6 +323,8 @@ namespace Belrera.DMSIntegration.DMSiMessaging
 
         protected XPathNavigator createResponse(string messageType, string messageNumber, string version, IntegrationResult result)
         {
+            // No result: the connection does not do the operation (a web service without a transfer connection).
+            result = result ?? new IntegrationResult(IntegrationReturnCodes.Error, "Not Supported", null);
             return createResponse(messageType, messageNumber, version, statusOf(result.Code), result.Description, null, null, result.Data);
         }
 
@@ -420,7 +422,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
 
         private static string childValue(XPathNavigator message, string name)
         {
-            return message.SelectSingleNode(name)?.Value ?? string.Empty;
+            return message.SelectSingleNode(name)?.Value;
         }
 
         private static bool isOK(string returnCode)

@@ -282,6 +282,21 @@ namespace RenneLia.Tests.WebServices
 		}
 
 		[Fact]
+		public void ANameSearchSentAsADmsiMessageFindsTheCustomersOfThatNameAndATransferIsNotSupported()
+		{
+			using (StartServer())
+			{
+				DmsiSocketServerTests.withServer((setup, client) =>
+				{
+					var customers = client.Request("customerinquiry", "<name>Smith</name>");
+					Assert.Equal(new[] { "1001", "1001", "1002" }, customers.Descendants("CustomerAccountNumber").Select(e => e.Value));
+					var transfer = client.Request("ordertransfer", Dms.OrderXml);
+					Assert.Equal(new[] { "Error", "Not Supported" }, new[] { (string)transfer.Attribute("status"), (string)transfer.Attribute("message") });
+				}, WebServiceConnections.Settings("DealerTrack", "FO", ("EnterpriseCode", "AA"), ("CompanyNumber", "1"), ("ServerName", "dt1")));
+			}
+		}
+
+		[Fact]
 		public void NoRowsErrorCodeGivesNoRowsFoundAndASingleNameIsRetriedAsFirstName()
 		{
 			using (var server = StartServer())
