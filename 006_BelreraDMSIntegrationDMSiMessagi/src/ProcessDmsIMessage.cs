@@ -363,8 +363,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
             {
                 using (XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter))
                 {
-                    writeRootElement(xmlWriter, messageType, version, returnCode, message);
-                    xmlWriter.WriteAttributeString("number", messageNumber);
+                    writeRootElement(xmlWriter, messageType, messageNumber, version, returnCode, message);
                     writeContent(xmlWriter);
                     xmlWriter.WriteEndElement();
                 }
@@ -376,11 +375,12 @@ namespace Belrera.DMSIntegration.DMSiMessaging
         /// Starts the reply's root element, left open for the content. A reply without a return
         /// code has succeeded.
         /// </summary>
-        protected void writeRootElement(XmlTextWriter writer, string messageType, string version, string returnCode, string message)
+        protected void writeRootElement(XmlTextWriter writer, string messageType, string messageNumber, string version, string returnCode, string message)
         {
             writer.WriteStartElement(rootElementName);
             writer.WriteAttributeString("type", messageType);
             writer.WriteAttributeString("version", version);
+            writer.WriteAttributeString("number", messageNumber);
             writer.WriteAttributeString("status", isOK(returnCode) ? IntegrationReturnCodes.OK.ToString() : returnCode);
             if (message != null)
                 writer.WriteAttributeString("message", message);

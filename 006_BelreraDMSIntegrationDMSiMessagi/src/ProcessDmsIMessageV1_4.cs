@@ -55,7 +55,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
                 {
                     using (var xmlWriter = new XmlTextWriter(stringWriter))
                     {
-                        writeRootElement(xmlWriter, messageType, version, null, null);
+                        writeRootElement(xmlWriter, messageType, messageNumber, version, null, null);
                         serializer.WriteObject(xmlWriter, DMSiCapabilities.Current);
                         xmlWriter.WriteEndElement();
                     }
@@ -89,7 +89,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
             {
                 using (XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter))
                 {
-                    writeRootElement(xmlWriter, messageType, version, null, null);
+                    writeRootElement(xmlWriter, messageType, messageNumber, version, null, null);
                     WriteDmsCapabilities(dmsMessageHandler.DmsState, xmlWriter);
                     WriteConnectionNameAndTypes(dmsMessageHandler.DmsState, xmlWriter);
                     xmlWriter.WriteEndElement();

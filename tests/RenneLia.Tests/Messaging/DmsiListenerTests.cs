@@ -185,7 +185,7 @@ namespace RenneLia.Tests.Messaging
 				Assert.Equal("8.0.0.0", exchanged.Element("DMSiCapabilities").Element("MinimumDMSiVersionBackwardCompatible").Value);
 
 				var dmsCapabilities = client.Request("getdmscapabilities");
-				Assert.Equal("OK", status(dmsCapabilities));
+				Assert.Equal(new[] { "OK", "1", "2" }, new[] { status(dmsCapabilities), (string)exchanged.Attribute("number"), (string)dmsCapabilities.Attribute("number") });
 				Assert.Equal("true", (string)dmsCapabilities.Element("capabilities").Attribute("supporttransfer"));
 				Assert.Equal(setup.Connection.Name, (string)dmsCapabilities.Element("connection").Attribute("name"));
 
