@@ -75,7 +75,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
 
                     case DMSiMessageTypes.ConnectMessageType:
                         string connectionId = childValue(message, "connectionid");
-                        if (connectionId.Length > 0)
+                        if (!string.IsNullOrEmpty(connectionId))
                             dmsMessageHandler.SetActiveConnection(connectionId);
                         return createResponse(messageType, messageNumber, version, dmsMessageHandler.Connect());
 
@@ -97,11 +97,12 @@ namespace Belrera.DMSIntegration.DMSiMessaging
                             return malformed(messageType, messageNumber, version, "The message holds no order.");
                         // Order.Create reads the order from its own document root (/order/...).
                         Order order = Order.Create(orderElement.OuterXml.StringToNavigator(), dmsMessageHandler.IntegrationView.FranchiseCode);
+                        order.SessionId = childValue(message, "sessionid");
                         return createResponse(messageType, messageNumber, version, dmsMessageHandler.Transfer(order));
 
                     case DMSiMessageTypes.FinaliseOrderMessageType:
                         string finalise = childValue(message, "finalise");
-                        return createResponse(messageType, messageNumber, version, dmsMessageHandler.Finalise(finalise.Length == 0 || XmlConvert.ToBoolean(finalise)));
+                        return createResponse(messageType, messageNumber, version, dmsMessageHandler.Finalise(string.IsNullOrEmpty(finalise) || XmlConvert.ToBoolean(finalise)));
 
                     case DMSiMessageTypes.CustomerInquiryMessageType:
                         return createResponse(messageType, messageNumber, version,
@@ -322,6 +323,8 @@ namespace Belrera.DMSIntegration.DMSiMessaging
 
         protected XPathNavigator createResponse(string messageType, string messageNumber, string version, IntegrationResult result)
         {
+            // No result: the connection does not do the operation (a web service without a transfer connection).
+            result = result ?? new IntegrationResult(IntegrationReturnCodes.Error, "Not Supported", null);
             return createResponse(messageType, messageNumber, version, statusOf(result.Code), result.Description, null, null, result.Data);
         }
 
@@ -360,8 +363,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
             {
                 using (XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter))
                 {
-                    writeRootElement(xmlWriter, messageType, version, returnCode, message);
-                    xmlWriter.WriteAttributeString("number", messageNumber);
+                    writeRootElement(xmlWriter, messageType, messageNumber, version, returnCode, message);
                     writeContent(xmlWriter);
                     xmlWriter.WriteEndElement();
                 }
@@ -373,11 +375,12 @@ namespace Belrera.DMSIntegration.DMSiMessaging
         /// Starts the reply's root element, left open for the content. A reply without a return
         /// code has succeeded.
         /// </summary>
-        protected void writeRootElement(XmlTextWriter writer, string messageType, string version, string returnCode, string message)
+        protected void writeRootElement(XmlTextWriter writer, string messageType, string messageNumber, string version, string returnCode, string message)
         {
             writer.WriteStartElement(rootElementName);
             writer.WriteAttributeString("type", messageType);
             writer.WriteAttributeString("version", version);
+            writer.WriteAttributeString("number", messageNumber);
             writer.WriteAttributeString("status", isOK(returnCode) ? IntegrationReturnCodes.OK.ToString() : returnCode);
             if (message != null)
                 writer.WriteAttributeString("message", message);
@@ -419,7 +422,7 @@ namespace Belrera.DMSIntegration.DMSiMessaging
 
         private static string childValue(XPathNavigator message, string name)
         {
-            return message.SelectSingleNode(name)?.Value ?? string.Empty;
+            return message.SelectSingleNode(name)?.Value;
         }
 
         private static bool isOK(string returnCode)

@@ -14,6 +14,8 @@ using Belrera.DMSIntegration.WebServices;
 using ProviderSettings = Belrera.DMSIntegration.Data.ProviderSettings;
 using DealerTrackServer;
 using FcsdEServer;
+using RenneLia.Tests.Core;
+using RenneLia.Tests.Messaging;
 using Xunit;
 
 namespace RenneLia.Tests.WebServices
@@ -134,6 +136,23 @@ namespace RenneLia.Tests.WebServices
 				Assert.Equal(IntegrationReturnCodes.Success, connection.LogOff(session, "PARTS1", "").Code);
 				Assert.False(connection.State.IsLoggedOn);
 				Assert.Equal(new[] { "connect", "login", "getCustomerData", "getCurrentDMSSessionData", "getItemsData", "transferOrder", "logout" }, server.Operations);
+			}
+		}
+
+		[Fact]
+		public void AnOrderSentAsADmsiMessageIsTransferredInTheSessionOfTheLogOn()
+		{
+			using (var server = new FcsdEService(WebServiceConnections.FreePort()))
+			{
+				server.Start();
+				DmsiSocketServerTests.withServer((setup, client) =>
+				{
+					var logOn = client.Request("logon", "<username>PARTS1</username><password />");
+					string session = logOn.Descendants("XMLContent").Single().Value;
+					var transfer = client.Request("ordertransfer", $"<sessionid>{session}</sessionid>" + Dms.OrderXml.Replace("A100", "100234"));
+					// The stand-in takes the order only in a session it opened, for an account on file and with items.
+					Assert.Equal("OK", (string)transfer.Attribute("status"));
+				}, WebServiceConnections.Settings("FCSD-E", "FO", ("Url", server.Url)));
 			}
 		}
 
@@ -259,6 +278,21 @@ namespace RenneLia.Tests.WebServices
 				Assert.Equal("BRF-1414A", part["AlternatePartNumber"]);
 
 				Assert.Equal(new[] { "CustomerLookup", "CustomerSearch", "CustomerSearch", "PartsInventory" }, server.Requests);
+			}
+		}
+
+		[Fact]
+		public void ANameSearchSentAsADmsiMessageFindsTheCustomersOfThatNameAndATransferIsNotSupported()
+		{
+			using (StartServer())
+			{
+				DmsiSocketServerTests.withServer((setup, client) =>
+				{
+					var customers = client.Request("customerinquiry", "<name>Smith</name>");
+					Assert.Equal(new[] { "1001", "1001", "1002" }, customers.Descendants("CustomerAccountNumber").Select(e => e.Value));
+					var transfer = client.Request("ordertransfer", Dms.OrderXml);
+					Assert.Equal(new[] { "Error", "Not Supported" }, new[] { (string)transfer.Attribute("status"), (string)transfer.Attribute("message") });
+				}, WebServiceConnections.Settings("DealerTrack", "FO", ("EnterpriseCode", "AA"), ("CompanyNumber", "1"), ("ServerName", "dt1")));
 			}
 		}
 
