@@ -1,6 +1,6 @@
 // Stand-in for the DealerTrack (Arkona) DMS vendor's STAR web service, written for this project from the
 // requests of the DealerTrack provider (011 Arkona/ArkonaWebService, WCF client Arkona/starTransportClient) and the
-// reply shapes that provider parses. It listens on http://127.0.0.1:<port>/ (any path) for the one SOAP 1.1 call of
+// reply shapes that provider parses. It listens as ../Shared/SoapStandIn.cs says for the one SOAP 1.1 call of
 // the STAR 2005/10 transport, ProcessMessage (basicHttpBinding, no message security; the payloadManifest header is
 // not needed and the reply leaves it out).
 //
@@ -15,133 +15,32 @@
 // PI01 no part rows, DL01 unknown dealer, RQ01 request not understood. A call that is not ProcessMessage gets HTTP 500
 // and a SOAP fault.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Xml.Linq;
+using StandIns;
 
 namespace DealerTrackServer
 {
-    public class StarTransportService : IDisposable
+    public class StarTransportService : SoapStandIn
     {
-        private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
         private static readonly XNamespace Transport = "http://www.starstandards.org/webservices/2005/10/transport";
-        public const string ProcessMessageAction = "http://www.starstandards.org/webservices/2005/10/transport/operations/ProcessMessage";
+        private const string ProcessMessageAction = "http://www.starstandards.org/webservices/2005/10/transport/operations/ProcessMessage";
 
-        private readonly int port;
-        private readonly HttpListener listener = new HttpListener();
-        private readonly ConcurrentQueue<string> requests = new ConcurrentQueue<string>();
+        private DealerData Data { get; } = new DealerData();
 
-        public DealerData Data { get; } = new DealerData();
-
-        /// <summary>Where each call and its answer are written (the console when run as a program; none by default).</summary>
-        public TextWriter Log { get; set; }
-
-        public StarTransportService(int port)
+        public StarTransportService(int port) : base(port, "s")
         {
-            this.port = port;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
         /// <summary>Address for the program's starTransport client endpoint.</summary>
-        public string Url => "http://127.0.0.1:" + port + "/starTransport";
+        public override string Url => "http://127.0.0.1:" + Port + "/starTransport";
 
-        /// <summary>The request roots received so far, in order (e.g. "CustomerSearch").</summary>
-        public IReadOnlyList<string> Requests => requests.ToList();
+        internal override string Started => "DealerTrack stand-in listening; point the program's starTransport client endpoint at " + Url + " (basicHttpBinding), DealerTrack provider settings EnterpriseCode AA, CompanyNumber 1.";
 
-        public void Start()
-        {
-            listener.Start();
-            Accept();
-        }
-
-        public void Stop()
-        {
-            if (listener.IsListening)
-            {
-                listener.Stop();
-            }
-            listener.Close();
-        }
-
-        public void Dispose()
-        {
-            Stop();
-        }
-
-        private void Accept()
-        {
-            try
-            {
-                listener.BeginGetContext(OnContext, null);
-            }
-            catch (Exception ex) when (ex is ObjectDisposedException || ex is HttpListenerException || ex is InvalidOperationException)
-            {
-                // stopped
-            }
-        }
-
-        private void OnContext(IAsyncResult ar)
-        {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(ar);
-            }
-            catch (Exception ex) when (ex is ObjectDisposedException || ex is HttpListenerException || ex is InvalidOperationException)
-            {
-                return;
-            }
-            Accept();
-            Handle(context);
-        }
-
-        private void Handle(HttpListenerContext context)
-        {
-            int status = 200;
-            string reply;
-            try
-            {
-                if (context.Request.HttpMethod != "POST")
-                {
-                    throw new InvalidDataException("Only POST is served.");
-                }
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream, context.Request.ContentEncoding ?? Encoding.UTF8))
-                {
-                    body = reader.ReadToEnd();
-                }
-                reply = Process(context.Request.Headers["SOAPAction"], body);
-            }
-            catch (Exception ex)
-            {
-                status = 500;
-                reply = Envelope(new XElement(Soap + "Fault",
-                    new XElement("faultcode", "s:Client"),
-                    new XElement("faultstring", ex.Message)));
-            }
-
-            try
-            {
-                byte[] bytes = new UTF8Encoding(false).GetBytes(reply);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "text/xml; charset=utf-8";
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.OutputStream.Close();
-            }
-            catch (Exception ex)
-            {
-                Log?.WriteLine("DealerTrack stand-in: reply not sent: " + ex.Message);
-            }
-        }
-
-        /// <summary>Answers one ProcessMessage call; the reply envelope as text.</summary>
-        public string Process(string soapAction, string body)
+        protected override string Process(string soapAction, string body)
         {
             if ((soapAction ?? "").Trim().Trim('"') != ProcessMessageAction)
             {
@@ -157,7 +56,6 @@ namespace DealerTrackServer
             {
                 throw new InvalidDataException("No ProcessMessage/payload/content in the request.");
             }
-            requests.Enqueue(request.Name.LocalName);
 
             XElement answer = Answer(request);
             Log?.WriteLine("DealerTrack stand-in: " + request.Name.LocalName + " -> " + answer.ToString(SaveOptions.DisableFormatting));
@@ -280,14 +178,6 @@ namespace DealerTrackServer
         private static XElement Error(string root, string code, string message)
         {
             return new XElement(root, new XElement("Error", new XElement("Code", code), new XElement("Message", message)));
-        }
-
-        private static string Envelope(XElement bodyContent)
-        {
-            var envelope = new XElement(Soap + "Envelope",
-                new XAttribute(XNamespace.Xmlns + "s", Soap.NamespaceName),
-                new XElement(Soap + "Body", bodyContent));
-            return "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + envelope.ToString(SaveOptions.DisableFormatting);
         }
     }
 }

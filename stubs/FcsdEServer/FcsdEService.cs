@@ -1,6 +1,6 @@
 // Stand-in for the FCSD-E ("Lanromex Europe") DMS vendor's SOAP 1.1 web service, written for this project from
 // the requests of the FCSD-E provider (011 LanromexEurope/LanromexEuropeService and its Resources/Lanromex_*.xml
-// templates) and the reply shapes that provider parses. It listens on http://127.0.0.1:<port>/ (any path).
+// templates) and the reply shapes that provider parses. It listens as ../Shared/SoapStandIn.cs says.
 //
 // Every call is a POST with SOAPAction "<Urn>/<op>" and a body element <op> in the Urn namespace. The reply is
 // <opResponse><opReturn>...</opReturn></opResponse>; for every op but connect/disconnect the return text is
@@ -20,17 +20,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Threading;
 using System.Xml.Linq;
+using StandIns;
 
 namespace FcsdEServer
 {
-    public class FcsdEService : IDisposable
+    public class FcsdEService : SoapStandIn
     {
-        private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
-
         private class Session
         {
             public string Operator;
@@ -38,122 +35,22 @@ namespace FcsdEServer
             public Customer CurrentCustomer;
         }
 
-        private readonly int port;
-        private readonly HttpListener listener = new HttpListener();
         private readonly ConcurrentDictionary<string, Session> sessions = new ConcurrentDictionary<string, Session>();
-        private readonly ConcurrentQueue<string> operations = new ConcurrentQueue<string>();
         private int sessionCounter;
         private int orderCounter = 500000;
 
-        public DmsData Data { get; } = new DmsData();
+        private DmsData Data { get; } = new DmsData();
 
-        /// <summary>Where each call and its answer are written (the console when run as a program; none by default).</summary>
-        public TextWriter Log { get; set; }
-
-        public FcsdEService(int port)
+        public FcsdEService(int port) : base(port, "soapenv")
         {
-            this.port = port;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
         /// <summary>Address to put into the FCSD-E provider setting Url.</summary>
-        public string Url => "http://127.0.0.1:" + port + "/DMSServer";
+        public override string Url => "http://127.0.0.1:" + Port + "/DMSServer";
 
-        /// <summary>The ops received so far, in order (from the SOAPAction header).</summary>
-        public IReadOnlyList<string> Operations => operations.ToList();
+        internal override string Started => "FCSD-E stand-in listening; set the FCSD-E provider setting Url to " + Url + " (Urn DMSServer).";
 
-        public void Start()
-        {
-            listener.Start();
-            Accept();
-        }
-
-        public void Stop()
-        {
-            if (listener.IsListening)
-            {
-                listener.Stop();
-            }
-            listener.Close();
-        }
-
-        public void Dispose()
-        {
-            Stop();
-        }
-
-        private void Accept()
-        {
-            try
-            {
-                listener.BeginGetContext(OnContext, null);
-            }
-            catch (Exception ex) when (ex is ObjectDisposedException || ex is HttpListenerException || ex is InvalidOperationException)
-            {
-                // stopped
-            }
-        }
-
-        private void OnContext(IAsyncResult ar)
-        {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(ar);
-            }
-            catch (Exception ex) when (ex is ObjectDisposedException || ex is HttpListenerException || ex is InvalidOperationException)
-            {
-                return;
-            }
-            Accept();
-            Handle(context);
-        }
-
-        private void Handle(HttpListenerContext context)
-        {
-            int status = 200;
-            string reply;
-            try
-            {
-                if (context.Request.HttpMethod != "POST")
-                {
-                    throw new SoapFaultException("Client", "Only POST is served.");
-                }
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream, context.Request.ContentEncoding ?? Encoding.UTF8))
-                {
-                    body = reader.ReadToEnd();
-                }
-                reply = Process(context.Request.Headers["SOAPAction"], body);
-            }
-            catch (SoapFaultException ex)
-            {
-                status = 500;
-                reply = Fault(ex.Code, ex.Message);
-            }
-            catch (Exception ex)
-            {
-                status = 500;
-                reply = Fault("Server", ex.Message);
-            }
-
-            try
-            {
-                byte[] bytes = new UTF8Encoding(false).GetBytes(reply);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "text/xml; charset=utf-8";
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.OutputStream.Close();
-            }
-            catch (Exception ex)
-            {
-                Log?.WriteLine("FCSD-E stand-in: reply not sent: " + ex.Message);
-            }
-        }
-
-        /// <summary>Answers one SOAP call; the reply envelope as text.</summary>
-        public string Process(string soapAction, string body)
+        protected override string Process(string soapAction, string body)
         {
             string action = (soapAction ?? "").Trim().Trim('"');
             int slash = action.LastIndexOf('/');
@@ -166,17 +63,16 @@ namespace FcsdEServer
             }
             catch (System.Xml.XmlException ex)
             {
-                throw new SoapFaultException("Client", "Malformed request: " + ex.Message);
+                throw new InvalidDataException("Malformed request: " + ex.Message);
             }
             if (call == null)
             {
-                throw new SoapFaultException("Client", "No SOAP body.");
+                throw new InvalidDataException("No SOAP body.");
             }
             if (call.Name.LocalName != op)
             {
-                throw new SoapFaultException("Client", $"SOAPAction '{action}' does not match the body element '{call.Name.LocalName}'.");
+                throw new InvalidDataException($"SOAPAction '{action}' does not match the body element '{call.Name.LocalName}'.");
             }
-            operations.Enqueue(op);
 
             string returnText;
             switch (op)
@@ -204,7 +100,7 @@ namespace FcsdEServer
                     returnText = TransferOrder(call).ToString(SaveOptions.DisableFormatting);
                     break;
                 default:
-                    throw new SoapFaultException("Client", "Unknown operation '" + op + "'.");
+                    throw new InvalidDataException("Unknown operation '" + op + "'.");
             }
             Log?.WriteLine("FCSD-E stand-in: " + op + " -> " + (returnText.Length > 200 ? returnText.Substring(0, 200) + "..." : returnText));
 
@@ -417,7 +313,7 @@ namespace FcsdEServer
             string text = Field(call, name);
             if (string.IsNullOrWhiteSpace(text))
             {
-                throw new SoapFaultException("Client", name + " is missing.");
+                throw new InvalidDataException(name + " is missing.");
             }
             try
             {
@@ -425,33 +321,8 @@ namespace FcsdEServer
             }
             catch (System.Xml.XmlException ex)
             {
-                throw new SoapFaultException("Client", name + " is not XML: " + ex.Message);
+                throw new InvalidDataException(name + " is not XML: " + ex.Message);
             }
-        }
-
-        private static string Envelope(XElement bodyContent)
-        {
-            var envelope = new XElement(Soap + "Envelope",
-                new XAttribute(XNamespace.Xmlns + "soapenv", Soap.NamespaceName),
-                new XElement(Soap + "Body", bodyContent));
-            return "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + envelope.ToString(SaveOptions.DisableFormatting);
-        }
-
-        private static string Fault(string code, string message)
-        {
-            return Envelope(new XElement(Soap + "Fault",
-                new XElement("faultcode", "soapenv:" + code),
-                new XElement("faultstring", message)));
-        }
-
-        private class SoapFaultException : Exception
-        {
-            public SoapFaultException(string code, string message) : base(message)
-            {
-                Code = code;
-            }
-
-            public string Code { get; }
         }
     }
 }

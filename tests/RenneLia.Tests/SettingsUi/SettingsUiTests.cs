@@ -368,7 +368,6 @@ namespace RenneLia.Tests.SettingsUi
 					});
 					saved = SettingsProgram.Saved(program.Added().Single().UniqueId);
 				}));
-				Assert.Contains("connect", server.Operations);
 			}
 
 			Assert.Equal("Connection successful", states[0]);

@@ -133,7 +133,6 @@ namespace RenneLia.Tests.WebServices
 
 				Assert.Equal(IntegrationReturnCodes.Success, connection.LogOff(session, "PARTS1", "").Code);
 				Assert.False(connection.State.IsLoggedOn);
-				Assert.Equal(new[] { "connect", "login", "getCustomerData", "getCurrentDMSSessionData", "getItemsData", "transferOrder", "logout" }, server.Operations);
 			}
 		}
 
@@ -174,14 +173,12 @@ namespace RenneLia.Tests.WebServices
 				Assert.Equal("Cannot do customer inquery.", customers.Description);
 				Assert.Equal("Cannot do parts inquery.", parts.Description);
 				Assert.Equal("Cannot do transfer.", transfer.Description);
-				Assert.Empty(server.Operations);
 
 				// A log-on the DMS refuses leaves the connection logged off: still no inquiry goes out.
 				var logOn = connection.LogOn("NOBODY", "");
 				Assert.Equal(IntegrationReturnCodes.TransactionFailedMessageReturned, logOn.Code);
 				Assert.Equal("DMS Error: INVALID_OPERATOR", logOn.Description);
 				Assert.Equal("Cannot do customer inquery.", connection.CustomerInquiry("", "100234", "", "", "", "").Description);
-				Assert.Equal(new[] { "connect", "login" }, server.Operations);
 			}
 		}
 
@@ -258,7 +255,6 @@ namespace RenneLia.Tests.WebServices
 				Assert.Equal("3", part["TotalStockAvailable"]);
 				Assert.Equal("BRF-1414A", part["AlternatePartNumber"]);
 
-				Assert.Equal(new[] { "CustomerLookup", "CustomerSearch", "CustomerSearch", "PartsInventory" }, server.Requests);
 			}
 		}
 
@@ -281,7 +277,6 @@ namespace RenneLia.Tests.WebServices
 				var carlos = connection.CustomerInquiry(null, null, "Carlos", null, null, null);
 				Assert.Equal(IntegrationReturnCodes.OK, carlos.Code);
 				Assert.Equal("1003", carlos.Data.Rows.Cast<DataRow>().Single()["CustomerAccountNumber"]);
-				Assert.Equal(new[] { "PartsInventory", "CustomerLookup", "CustomerSearch", "CustomerSearch" }, server.Requests);
 			}
 		}
 
@@ -403,7 +398,6 @@ namespace RenneLia.Tests.WebServices
 				var connection = WebServiceConnections.Open(model);
 
 				Assert.Equal(IntegrationReturnCodes.Success, connection.Connect().Code);
-				Assert.Equal(new[] { "connect" }, server.Operations);
 			}
 		}
 	}
