@@ -18,7 +18,7 @@ namespace CloudStandIn
     /// {"type":"CLIENT_CONNECTED"} and {"type":"CLIENT_DISCONNECTED"} to
     /// /topic/connection-events-&lt;installation-id&gt; when a session with that CONNECT header starts and ends.
     /// </summary>
-    public class BrokerSession
+    internal class BrokerSession
     {
         private readonly CloudServer _server;
         private readonly NetworkStream _stream;
@@ -26,29 +26,13 @@ namespace CloudStandIn
         private readonly ConcurrentDictionary<string, string> _subscriptions = new ConcurrentDictionary<string, string>();
         private Timer _heartBeatTimer;
 
-        internal BrokerSession(CloudServer server, NetworkStream stream, string path, IDictionary<string, string> handshakeHeaders)
+        internal BrokerSession(CloudServer server, NetworkStream stream)
         {
             this._server = server;
             this._stream = stream;
-            this.Path = path;
-            this.HandshakeHeaders = handshakeHeaders;
         }
 
-        /// <summary>
-        /// The path of the WebSocket request, e.g. "/dmsi-apac/websocket".
-        /// </summary>
-        public string Path { get; }
-
-        public IDictionary<string, string> HandshakeHeaders { get; }
-
-        public IDictionary<string, string> ConnectHeaders { get; private set; } = new Dictionary<string, string>();
-
-        public string InstallationId { get; private set; }
-
-        /// <summary>
-        /// The destinations subscribed to.
-        /// </summary>
-        public IList<string> Subscriptions => this._subscriptions.Values.ToList();
+        internal string InstallationId { get; private set; }
 
         internal void Run()
         {
@@ -226,7 +210,6 @@ namespace CloudStandIn
                 return false;
             }
 
-            this.ConnectHeaders = headers;
             headers.TryGetValue("installation-id", out var installationId);
             this.InstallationId = installationId;
 
@@ -240,15 +223,15 @@ namespace CloudStandIn
             this.SendFrame("CONNECTED", new[]
             {
                 new KeyValuePair<string, string>("version", "1.2"),
-                new KeyValuePair<string, string>("heart-beat", this._server.HeartBeat + "," + this._server.HeartBeat),
+                new KeyValuePair<string, string>("heart-beat", CloudServer.HeartBeat + "," + CloudServer.HeartBeat),
                 new KeyValuePair<string, string>("server", "CloudServer-stand-in"),
                 new KeyValuePair<string, string>("user-name", payload["sub"]?.ToString()),
                 new KeyValuePair<string, string>("companies", this._server.CompaniesHeader()),
             }, new byte[0], false);
 
-            if (this._server.HeartBeat > 0 && wanted > 0)
+            if (CloudServer.HeartBeat > 0 && wanted > 0)
             {
-                var interval = Math.Max(this._server.HeartBeat, wanted);
+                var interval = Math.Max(CloudServer.HeartBeat, wanted);
                 this._heartBeatTimer = new Timer(_ => this.WriteFrame(1, new[] { (byte)'\n' }), null, interval, interval);
             }
 

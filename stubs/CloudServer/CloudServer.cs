@@ -45,14 +45,14 @@ namespace CloudStandIn
         /// </summary>
         public int Port { get; set; }
 
-        public string AuthBasePath { get; set; } = "/v1/auth/";
+        internal const string AuthBasePath = "/v1/auth/";
 
         /// <summary>
-        /// Key of the HMAC-SHA256 signature of the tokens; tokens stay valid across restarts with the same key.
+        /// Key of the HMAC-SHA256 signature of the tokens; tokens stay valid across restarts.
         /// </summary>
-        public string TokenKey { get; set; } = "cloud stand-in token key";
+        private const string TokenKey = "cloud stand-in token key";
 
-        public TimeSpan TokenLifetime { get; set; } = TimeSpan.FromHours(8);
+        private static readonly TimeSpan TokenLifetime = TimeSpan.FromHours(8);
 
         /// <summary>
         /// Value of the X-ZENNETRA-COUNTRY claim.
@@ -77,14 +77,12 @@ namespace CloudStandIn
         /// <summary>
         /// Milliseconds between the broker's heart-beats (at least what the client asks for); 0 sends none.
         /// </summary>
-        public int HeartBeat { get; set; } = 10000;
+        internal const int HeartBeat = 10000;
 
         /// <summary>
         /// One line per request and broker frame.
         /// </summary>
         public event Action<string> Logged;
-
-        public IList<BrokerSession> Sessions => this._sessions.Keys.ToList();
 
         public void Start()
         {
@@ -176,12 +174,12 @@ namespace CloudStandIn
 
         private HttpResponse Handle(HttpRequest request)
         {
-            if (request.Method == "POST" && request.Path == this.AuthBasePath + "login")
+            if (request.Method == "POST" && request.Path == AuthBasePath + "login")
             {
                 return this.Login(request.Form());
             }
 
-            if (request.Method == "GET" && request.Path == this.AuthBasePath + "verify")
+            if (request.Method == "GET" && request.Path == AuthBasePath + "verify")
             {
                 return this.ReadToken(request.Cookie("Authorization")) != null ? new HttpResponse(HttpStatusCode.OK, "{}") : new HttpResponse(HttpStatusCode.Unauthorized, "{}");
             }
@@ -229,7 +227,7 @@ namespace CloudStandIn
         /// <summary>
         /// A JWT (HS256) with sub, iat, exp and X-ZENNETRA-COUNTRY.
         /// </summary>
-        public string CreateToken(string user)
+        private string CreateToken(string user)
         {
             var now = DateTimeOffset.UtcNow;
             var header = new JObject { ["alg"] = "HS256", ["typ"] = "JWT" };
@@ -237,7 +235,7 @@ namespace CloudStandIn
             {
                 ["sub"] = user,
                 ["iat"] = now.ToUnixTimeSeconds(),
-                ["exp"] = now.Add(this.TokenLifetime).ToUnixTimeSeconds(),
+                ["exp"] = now.Add(TokenLifetime).ToUnixTimeSeconds(),
                 ["X-ZENNETRA-COUNTRY"] = this.Country,
             };
 
@@ -281,7 +279,7 @@ namespace CloudStandIn
 
         private string Sign(string signedPart)
         {
-            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(this.TokenKey)))
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(TokenKey)))
             {
                 return Base64Url(hmac.ComputeHash(Encoding.UTF8.GetBytes(signedPart)));
             }
@@ -311,7 +309,7 @@ namespace CloudStandIn
             stream.Write(bytes, 0, bytes.Length);
             this.Log($"WebSocket {request.Path} opened ({protocol})");
 
-            var session = new BrokerSession(this, stream, request.Path, request.Headers);
+            var session = new BrokerSession(this, stream);
             this._sessions[session] = session;
             try
             {

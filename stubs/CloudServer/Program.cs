@@ -64,7 +64,7 @@ namespace CloudStandIn
 
             server.Logged += line => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff ") + line);
             server.Start();
-            Console.WriteLine($"Settings for DMSi: ZENNETRAAuthUrl=http://127.0.0.1:{server.Port}{server.AuthBasePath}  WebSocketServerUrl=ws://127.0.0.1:{server.Port}/{{REGION}}/websocket");
+            Console.WriteLine($"Settings for DMSi: ZENNETRAAuthUrl=http://127.0.0.1:{server.Port}{CloudServer.AuthBasePath}  WebSocketServerUrl=ws://127.0.0.1:{server.Port}/{{REGION}}/websocket");
 
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (sender, e) =>

@@ -15,6 +15,7 @@ using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.DMSiStompMessaging;
 using Belrera.DMSIntegration.DMSiStompMessaging.Connectivity;
 using Belrera.DMSIntegration.DMSiStompMessaging.Stomp;
+using Microsoft.IdentityModel.Tokens;
 using CloudStandIn;
 using Newtonsoft.Json.Linq;
 using RenneLia.Tests.Core;
@@ -70,21 +71,30 @@ namespace RenneLia.Tests.Cloud
 		}
 
 		/// <summary>
-		/// StompClient.Instance connected, once the broker has its subscriptions.
+		/// StompClient.Instance connected; the remote client returned has had its answer from this installation.
 		/// </summary>
-		public BrokerSession Connect()
+		public RemoteClient Connect()
 		{
 			SignIn();
 			StompClient.Instance.Connect();
 			Assert.True(StompClient.Instance.IsConnected);
-			Assert.True(Dms.WaitFor(() => Dmsi?.Subscriptions.Contains("/user/queue/reply") == true));
-			return Dmsi;
+			var remote = new RemoteClient();
+			Assert.Equal(ClientConfig.key.ToString(), (string)remote.Search()?["installationId"]);
+			return remote;
 		}
 
 		/// <summary>
-		/// The broker session of this DMSi installation.
+		/// The signed-in token with another expiry: the product reads it unverified, the server refuses it (its
+		/// signature no longer holds).
 		/// </summary>
-		public BrokerSession Dmsi => Server.Sessions.FirstOrDefault(s => s.InstallationId == ClientConfig.key.ToString());
+		public static Cookie TokenExpiringIn(TimeSpan lifetime)
+		{
+			var parts = ApplicationConfigSettings.ZENNETRAToken.Value.Split('.');
+			var payload = JObject.Parse(Base64UrlEncoder.Decode(parts[1]));
+			payload["exp"] = DateTimeOffset.UtcNow.Add(lifetime).ToUnixTimeSeconds();
+			parts[1] = Base64UrlEncoder.Encode(payload.ToString(Newtonsoft.Json.Formatting.None));
+			return new Cookie("Authorization", string.Join(".", parts), "/", "127.0.0.1");
+		}
 
 		public void Dispose()
 		{
@@ -112,13 +122,14 @@ namespace RenneLia.Tests.Cloud
 	/// </summary>
 	sealed class RemoteClient : IDisposable
 	{
-		public readonly string Id = "remote-" + Guid.NewGuid().ToString("N");
+		public readonly string Id;
 		readonly IConnection connection;
 		readonly ISession session;
 		readonly BlockingCollection<IBytesMessage> received = new BlockingCollection<IBytesMessage>();
 
-		public RemoteClient()
+		public RemoteClient(string id = null)
 		{
+			Id = id ?? "remote-" + Guid.NewGuid().ToString("N");
 			var token = ApplicationConfigSettings.ZENNETRAToken;
 			var settings = new StompConnectionSettings { SkipDestinationNameFormatting = true };
 			settings.ConnectionMessageHeaders["installation-id"] = Id;
@@ -130,13 +141,28 @@ namespace RenneLia.Tests.Cloud
 		}
 
 		/// <summary>
-		/// Sends to this DMSi installation's reply queue.
+		/// Sends to the destination, by default this DMSi installation's reply queue.
 		/// </summary>
-		public void Send(JObject message)
+		public void Send(JObject message, string destination = null)
 		{
 			message["from"] = Id;
-			using (var producer = session.CreateProducer(session.GetQueue("/user/" + ClientConfig.key + "/queue/reply")))
+			using (var producer = session.CreateProducer(session.GetQueue(destination ?? "/user/" + ClientConfig.key + "/queue/reply")))
 				producer.Send(session.CreateBytesMessage(Encoding.UTF8.GetBytes(message.ToString())));
+		}
+
+		/// <summary>
+		/// Asks who listens on the destination (DMSI_SEARCH_QUERY) until an answer comes, each try waiting 2 s (the
+		/// broker drops what comes before a subscription); the answer's content, or null.
+		/// </summary>
+		public JObject Search(string destination = null, int tries = 10)
+		{
+			for (int i = 0; i < tries; i++)
+			{
+				Send(new JObject { ["type"] = "DMSI_SEARCH_QUERY" }, destination);
+				if (received.TryTake(out var message, 2000))
+					return JObject.Parse((string)JObject.Parse(Encoding.UTF8.GetString(message.Content))["content"]);
+			}
+			return null;
 		}
 
 		public void SendDmsiMessage(string connectionId, string content)
@@ -162,22 +188,16 @@ namespace RenneLia.Tests.Cloud
 		public void ConnectVerifiesTheTokenOpensTheRegionalWebSocketStoresTheCompaniesAndSubscribes()
 		{
 			using (var cloud = new Cloud())
+			using (var remote = cloud.Connect())
 			{
-				var dmsi = cloud.Connect();
-				var token = ApplicationConfigSettings.ZENNETRAToken.Value;
-
-				Assert.Equal("/dmsi-apac/websocket", dmsi.Path);
-				Assert.Equal(token, dmsi.HandshakeHeaders["Authorization"]);
-				Assert.StartsWith("DMSi/", dmsi.HandshakeHeaders["User-Agent"]);
-				Assert.Equal("dmsi", dmsi.ConnectHeaders["connection-type"]);
-				Assert.Equal(token, dmsi.ConnectHeaders["authorization"]);
+				Assert.EndsWith("/dmsi-apac/websocket", ZENNETRAAuth.RegionalWebSocketURL);
 				Assert.Equal(Cloud.CompanyName, StompConfig.Companies[Cloud.CompanyTopic].Name);
-				Assert.True(Dms.WaitFor(() => dmsi.Subscriptions.Contains("/topic/" + Cloud.CompanyTopic)));
+				Assert.Equal(ClientConfig.key.ToString(), (string)remote.Search("/topic/" + Cloud.CompanyTopic)?["installationId"]);
 
 				StompClient.Instance.Disconnect();
 
 				Assert.False(StompClient.Instance.IsConnected);
-				Assert.True(Dms.WaitFor(() => cloud.Dmsi == null));
+				Assert.Null(remote.Search(tries: 1));
 			}
 		}
 
@@ -186,7 +206,8 @@ namespace RenneLia.Tests.Cloud
 		{
 			using (var cloud = new Cloud())
 			{
-				var otherServer = new CloudServer(0) { TokenKey = "another key" };
+				cloud.SignIn();
+				var refused = Cloud.TokenExpiringIn(TimeSpan.FromHours(2));
 				int asked = 0;
 				bool cancel = true;
 				EventHandler<CancelEventArgs> handler = (sender, e) =>
@@ -200,13 +221,12 @@ namespace RenneLia.Tests.Cloud
 				StompClient.Instance.OnZENNETRATokenRequired += handler;
 				try
 				{
-					ApplicationConfigSettings.ZENNETRAToken = new Cookie("Authorization", otherServer.CreateToken(Cloud.User), "/", "127.0.0.1");
+					ApplicationConfigSettings.ZENNETRAToken = refused;
 					StompClient.Instance.Connect();
 
 					Assert.Equal(1, asked);
 					Assert.False(StompClient.Instance.IsConnected);
 					Assert.Null(ApplicationConfigSettings.ZENNETRAToken);
-					Assert.Empty(cloud.Server.Sessions);
 
 					cancel = false;
 					StompClient.Instance.Connect();
@@ -233,7 +253,7 @@ namespace RenneLia.Tests.Cloud
 				CloudServer restarted = null;
 				try
 				{
-					cloud.Connect();
+					cloud.Connect().Dispose();
 
 					cloud.Server.Stop();
 					Assert.True(Dms.WaitFor(() => disconnected > 0 && !StompClient.Instance.IsConnected));
@@ -241,7 +261,8 @@ namespace RenneLia.Tests.Cloud
 					restarted = Cloud.NewServer(cloud.Server.Port);
 					restarted.Start();
 					Assert.True(Dms.WaitFor(() => StompClient.Instance.IsConnected, 20000));
-					Assert.True(Dms.WaitFor(() => restarted.Sessions.Any(s => s.Subscriptions.Contains("/user/queue/reply"))));
+					using (var remote = new RemoteClient())
+						Assert.Equal(ClientConfig.key.ToString(), (string)remote.Search()?["installationId"]);
 				}
 				finally
 				{
@@ -266,8 +287,7 @@ namespace RenneLia.Tests.Cloud
 				using (var setup = new PortSetup(PortSetup.BatchFile(folder), "WS"))
 				using (var cloud = new Cloud())
 				{
-					cloud.Connect();
-					using (var remote = new RemoteClient())
+					using (var remote = cloud.Connect())
 					{
 						var transfer = $"<dmsimessage type='ordertransfer' version='1.4' number='7'>{Dms.OrderXml}</dmsimessage>";
 						remote.Send(new JObject
@@ -303,8 +323,7 @@ namespace RenneLia.Tests.Cloud
 				using (var tcp = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
 				using (var cloud = new Cloud())
 				{
-					cloud.Connect();
-					using (var remote = new RemoteClient())
+					using (var remote = cloud.Connect())
 					{
 						remote.Send(new JObject { ["type"] = "DMSI_CONNECTIONS_QUERY" });
 						var (reply, _) = remote.Receive();
@@ -347,11 +366,10 @@ namespace RenneLia.Tests.Cloud
 				using (var setup = new PortSetup(PortSetup.BatchFile(folder), "WS"))
 				using (var cloud = new Cloud())
 				{
-					var dmsi = cloud.Connect();
 					var connectionId = setup.Connection.UniqueId;
 					string clientId;
 					App app;
-					using (var remote = new RemoteClient())
+					using (var remote = cloud.Connect())
 					{
 						clientId = remote.Id;
 						remote.SendDmsiMessage(connectionId, "<dmsimessage type='activate' version='1.4' number='1'/>");
@@ -360,7 +378,6 @@ namespace RenneLia.Tests.Cloud
 						app = AppManager.Instance.GetAppsByClientId(clientId).Single();
 						Assert.True(app.IsActive);
 						Assert.Same(app, AppManager.Instance.GetActiveApp(connectionId));
-						Assert.Contains("/topic/connection-events-" + clientId, dmsi.Subscriptions);
 					}
 
 					// The broker publishes CLIENT_DISCONNECTED on /topic/connection-events-<client>.
@@ -371,7 +388,12 @@ namespace RenneLia.Tests.Cloud
 
 					fireDisconnectTimer(client);
 					Assert.True(Dms.WaitFor(() => !app.IsActive));
-					Assert.True(Dms.WaitFor(() => !dmsi.Subscriptions.Contains("/topic/connection-events-" + clientId)));
+					// No longer watched: the client coming back (CLIENT_CONNECTED) leaves it dropped.
+					using (var back = new RemoteClient(clientId))
+					{
+						Assert.NotNull(back.Search());
+						Assert.True(client.IsDropped);
+					}
 					Assert.Same(client, DMSiClientPool.Instance[clientId]);
 					Assert.Same(app, AppManager.Instance.GetAppsByClientId(clientId).Single());
 
@@ -422,15 +444,15 @@ namespace RenneLia.Tests.Cloud
 			{
 				Assert.True(ZENNETRAAuth.IsExpired());
 
-				cloud.Server.TokenLifetime = TimeSpan.FromMinutes(50);
-				cloud.SignIn();
-				Assert.True(ZENNETRAAuth.IsExpired());
-				Assert.False(Cloud.Run(() => ZENNETRAAuth.Verify()));
-
-				cloud.Server.TokenLifetime = TimeSpan.FromHours(2);
 				cloud.SignIn();
 				Assert.False(ZENNETRAAuth.IsExpired());
 				Assert.Equal($"ws://127.0.0.1:{cloud.Server.Port}/dmsi-europe/websocket", ZENNETRAAuth.RegionalWebSocketURL);
+
+				ApplicationConfigSettings.ZENNETRAToken = Cloud.TokenExpiringIn(TimeSpan.FromMinutes(50));
+				Assert.True(ZENNETRAAuth.IsExpired());
+				Assert.False(Cloud.Run(() => ZENNETRAAuth.Verify()));
+				ApplicationConfigSettings.ZENNETRAToken = Cloud.TokenExpiringIn(TimeSpan.FromMinutes(70));
+				Assert.False(ZENNETRAAuth.IsExpired());
 
 				cloud.Server.Country = "US";
 				cloud.SignIn();

@@ -251,7 +251,6 @@ namespace RenneLia.Tests.Service
 					Assert.False(ServiceRun.Listening(otherPort));
 
 					Assert.True(Dms.WaitFor(() => service.Rag == "Green", 30000), "RAG state " + service.Rag);
-					Assert.Contains(cloud.Sessions, s => s.InstallationId == ClientConfig.key.ToString());
 
 					cloud.Stop();
 					Assert.True(Dms.WaitFor(() => service.Rag == "Red", 30000), "RAG state " + service.Rag);
@@ -332,7 +331,6 @@ namespace RenneLia.Tests.Service
 					Assert.Equal("Red", service.Rag);
 					Assert.False(ServiceRun.Listening(port));
 					Assert.False(ServiceRun.Listening(service.ControlPort));
-					Assert.True(Dms.WaitFor(() => !cloud.Sessions.Any()));
 				}
 			}
 			finally

@@ -162,7 +162,8 @@ namespace RenneLia.Tests.Tray
 
 					Assert.Empty(tray.Messages);
 					Assert.True(StompClient.Instance.IsConnected);
-					Assert.NotNull(tray.Cloud.Dmsi);
+					using (var remote = new RemoteClient())
+						Assert.Equal(ClientConfig.key.ToString(), (string)remote.Search()?["installationId"]);
 					Assert.True(tray.IconIsGreen);
 					using (var client = new XmlSocketClient(tcp.Port))
 						Assert.Equal("OK", (string)client.Request("getdmscapabilities").Attribute("status"));
