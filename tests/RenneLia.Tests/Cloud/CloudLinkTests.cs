@@ -22,6 +22,7 @@ using RenneLia.Tests.Core;
 using RenneLia.Tests.Messaging;
 using Stomp.Net;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.Cloud
 {
@@ -256,11 +257,11 @@ namespace RenneLia.Tests.Cloud
 					cloud.Connect().Dispose();
 
 					cloud.Server.Stop();
-					Assert.True(Dms.WaitFor(() => disconnected > 0 && !StompClient.Instance.IsConnected));
+					Assert.True(WaitFor(() => disconnected > 0 && !StompClient.Instance.IsConnected));
 
 					restarted = Cloud.NewServer(cloud.Server.Port);
 					restarted.Start();
-					Assert.True(Dms.WaitFor(() => StompClient.Instance.IsConnected, 20000));
+					Assert.True(WaitFor(() => StompClient.Instance.IsConnected, 20000));
 					using (var remote = new RemoteClient())
 						Assert.Equal(ClientConfig.key.ToString(), (string)remote.Search()?["installationId"]);
 				}
@@ -382,12 +383,12 @@ namespace RenneLia.Tests.Cloud
 
 					// The broker publishes CLIENT_DISCONNECTED on /topic/connection-events-<client>.
 					var client = DMSiClientPool.Instance[clientId];
-					Assert.True(Dms.WaitFor(() => client.IsDropped));
+					Assert.True(WaitFor(() => client.IsDropped));
 					Assert.True(app.IsClientDropped);
 					Assert.Null(AppManager.Instance.GetActiveApp(connectionId));
 
 					fireDisconnectTimer(client);
-					Assert.True(Dms.WaitFor(() => !app.IsActive));
+					Assert.True(WaitFor(() => !app.IsActive));
 					// No longer watched: the client coming back (CLIENT_CONNECTED) leaves it dropped.
 					using (var back = new RemoteClient(clientId))
 					{
@@ -398,7 +399,7 @@ namespace RenneLia.Tests.Cloud
 					Assert.Same(app, AppManager.Instance.GetAppsByClientId(clientId).Single());
 
 					fireDisconnectTimer(client);
-					Assert.True(Dms.WaitFor(() => DMSiClientPool.Instance[clientId] == null));
+					Assert.True(WaitFor(() => DMSiClientPool.Instance[clientId] == null));
 					Assert.Empty(AppManager.Instance.GetAppsByClientId(clientId));
 				}
 			}

@@ -13,23 +13,10 @@ using Belrera.DMSIntegration.BOM;
 using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.Core
 {
-	/// <summary>
-	/// The host side of DmsManager, as 010 IntegrationView gives it, without the windows.
-	/// </summary>
-	class TestView : IIntegrationView
-	{
-		public string FranchiseCode { get; set; } = "FOA";
-		public int ServerPort { get; set; }
-		public string Username { get; set; }
-		public System.Windows.Forms.Control ThreadSynchronizationControl => null;
-		public void ShowTransferWindow(DmsConnection dmsConnection, Order order, ITransferElement header, List<ITransferItemElement> items, ITransferElement footer) { }
-		public void ShowOkDialog(string message) { }
-		public bool ShowYesNoDialog(string message) { return false; }
-	}
-
 	static class Dms
 	{
 		public const string OrderXml = @"<order>
@@ -101,17 +88,6 @@ namespace RenneLia.Tests.Core
 			return folder;
 		}
 
-		public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
-		{
-			for (int waited = 0; !condition(); waited += 50)
-			{
-				if (waited >= milliseconds)
-					return false;
-				Thread.Sleep(50);
-			}
-			return true;
-		}
-
 		public static void WithCulture(string name, Action action)
 		{
 			var previous = Thread.CurrentThread.CurrentCulture;
@@ -139,7 +115,7 @@ namespace RenneLia.Tests.Core
 			try
 			{
 				ConnectionSettings.Instance.SaveConnections(portsMapping.GetClientKeys());
-				Assert.True(Dms.WaitFor(() => connections.All(c => ConnectionSettings.Instance.TryGet(c.UniqueId, out var loaded) && !ReferenceEquals(loaded, c))),
+				Assert.True(WaitFor(() => connections.All(c => ConnectionSettings.Instance.TryGet(c.UniqueId, out var loaded) && !ReferenceEquals(loaded, c))),
 					"the saved connections were not reloaded");
 				Thread.Sleep(300);
 			}
@@ -584,7 +560,7 @@ namespace RenneLia.Tests.Core
 
 				Assert.True(received.TryTake(out var data, 10000));
 				Assert.Equal("VIN123", (string)XElement.Parse(data).Attribute("vin"));
-				Assert.True(Dms.WaitFor(() => !File.Exists(file)));
+				Assert.True(WaitFor(() => !File.Exists(file)));
 			}
 			finally
 			{
@@ -632,7 +608,7 @@ namespace RenneLia.Tests.Core
 				manager = Dms.Activate(malformed);
 				manager.SsmVehicleTransfer += e => e.Handled = true;
 				File.WriteAllText(Path.Combine(import, "vehicle.in"), "<dmsimessage><vehicle");
-				Assert.True(Dms.WaitFor(() => Directory.GetFiles(import, "error-*.xml").Any()));
+				Assert.True(WaitFor(() => Directory.GetFiles(import, "error-*.xml").Any()));
 				var error = XDocument.Load(Directory.GetFiles(import, "error-*.xml").Single());
 				Assert.Equal("<dmsimessage><vehicle", ((string)error.Root.Element("originalMessage")).Trim());
 				Dms.Release(manager, malformed);

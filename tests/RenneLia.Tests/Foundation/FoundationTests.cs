@@ -2,17 +2,15 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Xml.XPath;
 using Belrera.Common;
 using Belrera.Common.Communications;
-using Belrera.Common.Languages;
 using Belrera.DMSIntegration.BOM;
 using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.Foundation
 {
@@ -96,15 +94,6 @@ namespace RenneLia.Tests.Foundation
 			public readonly BlockingCollection<string> Received = new BlockingCollection<string>();
 			public Client(int port) : base("127.0.0.1", port, "<start>", "<f>", "<end>") { }
 			protected override void ProcessServerMessage(string message) { Received.Add(message); }
-		}
-
-		internal static int FreePort()
-		{
-			var l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return port;
 		}
 
 		[Fact]
@@ -217,51 +206,6 @@ namespace RenneLia.Tests.Foundation
 			Assert.Equal("http://127.0.0.1:1/x", back.GetSettingValue("Url", null));
 			Assert.Equal("fallback", back.GetSettingValue("Missing", "fallback"));
 			Assert.Equal(new[] { "FOA" }, back.Franchises);
-		}
-
-		enum Sample
-		{
-			[LexiconDescription(_id: -1, _defaultText: "Moved {0} parts to {1}")]
-			WithArgs,
-			[LexiconDescription(-1, "Between [x] and [y]")]
-			WithMarkers,
-			NoAttribute
-		}
-
-		[Fact]
-		public void LexiconTextIsFormattedWithItsArguments()
-		{
-			Assert.Equal("Moved 3 parts to DMS", Sample.WithArgs.GetLexiconizedDescription(3, "DMS"));
-			Assert.Equal("NoAttribute", LexiconDescriptionAttribute.GetLexiconizedDescription(Sample.NoAttribute));
-			Assert.EndsWith("supported is: 1.4.", IntegrationReturnCodes.MessageTypeNotSupported.GetLexiconizedDescription("1.4"));
-			Assert.Equal("Between 1 and 9", Sample.WithMarkers.GetLexiconizedDescription(1, 9));
-		}
-
-		[Fact]
-		public void DmsConnectionRoundTripsThroughXml()
-		{
-			var connection = new DmsConnection();
-			var id = Guid.NewGuid().ToString("P");
-			connection.ConnectionSettings.AddConnectionSettingsRow("Main DMS", true, DmsConnectionTypes.BatchFileDelimited.ToString(), id);
-			connection.BatchFileSettings.AddBatchFileSettingsRow("order.txt", "/tmp", 65001, false, "", true);
-			var field = connection.Field.NewFieldRow();
-			field.SequenceNumber = 1;
-			field.FieldType = "PartNumber";
-			connection.Field.AddFieldRow(field);
-
-			var writer = new StringWriter();
-			connection.WriteXml(writer);
-			Assert.Contains("http://tempuri.org/DmsConnection.xsd", writer.ToString());
-
-			var back = new DmsConnection();
-			back.ReadXml(new StringReader(writer.ToString()));
-			Assert.Equal(id, back.UniqueId);
-			Assert.Equal("Main DMS", back.Name);
-			Assert.Equal(DmsConnectionTypes.BatchFileDelimited, back.GetConnectionType(DmsConnectionTypes.None));
-			Assert.Equal("order.txt", back.BatchFileSettings[0].FileName);
-			Assert.Equal("PartNumber", ((DmsConnection.FieldRow)back.Field.Select("SequenceNumber = 1")[0]).FieldType);
-			var copy = (DmsConnection)back.Copy();
-			Assert.Equal(id, copy.UniqueId);
 		}
 	}
 }

@@ -20,6 +20,7 @@ using Belrera.DMSIntegration.UI;
 using RenneLia.Tests.Core;
 using RenneLia.Tests.Mmp;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.Messaging
 {
@@ -131,15 +132,6 @@ namespace RenneLia.Tests.Messaging
 		public static void DeleteFolder(string folder)
 		{
 			try { Directory.Delete(folder, true); } catch (IOException) { }
-		}
-
-		public static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 
 		public void Dispose()
@@ -269,7 +261,7 @@ namespace RenneLia.Tests.Messaging
 		/// </summary>
 		static void withDms(Action<XmlSocketClient, DmsPeer> test)
 		{
-			int mmpPort = PortSetup.FreePort();
+			int mmpPort = FreePort();
 			string folder = PortSetup.NewFolder();
 			var dms = new DmsPeer();
 			using (var setup = new PortSetup(mmpSettings(DmsConnectionTypes.MmpConnectToServer, mmpPort, folder), "TCP"))
@@ -289,12 +281,12 @@ namespace RenneLia.Tests.Messaging
 						while ((string)state.Element("state").Attribute("isconnected") != "true")
 							state = client.Receive("stateupdate");
 						Assert.Equal(new[] { "OK", "MMP test" }, new[] { (string)state.Attribute("status"), (string)state.Element("connection").Attribute("name") });
-						Assert.True(Dms.WaitFor(() => dms.Protocol.IsConnected));
+						Assert.True(WaitFor(() => dms.Protocol.IsConnected));
 
 						test(client, dms);
 					}
 					// When the client has gone its handler lets the connection go, which closes the link to the DMS.
-					Assert.True(Dms.WaitFor(() => !dms.Protocol.IsConnected), "the MMP connection was not let go");
+					Assert.True(WaitFor(() => !dms.Protocol.IsConnected), "the MMP connection was not let go");
 				}
 				finally
 				{
@@ -413,7 +405,7 @@ namespace RenneLia.Tests.Messaging
 			string folder = PortSetup.NewFolder();
 			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "HTTP"))
 			{
-				int otherPort = PortSetup.FreePort();
+				int otherPort = FreePort();
 				var server = new HttpWCFServer(setup.Form, "127.0.0.1", "RenneLia test", new Uri($"http://127.0.0.1:{setup.Port}/"), new Uri($"http://127.0.0.1:{otherPort}/"));
 				server.createService();
 				try

@@ -12,23 +12,10 @@ using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.MMP;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.Mmp
 {
-	/// <summary>
-	/// The host view DmsManager and MmpConnection are given; MMP only reads the franchise code.
-	/// </summary>
-	class TestView : IIntegrationView
-	{
-		public string FranchiseCode { get; set; } = "TMC";
-		public int ServerPort { get; set; }
-		public string Username { get; set; }
-		public System.Windows.Forms.Control ThreadSynchronizationControl => null;
-		public void ShowTransferWindow(DmsConnection dmsConnection, Order order, ITransferElement header, List<ITransferItemElement> items, ITransferElement footer) { }
-		public void ShowOkDialog(string message) { }
-		public bool ShowYesNoDialog(string message) { return true; }
-	}
-
 	/// <summary>
 	/// A DMS on 008's own protocol in DMS direction (DMS2MicroCAT): it answers every request of the
 	/// Microcat side and keeps what it received. Status codes per verb can be set by a test.
@@ -124,7 +111,7 @@ namespace RenneLia.Tests.Mmp
 
 		public MmpLink(DmsConnectionTypes type)
 		{
-			int port = freePort();
+			int port = FreePort();
 			folder = Path.Combine(Path.GetTempPath(), "mmp-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			Settings = settings(type, port, "in.txt", "out.txt");
@@ -136,7 +123,7 @@ namespace RenneLia.Tests.Mmp
 				// The listening server is pooled when the store loads, before any connection is active.
 				TCPIPPool.Instance.Reload(ConnectionSettings.Instance.Connections, TemporaryStaticClass.Instance.CurrentUserName, MMPDirections.Microcat);
 
-				Manager = new DmsManager(new TestView());
+				Manager = new DmsManager(new TestView { FranchiseCode = "TMC", Yes = true });
 				Manager.AskUserToStartNewOrder += (s, e) => { Events.Add("ask"); return AcceptNewOrder; };
 				Manager.StartNewOrderRequest += (s, e) => Events.Add("start " + e.Customer.Name + " " + e.Customer.AccountNumber + " " + e.OrderActionData.DmsReferenceNumber + "/" + e.OrderActionData.DmsNumber);
 				Manager.UserRequest += e => "answer to " + e.Title;
@@ -149,7 +136,7 @@ namespace RenneLia.Tests.Mmp
 				if (type == DmsConnectionTypes.MmpListenForConnection)
 				{
 					Dms.Protocol.Connect();
-					Wait(() => Manager.DmsState.IsConnected);
+					Assert.True(WaitFor(() => Manager.DmsState.IsConnected));
 				}
 			}
 			catch
@@ -185,22 +172,6 @@ namespace RenneLia.Tests.Mmp
 			m.ExportFileName = exportFile;
 			ds.MmpUserSettings.AddMmpUserSettingsRow(TemporaryStaticClass.Instance.CurrentUserName, "S42", "host1", 0);
 			return ds;
-		}
-
-		static int freePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
-		public static void Wait(Func<bool> condition)
-		{
-			for (int i = 0; i < 250 && !condition(); i++)
-				Thread.Sleep(20);
-			Assert.True(condition());
 		}
 
 		/// <summary>
@@ -241,14 +212,6 @@ namespace RenneLia.Tests.Mmp
 
 	public class MmpConnectionTests
 	{
-		static PartItems parts(params string[] numbers)
-		{
-			var items = new PartItems();
-			foreach (string number in numbers)
-				items.Items.Add(new PartItem { Number = number });
-			return items;
-		}
-
 		/// <summary>
 		/// The whole job over one link: the DMS starts a header and a user request, then Microcat
 		/// logs on, asks for parts and customers, transfers an order and finalises it.
@@ -269,7 +232,7 @@ namespace RenneLia.Tests.Mmp
 			var logon = link.Dms.Last("USR_LOGON");
 			Assert.Equal("S42", DmsPeer.Str(logon, "salesid"));
 
-			var partResult = manager.PartInquiry("s", "ACC1", parts("90915-YZZD1", "04152-37010"));
+			var partResult = manager.PartInquiry("s", "ACC1", Parts("90915-YZZD1", "04152-37010"));
 			Assert.Equal(IntegrationReturnCodes.OK, partResult.Code);
 			Assert.Equal(2, partResult.Data.Rows.Count);
 			Assert.Equal("Filter 04152-37010", partResult.Data.Rows[1]["Description"]);
@@ -351,7 +314,7 @@ namespace RenneLia.Tests.Mmp
 				Assert.False(link.Manager.IsLoggedOn);
 
 				int sent = link.Dms.Received.Count;
-				Assert.Equal(IntegrationReturnCodes.NotConnected, link.Manager.PartInquiry("s", "ACC1", parts("P1")).Code);
+				Assert.Equal(IntegrationReturnCodes.NotConnected, link.Manager.PartInquiry("s", "ACC1", Parts("P1")).Code);
 				Assert.Equal(IntegrationReturnCodes.NotConnected, link.Manager.Finalise(true).Code);
 				Assert.Equal(sent, link.Dms.Received.Count);
 
@@ -373,7 +336,7 @@ namespace RenneLia.Tests.Mmp
 				Assert.Equal(IntegrationReturnCodes.Successful, link.Manager.LogOn("bob", "pw").Code);
 
 				// Without an account the general inquiry is sent; an unknown part ends the inquiry.
-				var unknown = link.Manager.PartInquiry("s", null, parts("BAD", "P2"));
+				var unknown = link.Manager.PartInquiry("s", null, Parts("BAD", "P2"));
 				Assert.Equal(IntegrationReturnCodes.Failed, unknown.Code);
 				Assert.Equal("The DMS does not know this part.", unknown.Description);
 				Assert.Equal("BAD", DmsPeer.Str(link.Dms.Last("PARTENQ_GEN"), "partnumber"));

@@ -14,23 +14,10 @@ using Belrera.DMSIntegration.MMP;
 using MMPTest;
 using MMPTest.Data;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.MmpEmulator
 {
-	/// <summary>
-	/// The host view DmsManager and MmpConnection are given; MMP only reads the franchise code.
-	/// </summary>
-	class EmulatorTestView : IIntegrationView
-	{
-		public string FranchiseCode { get; set; } = "TMC";
-		public int ServerPort { get; set; }
-		public string Username { get; set; }
-		public Control ThreadSynchronizationControl => null;
-		public void ShowTransferWindow(DmsConnection dmsConnection, Order order, ITransferElement header, List<ITransferItemElement> items, ITransferElement footer) { }
-		public void ShowOkDialog(string message) { }
-		public bool ShowYesNoDialog(string message) { return true; }
-	}
-
 	/// <summary>
 	/// The MMPTest main window (the emulator, with its own data folder) and the product's MMP
 	/// connection, built as the product builds it: the settings are in the connection store and
@@ -101,7 +88,7 @@ namespace RenneLia.Tests.MmpEmulator
 			ConnectionSettings.Instance.Connections.Add(Product);
 			// The listening server is pooled when the store loads, before any connection is active.
 			TCPIPPool.Instance.Reload(ConnectionSettings.Instance.Connections, TemporaryStaticClass.Instance.CurrentUserName, MMPDirections.Microcat);
-			Manager = new DmsManager(new EmulatorTestView());
+			Manager = new DmsManager(new TestView { FranchiseCode = "TMC", Yes = true });
 			Manager.AskUserToStartNewOrder += (s, e) => { Events.Add("ask"); return true; };
 			Manager.StartNewOrderRequest += (s, e) => Events.Add(string.Format("start {0} {1} {2}/{3} {4}", e.Customer.Name, e.Customer.AccountNumber, e.OrderActionData.DmsReferenceNumber, e.OrderActionData.DmsNumber, e.Customer.VIN));
 			Manager.UserRequest += e => { Events.Add("question " + e.Title); return UserAnswer; };
@@ -183,59 +170,9 @@ namespace RenneLia.Tests.MmpEmulator
 			}
 		}
 
-		public static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
-		/// <summary>
-		/// Waits, pumping the window's messages, until the condition holds (at most 10 s).
-		/// </summary>
-		public static void Wait(Func<bool> condition)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!condition() && watch.ElapsedMilliseconds < 10000)
-			{
-				Application.DoEvents();
-				Thread.Sleep(10);
-			}
-			Assert.True(condition());
-		}
-
 		public T Find<T>(string name) where T : Control
 		{
 			return (T)Emulator.Controls.Find(name, true).Single();
-		}
-
-		/// <summary>
-		/// Clicks a button of the main window that opens a dialog, and lets the action fill in
-		/// and close the dialog once it is shown.
-		/// </summary>
-		public void WithDialog<TDialog>(string button, Action<TDialog> action) where TDialog : Form
-		{
-			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-			timer.Tick += (s, e) =>
-			{
-				TDialog dialog = Application.OpenForms.OfType<TDialog>().FirstOrDefault(f => f.Visible);
-				if (dialog != null)
-				{
-					timer.Stop();
-					action(dialog);
-				}
-			};
-			timer.Start();
-			try
-			{
-				Find<Button>(button).PerformClick();
-			}
-			finally
-			{
-				timer.Dispose();
-			}
 		}
 
 		public static void Click(Form form, string button)
@@ -267,14 +204,6 @@ namespace RenneLia.Tests.MmpEmulator
 
 	public class MmpEmulatorTests
 	{
-		static PartItems parts(params string[] numbers)
-		{
-			var items = new PartItems();
-			foreach (string number in numbers)
-				items.Items.Add(new PartItem { Number = number });
-			return items;
-		}
-
 		static string text(Enum code)
 		{
 			return Belrera.Common.Languages.LexiconDescriptionAttribute.GetLexiconizedDescription(code);
@@ -312,7 +241,7 @@ namespace RenneLia.Tests.MmpEmulator
 				Assert.True(manager.IsLoggedOn);
 
 				// Prices from the DMS data: 100 adjusted by -10 %, then 10 % tax.
-				var part = manager.PartInquiry("s", "ACC1", parts("90915-YZZD1"));
+				var part = manager.PartInquiry("s", "ACC1", Parts("90915-YZZD1"));
 				Assert.Equal(IntegrationReturnCodes.OK, part.Code);
 				var row = part.Data.Rows[0];
 				Assert.Equal("Oil filter", row["Description"]);
@@ -342,7 +271,7 @@ namespace RenneLia.Tests.MmpEmulator
 				Assert.Equal("S42", link.LastRequest("ORDER_TRA")["salesmanidnumber"].Value);
 
 				Assert.Equal(IntegrationReturnCodes.Successful, manager.Finalise(true).Code);
-				EmulatorLink.Wait(() => link.Find<ListBox>("listBoxHistory").Items.Count == 6);
+				Assert.True(WaitFor(() => link.Find<ListBox>("listBoxHistory").Items.Count == 6, pump: true));
 			}
 		}
 
@@ -351,9 +280,9 @@ namespace RenneLia.Tests.MmpEmulator
 		{
 			using (var link = new EmulatorLink(DmsConnectionTypes.MmpConnectToServer).Start())
 			{
-				EmulatorLink.Wait(() => link.Manager.DmsState.IsConnected);
+				Assert.True(WaitFor(() => link.Manager.DmsState.IsConnected, pump: true));
 				Assert.Equal(IntegrationReturnCodes.Successful, link.Manager.LogOn("bob", "pw").Code);
-				Assert.Equal("Oil filter", link.Manager.PartInquiry("s", "ACC1", parts("90915-YZZD1")).Data.Rows[0]["Description"]);
+				Assert.Equal("Oil filter", link.Manager.PartInquiry("s", "ACC1", Parts("90915-YZZD1")).Data.Rows[0]["Description"]);
 			}
 		}
 
@@ -363,7 +292,7 @@ namespace RenneLia.Tests.MmpEmulator
 			using (var link = new EmulatorLink(DmsConnectionTypes.MmpFileTransfer).Start())
 			{
 				Assert.Equal(IntegrationReturnCodes.Successful, link.Manager.LogOn("bob", "pw").Code);
-				Assert.Equal("Oil filter", link.Manager.PartInquiry("s", "ACC1", parts("90915-YZZD1")).Data.Rows[0]["Description"]);
+				Assert.Equal("Oil filter", link.Manager.PartInquiry("s", "ACC1", Parts("90915-YZZD1")).Data.Rows[0]["Description"]);
 			}
 		}
 
@@ -381,7 +310,7 @@ namespace RenneLia.Tests.MmpEmulator
 				link.Find<TextBox>("textBoxPickingSlipNumber").Text = "PS7";
 				link.Find<Button>("buttonSendHeader").PerformClick();
 				var headerResult = link.Find<Label>("labelHeaderResult");
-				EmulatorLink.Wait(() => headerResult.Text != "Sending...");
+				Assert.True(WaitFor(() => headerResult.Text != "Sending...", pump: true));
 				Assert.Equal(ReceiveHeaderReturnCodes.NoErrors.ToString(), headerResult.Text);
 				Assert.Equal(new[] { "ask", "start Jane Smith ACC1 ORD7/PS7 VIN0001" }, link.Events);
 
@@ -392,7 +321,7 @@ namespace RenneLia.Tests.MmpEmulator
 				link.UserAnswer = "answer";
 				link.Find<Button>("buttonSendUserRequest").PerformClick();
 				var requestResult = link.Find<Label>("labelUserRequestResult");
-				EmulatorLink.Wait(() => requestResult.Text != "Sending...");
+				Assert.True(WaitFor(() => requestResult.Text != "Sending...", pump: true));
 				// The product cuts its answer to the maximum length the DMS asked for.
 				Assert.Equal("ans", requestResult.Text);
 				Assert.Equal("question Print the invoice?", link.Events.Last());
@@ -413,7 +342,7 @@ namespace RenneLia.Tests.MmpEmulator
 				IntegrationResult logOn = null;
 				var thread = new Thread(() => logOn = link.Manager.LogOn("bob", "pw"));
 				thread.Start();
-				EmulatorLink.Wait(() => link.Find<Label>("labelStatus").Text.StartsWith("USR_LOGON"));
+				Assert.True(WaitFor(() => link.Find<Label>("labelStatus").Text.StartsWith("USR_LOGON"), pump: true));
 				Assert.Null(logOn);
 				link.Find<Button>("buttonRespond").PerformClick();
 				Assert.True(thread.Join(10000));
@@ -446,9 +375,9 @@ namespace RenneLia.Tests.MmpEmulator
 				Assert.Equal(text(MMPLogOnOffReturnCodes.UnknownUser), manager.LogOn("nobody", "pw").Description);
 				Assert.Equal(IntegrationReturnCodes.Successful, manager.LogOn("bob", "pw").Code);
 
-				Assert.Equal(text(MMPPartInquiryErrors.UnknownPart), manager.PartInquiry("s", "ACC1", parts("NOPE")).Description);
+				Assert.Equal(text(MMPPartInquiryErrors.UnknownPart), manager.PartInquiry("s", "ACC1", Parts("NOPE")).Description);
 				link.Emulator.DmsData.Items[0].MasterFile = false;
-				Assert.Equal(text(MMPPartInquiryErrors.NotInMasterFile), manager.PartInquiry("s", "ACC1", parts("90915-YZZD1")).Description);
+				Assert.Equal(text(MMPPartInquiryErrors.NotInMasterFile), manager.PartInquiry("s", "ACC1", Parts("90915-YZZD1")).Description);
 
 				Assert.Equal(text(MMPOrderTransferReturnCodes.OrderClosed), manager.Transfer(order(manager, "CLOSED1", DMSOrderTypeValue.Invoice, "ACC1", "P1")).Description);
 				Assert.Equal(text(MMPOrderTransferReturnCodes.OrderNotFound), manager.Transfer(order(manager, "NEW9", DMSOrderTypeValue.Invoice, "ACC1", "P1")).Description);
@@ -472,9 +401,9 @@ namespace RenneLia.Tests.MmpEmulator
 		{
 			using (var link = new EmulatorLink(DmsConnectionTypes.MmpListenForConnection).Start())
 			{
-				int newPort = EmulatorLink.FreePort();
+				int newPort = FreePort();
 
-				link.WithDialog<AdvancedSettingsForm>("buttonSettings", settingsForm =>
+				WithDialog<AdvancedSettingsForm>(() => link.Find<Button>("buttonSettings").PerformClick(), settingsForm =>
 				{
 					var delimiters = new System.Windows.Forms.Timer { Interval = 50 };
 					delimiters.Tick += (s, e) =>
@@ -513,14 +442,14 @@ namespace RenneLia.Tests.MmpEmulator
 				Assert.Equal(IntegrationReturnCodes.Successful, link.Manager.LogOn("bob", "pw").Code);
 				Assert.True(watch.ElapsedMilliseconds >= 400);
 
-				link.WithDialog<DmsDataForm>("buttonDmsData", dataForm =>
+				WithDialog<DmsDataForm>(() => link.Find<Button>("buttonDmsData").PerformClick(), dataForm =>
 				{
 					showTab(dataForm, "tabPageItems");
 					dataForm.Controls.Find("textBoxNumber", true).Single().Text = "DROPPED-1";
 					EmulatorLink.Click(dataForm, "buttonAddPart");
 					EmulatorLink.Click(dataForm, "buttonCancel");
 				});
-				link.WithDialog<DmsDataForm>("buttonDmsData", dataForm =>
+				WithDialog<DmsDataForm>(() => link.Find<Button>("buttonDmsData").PerformClick(), dataForm =>
 				{
 					showTab(dataForm, "tabPageItems");
 					dataForm.Controls.Find("textBoxNumber", true).Single().Text = "NEW-1";
@@ -532,8 +461,8 @@ namespace RenneLia.Tests.MmpEmulator
 				});
 
 				Assert.Equal(IntegrationReturnCodes.Successful, link.Manager.LogOn("carol", "carol").Code);
-				Assert.Equal(IntegrationReturnCodes.OK, link.Manager.PartInquiry("s", "ACC1", parts("NEW-1")).Code);
-				Assert.Equal(text(MMPPartInquiryErrors.UnknownPart), link.Manager.PartInquiry("s", "ACC1", parts("DROPPED-1")).Description);
+				Assert.Equal(IntegrationReturnCodes.OK, link.Manager.PartInquiry("s", "ACC1", Parts("NEW-1")).Code);
+				Assert.Equal(text(MMPPartInquiryErrors.UnknownPart), link.Manager.PartInquiry("s", "ACC1", Parts("DROPPED-1")).Description);
 			}
 		}
 	}

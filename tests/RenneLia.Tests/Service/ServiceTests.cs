@@ -16,6 +16,7 @@ using CloudStandIn;
 using Newtonsoft.Json.Linq;
 using RenneLia.Tests.Core;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.Service
 {
@@ -122,7 +123,7 @@ namespace RenneLia.Tests.Service
 			process.ErrorDataReceived += (sender, e) => { };
 			process.BeginOutputReadLine();
 			process.BeginErrorReadLine();
-			Assert.True(Dms.WaitFor(() => Listening(ControlPort) || process.HasExited, 30000), "The service did not start.");
+			Assert.True(WaitFor(() => Listening(ControlPort) || process.HasExited, 30000), "The service did not start.");
 			Assert.False(process.HasExited, "The service ended at start.");
 		}
 
@@ -149,15 +150,6 @@ namespace RenneLia.Tests.Service
 			{
 				return false;
 			}
-		}
-
-		public static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 
 		public static DmsConnection DefaultConnection()
@@ -239,7 +231,7 @@ namespace RenneLia.Tests.Service
 				{
 					var connection = ServiceRun.DefaultConnection();
 					var other = Dms.NewBatchFile(DmsConnectionTypes.BatchFileDelimited, Path.GetTempPath());
-					int port = ServiceRun.FreePort(), otherPort = ServiceRun.FreePort();
+					int port = FreePort(), otherPort = FreePort();
 					service.SaveConnections(connection, other);
 					service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, port }, { other, otherPort } });
 					service.SaveRefreshToken(cloud.Port);
@@ -250,10 +242,10 @@ namespace RenneLia.Tests.Service
 					Assert.True(ServiceRun.Listening(port));
 					Assert.False(ServiceRun.Listening(otherPort));
 
-					Assert.True(Dms.WaitFor(() => service.Rag == "Green", 30000), "RAG state " + service.Rag);
+					Assert.True(WaitFor(() => service.Rag == "Green", 30000), "RAG state " + service.Rag);
 
 					cloud.Stop();
-					Assert.True(Dms.WaitFor(() => service.Rag == "Red", 30000), "RAG state " + service.Rag);
+					Assert.True(WaitFor(() => service.Rag == "Red", 30000), "RAG state " + service.Rag);
 				}
 			}
 			finally
@@ -265,7 +257,7 @@ namespace RenneLia.Tests.Service
 		[Fact]
 		public void TheControlSocketAnswersIdentifyServerPingRefreshCnnAndSocketShutdown()
 		{
-			using (var service = new ServiceRun(ServiceRun.FreePort()))
+			using (var service = new ServiceRun(FreePort()))
 			{
 				service.Start();
 				using (var client = new ControlClient(service.ControlPort))
@@ -280,7 +272,7 @@ namespace RenneLia.Tests.Service
 					// The reload writes the RAG state afresh.
 					File.Delete(service.RagFile);
 					Assert.Equal("RefreshCNN:", client.Request("RefreshCNN:<EOF>"));
-					Assert.True(Dms.WaitFor(() => service.Rag == "Red"));
+					Assert.True(WaitFor(() => service.Rag == "Red"));
 
 					Assert.Equal("SocketShutdown<EOF>", client.Request("SocketShutdown<EOF>"));
 					Assert.Equal("", client.Receive());
@@ -291,22 +283,22 @@ namespace RenneLia.Tests.Service
 		[Fact]
 		public void AChangedPortsMappingOrConnectionsFileReloadsTheListeners()
 		{
-			using (var service = new ServiceRun(ServiceRun.FreePort()))
+			using (var service = new ServiceRun(FreePort()))
 			{
 				var connection = ServiceRun.DefaultConnection();
-				int port = ServiceRun.FreePort(), newPort = ServiceRun.FreePort();
+				int port = FreePort(), newPort = FreePort();
 				service.SaveConnections(connection);
 				service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, port } });
 				service.Start();
 				Assert.True(ServiceRun.Listening(port));
 
 				service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, newPort } });
-				Assert.True(Dms.WaitFor(() => ServiceRun.Listening(newPort) && !ServiceRun.Listening(port)));
+				Assert.True(WaitFor(() => ServiceRun.Listening(newPort) && !ServiceRun.Listening(port)));
 
 				// No longer the default connection: nothing to listen for.
 				connection.ConnectionSettings[0].IsDefault = false;
 				service.SaveConnections(connection);
-				Assert.True(Dms.WaitFor(() => !ServiceRun.Listening(newPort)));
+				Assert.True(WaitFor(() => !ServiceRun.Listening(newPort)));
 			}
 		}
 
@@ -319,12 +311,12 @@ namespace RenneLia.Tests.Service
 				using (var service = new ServiceRun(cloud.Port))
 				{
 					var connection = ServiceRun.DefaultConnection();
-					int port = ServiceRun.FreePort();
+					int port = FreePort();
 					service.SaveConnections(connection);
 					service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, port } });
 					service.SaveRefreshToken(cloud.Port);
 					service.Start();
-					Assert.True(Dms.WaitFor(() => service.Rag == "Green", 30000), "RAG state " + service.Rag);
+					Assert.True(WaitFor(() => service.Rag == "Green", 30000), "RAG state " + service.Rag);
 
 					service.Stop();
 

@@ -11,6 +11,7 @@ using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.MMP;
 using Belrera.DMSIntegration.UI;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.SettingsUi
 {
@@ -81,7 +82,7 @@ namespace RenneLia.Tests.SettingsUi
 		/// </summary>
 		public void Settings(Action<IntegrationPreferencesForm> act)
 		{
-			Ui.WithDialog(() => Manager.ShowIntegrationPreferences(), act);
+			WithDialog(() => Manager.ShowIntegrationPreferences(), act);
 		}
 
 		/// <summary>
@@ -176,10 +177,10 @@ namespace RenneLia.Tests.SettingsUi
 		/// </summary>
 		public static void AddWithWizard(IntegrationPreferencesForm settings, int port, DmsConnectionTypes type, Action<NewDmsConfigurationWizard> details)
 		{
-			Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+			WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 			{
 				FillConnectionSettings(form, port);
-				Ui.WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
+				WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
 				{
 					Ui.Find<RadioButton>(wizard, "radioButton" + type).Checked = true;
 					Ui.Button(wizard, "Next").PerformClick();

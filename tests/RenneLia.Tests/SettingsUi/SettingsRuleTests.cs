@@ -9,6 +9,7 @@ using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.UI;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.SettingsUi
 {
@@ -22,7 +23,7 @@ namespace RenneLia.Tests.SettingsUi
 
 		static void addPreset(IntegrationPreferencesForm settings, int port)
 		{
-			Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+			WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 			{
 				SettingsProgram.FillConnectionSettings(form, port);
 				var presets = Ui.Find<ComboBox>(form, "comboBoxPreconfiguredConnections");
@@ -57,10 +58,10 @@ namespace RenneLia.Tests.SettingsUi
 					Assert.True(SettingsProgram.Saved(second.UniqueId).ConnectionSettings[0].IsDefault);
 
 					SettingsProgram.Select(settings, first.UniqueId);
-					Ui.WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonCancel"));
+					WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonCancel"));
 					Assert.NotNull(SettingsProgram.Row(settings, first.UniqueId));
 
-					Ui.WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonOK"));
+					WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonOK"));
 					Assert.Null(SettingsProgram.Saved(first.UniqueId));
 					Assert.Equal("16151 shutdown", program.ActiveConnectionChanges.Last());
 					Assert.True(SettingsProgram.Saved(second.UniqueId).ConnectionSettings[0].IsDefault);
@@ -85,10 +86,10 @@ namespace RenneLia.Tests.SettingsUi
 			{
 				Ui.Run(() => program.Settings(settings =>
 				{
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 					{
 						SettingsProgram.FillConnectionSettings(form, 16153);
-						Ui.WithDialog<MessageBoxTranslated>(() =>
+						WithDialog<MessageBoxTranslated>(() =>
 							Ui.WithForm(f => f.GetType().Name == "DialogForm", () => Ui.Click(form, "buttonImport"), dialog =>
 							{
 								Ui.All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = termPref;
@@ -129,10 +130,10 @@ namespace RenneLia.Tests.SettingsUi
 					SettingsProgram.AddWithWizard(settings, 16161, DmsConnectionTypes.MmpListenForConnection, wizard =>
 						((MmpListenSettingsControl)wizard.ConnectionDetailsView).Port = "16195");
 
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 					{
 						SettingsProgram.FillConnectionSettings(form, 16162);
-						Ui.WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
+						WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
 						{
 							var next = Ui.Button(wizard, "Next");
 							Ui.Find<RadioButton>(wizard, "radioButtonBatchFileDelimited").Checked = true;
@@ -203,9 +204,9 @@ namespace RenneLia.Tests.SettingsUi
 				Ui.Run(() => program.Settings(settings =>
 				{
 					SettingsProgram.Select(settings, connection.UniqueId);
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
 					{
-						Ui.WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), dmsSettings =>
+						WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), dmsSettings =>
 						{
 							var page = (KeystrokeBatchSettingsControl)dmsSettings.ConnectionDetailsView;
 							var sequence = (Control)page.TransferLineItemSequenceControl;
@@ -216,7 +217,7 @@ namespace RenneLia.Tests.SettingsUi
 							list.SelectedIndex = 2;
 							Ui.Click(sequence, "buttonMoveUp");
 							list.SelectedIndex = 0;
-							Ui.WithDialog<AddField>(() => Ui.Click(sequence, "buttonEdit"), field =>
+							WithDialog<AddField>(() => Ui.Click(sequence, "buttonEdit"), field =>
 							{
 								Assert.Equal("ItemNumber", field.FieldTypeSelectedComboItem.EnumStringValue);
 								field.ChangeCaseToSelected = true;
@@ -250,7 +251,7 @@ namespace RenneLia.Tests.SettingsUi
 				{
 					addPreset(settings, 16191);
 					var tcp = program.Added().Single();
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 					{
 						SettingsProgram.FillConnectionSettings(form, 16191);
 						Ui.Find<ComboBox>(form, "comboBoxProtocol").SelectedItem = SupportedProtocols.WebSocket;
@@ -302,9 +303,9 @@ namespace RenneLia.Tests.SettingsUi
 					void dmsSettings(string uniqueId, Action<DmsSettingsForm> act)
 					{
 						SettingsProgram.Select(settings, uniqueId);
-						Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
+						WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
 						{
-							Ui.WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), act);
+							WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), act);
 							Ui.Click(form, "buttonOK");
 						});
 					}
@@ -348,7 +349,7 @@ namespace RenneLia.Tests.SettingsUi
 						page.WindowTitle = "DMS";
 						void advanced(string type, Action<AddField> set)
 						{
-							Ui.WithDialog<AddField>(() => SettingsProgram.AddField(page.TransferFooterSequenceControl, "buttonAdvanced"), field =>
+							WithDialog<AddField>(() => SettingsProgram.AddField(page.TransferFooterSequenceControl, "buttonAdvanced"), field =>
 							{
 								var list = Ui.Find<ListBox>(field, "listBoxFieldType");
 								list.SelectedItem = list.Items.Cast<Belrera.DMSIntegration.Core.AddField.ComboItem>().Single(i => i.EnumStringValue == type);

@@ -10,6 +10,7 @@ using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.UI;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.SettingsUi
 {
@@ -64,7 +65,7 @@ namespace RenneLia.Tests.SettingsUi
 					Assert.Equal("TCP", SettingsProgram.SavedMapping(first.UniqueId).protocol);
 
 					SettingsProgram.Select(settings, first.UniqueId);
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
 					{
 						Assert.Equal(16101, Ui.Find<NumericUpDown>(form, "numericMicrocatPort").Value);
 						Ui.Find<TextBox>(form, "textBoxConnectionName").Text = "Parts counter";
@@ -80,7 +81,7 @@ namespace RenneLia.Tests.SettingsUi
 					exported.ReadXml(export);
 					Assert.Equal(first.UniqueId, exported.UniqueId);
 
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 					{
 						SettingsProgram.FillConnectionSettings(form, 16102);
 						Ui.WithForm(f => f.GetType().Name == "DialogForm", () => Ui.Click(form, "buttonImport"),
@@ -98,7 +99,7 @@ namespace RenneLia.Tests.SettingsUi
 					Assert.Equal("16102", program.ActiveConnectionChanges.Last());
 
 					SettingsProgram.Select(settings, first.UniqueId);
-					Ui.WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonOK"));
+					WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonOK"));
 					Assert.Null(SettingsProgram.Row(settings, first.UniqueId));
 					Assert.Null(SettingsProgram.Saved(first.UniqueId));
 					Assert.Null(SettingsProgram.SavedMapping(first.UniqueId));
@@ -148,7 +149,7 @@ namespace RenneLia.Tests.SettingsUi
 						page.WindowTitle = "Batch - DMS";
 						page.DelayKeystrokesBy = true;
 						page.DelayKeystrokesByAmount = 250;
-						Ui.WithDialog<AddField>(() => SettingsProgram.AddField(page.TransferHeaderSequenceControl, "buttonText"), field =>
+						WithDialog<AddField>(() => SettingsProgram.AddField(page.TransferHeaderSequenceControl, "buttonText"), field =>
 						{
 							field.CustomText = "HDR";
 							Ui.Click(field, "buttonOK");
@@ -158,10 +159,10 @@ namespace RenneLia.Tests.SettingsUi
 					{
 						page.FolderLocation = folder;
 						page.FileName = "fixed.txt";
-						Ui.WithDialog<AddField>(() => SettingsProgram.AddField(page.LineItemSequenceView, "buttonAdvanced"), field =>
+						WithDialog<AddField>(() => SettingsProgram.AddField(page.LineItemSequenceView, "buttonAdvanced"), field =>
 						{
 							Ui.Find<NumericUpDown>(field, "numericFieldWidth").Value = 18;
-							Ui.WithDialog<AddFieldLayout>(() => Ui.Click(field, "buttonLayout"), layout =>
+							WithDialog<AddFieldLayout>(() => Ui.Click(field, "buttonLayout"), layout =>
 							{
 								Assert.True(layout.FixedWidthSelected);
 								Assert.False(layout.FixedWidthEnabled);
@@ -220,7 +221,7 @@ namespace RenneLia.Tests.SettingsUi
 		static string testConnection(Control page)
 		{
 			string message = null;
-			Ui.WithDialog<MessageBoxTranslated>(() => Ui.Button(page, "Test Connection").PerformClick(), box =>
+			WithDialog<MessageBoxTranslated>(() => Ui.Button(page, "Test Connection").PerformClick(), box =>
 			{
 				message = box.LabelMessage;
 				Ui.Click(box, "buttonOK");
@@ -252,7 +253,7 @@ namespace RenneLia.Tests.SettingsUi
 							var page = (MmpConnectSettingsControl)wizard.ConnectionDetailsView;
 							page.Server = "127.0.0.1";
 							page.Port = dmsPort;
-							Ui.WithDialog<CustomizeMMPVersionForm>(() => Ui.Button(page, "Customise...").PerformClick(), customise =>
+							WithDialog<CustomizeMMPVersionForm>(() => Ui.Button(page, "Customise...").PerformClick(), customise =>
 							{
 								Assert.False(customise.DelimitersEnabled);
 								Assert.Equal("|", customise.FieldDelimiter);
@@ -268,7 +269,7 @@ namespace RenneLia.Tests.SettingsUi
 						{
 							var page = (MmpListenSettingsControl)wizard.ConnectionDetailsView;
 							page.Port = "16197";
-							Ui.WithDialog<AssignUserPortsForm>(() => Ui.Button(page, "Assign User Ports...").PerformClick(), ports =>
+							WithDialog<AssignUserPortsForm>(() => Ui.Button(page, "Assign User Ports...").PerformClick(), ports =>
 							{
 								Ui.Find<CheckBox>(ports, "checkBoxUniquePortPerUser").Checked = true;
 								Ui.Click(ports, "buttonAutoComplete");
@@ -278,9 +279,9 @@ namespace RenneLia.Tests.SettingsUi
 						listen = program.Added().Single(c => c != connect);
 
 						SettingsProgram.Select(settings, connect.UniqueId);
-						Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
+						WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
 						{
-							Ui.WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), dmsSettings =>
+							WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), dmsSettings =>
 							{
 								var page = (MmpConnectSettingsControl)dmsSettings.ConnectionDetailsView;
 								Assert.Equal(dmsPort, page.Port);
@@ -309,20 +310,6 @@ namespace RenneLia.Tests.SettingsUi
 		}
 
 		/// <summary>
-		/// Pumps the window's messages until the condition holds (at most 10 s).
-		/// </summary>
-		static bool waitFor(Func<bool> condition)
-		{
-			var watch = System.Diagnostics.Stopwatch.StartNew();
-			while (!condition() && watch.ElapsedMilliseconds < 10000)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(10);
-			}
-			return condition();
-		}
-
-		/// <summary>
 		/// Web services page in the wizard: the franchise's providers, each provider's settings rows
 		/// (DealerTrack's, then FCSD-E's URL, URN and Encoding); Test Connection answers from the FCSD-E stand-in, then fails once it has
 		/// stopped; Finish names the connection "franchise: DMS name (provider) - user" and stores the settings.
@@ -333,7 +320,7 @@ namespace RenneLia.Tests.SettingsUi
 			var states = new List<string>();
 			DmsConnection saved = null;
 			string url = null;
-			using (var server = new FcsdEServer.FcsdEService(WebServices.WebServiceConnections.FreePort()))
+			using (var server = new FcsdEServer.FcsdEService(FreePort()))
 			using (var program = new SettingsProgram())
 			{
 				server.Start();
@@ -362,7 +349,7 @@ namespace RenneLia.Tests.SettingsUi
 							if (!running)
 								server.Dispose();
 							Ui.OnWindowThread(test.PerformClick);
-							Assert.True(waitFor(() => !state.Text.StartsWith("Trying")), (running ? "running: " : "stopped: ") + state.Text);
+							Assert.True(WaitFor(() => !state.Text.StartsWith("Trying"), pump: true), (running ? "running: " : "stopped: ") + state.Text);
 							states.Add(state.Text);
 						}
 					});

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.SettingsUi
 {
@@ -73,69 +73,7 @@ namespace RenneLia.Tests.SettingsUi
 		static void closeAll()
 		{
 			foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f != Host && f.Visible).Reverse().ToList())
-				close(form);
-		}
-
-		/// <summary>
-		/// Ends a modal dialog (Mono's Close does not end ShowDialog's loop), or closes a window.
-		/// </summary>
-		static void close(Form form)
-		{
-			if (form.Modal)
-				form.DialogResult = DialogResult.Cancel;
-			else
-				form.Close();
-		}
-
-		/// <summary>
-		/// Calls open (which shows a modal dialog) and, once a new visible TDialog is shown, lets act
-		/// work in it. A dialog act leaves open (no DialogResult) is closed; when no TDialog shows within 10 s, the
-		/// windows opened meanwhile are closed and the test fails.
-		/// </summary>
-		public static void WithDialog<TDialog>(Action open, Action<TDialog> act) where TDialog : Form
-		{
-			var before = new HashSet<Form>(Application.OpenForms.Cast<Form>().Where(f => f.Visible));
-			Exception error = null;
-			bool found = false;
-			var watch = Stopwatch.StartNew();
-			var timer = new System.Windows.Forms.Timer { Interval = 30 };
-			timer.Tick += (s, e) =>
-			{
-				var dialog = Application.OpenForms.OfType<TDialog>().FirstOrDefault(f => f.Visible && !before.Contains(f));
-				if (dialog != null)
-				{
-					timer.Stop();
-					found = true;
-					try
-					{
-						act(dialog);
-					}
-					catch (Exception ex)
-					{
-						error = ex;
-					}
-					if (!dialog.IsDisposed && dialog.Visible && dialog.DialogResult == DialogResult.None)
-						close(dialog);
-				}
-				else if (watch.ElapsedMilliseconds > 10000)
-				{
-					timer.Stop();
-					foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !before.Contains(f)).Reverse().ToList())
-						close(form);
-				}
-			};
-			timer.Start();
-			try
-			{
-				open();
-			}
-			finally
-			{
-				timer.Dispose();
-			}
-			if (error != null)
-				ExceptionDispatchInfo.Capture(error).Throw();
-			Assert.True(found, typeof(TDialog).Name + " did not open");
+				Close(form);
 		}
 
 		/// <summary>

@@ -21,6 +21,7 @@ using CloudFixture = RenneLia.Tests.Cloud.Cloud;
 using RenneLia.Tests.Messaging;
 using RenneLia.Tests.Mmp;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.Tray
 {
@@ -93,43 +94,6 @@ namespace RenneLia.Tests.Tray
 			menu.Close();
 		}
 
-		/// <summary>
-		/// Runs act on the first shown form of type T once it opens (a modal dialog included), from a
-		/// timer of this thread; the returned list holds the forms handled.
-		/// </summary>
-		public static List<T> WhenShown<T>(Action<T> act) where T : Form
-		{
-			var handled = new List<T>();
-			var timer = new System.Windows.Forms.Timer { Interval = 50 };
-			timer.Tick += (sender, e) =>
-			{
-				var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-				if (form != null)
-				{
-					timer.Stop();
-					handled.Add(form);
-					act(form);
-				}
-			};
-			timer.Start();
-			return handled;
-		}
-
-		/// <summary>
-		/// Waits with this thread's messages pumped (the form's Invoke calls land here).
-		/// </summary>
-		public static bool Pump(Func<bool> condition, int milliseconds = 15000)
-		{
-			for (int waited = 0; !condition(); waited += 20)
-			{
-				if (waited >= milliseconds)
-					return false;
-				Application.DoEvents();
-				Thread.Sleep(20);
-			}
-			return true;
-		}
-
 		public void Dispose()
 		{
 			messageTimer.Dispose();
@@ -186,11 +150,7 @@ namespace RenneLia.Tests.Tray
 			{
 				using (var tray = new Tray())
 				{
-					var settings = Tray.WhenShown<IntegrationPreferencesForm>(form => form.Close());
-
-					tray.Start();
-
-					Assert.Single(settings);
+					WithDialog<IntegrationPreferencesForm>(() => tray.Start(), form => form.Close());
 				}
 			}
 			finally
@@ -213,9 +173,7 @@ namespace RenneLia.Tests.Tray
 				{
 					tray.Start();
 
-					var settings = Tray.WhenShown<IntegrationPreferencesForm>(form => form.Close());
-					tray.Item("showSettingsToolStripMenuItem").PerformClick();
-					Assert.Single(settings);
+					WithDialog<IntegrationPreferencesForm>(tray.Item("showSettingsToolStripMenuItem").PerformClick, form => form.Close());
 
 					tray.Item("companyAccountsToolStripMenuItem").PerformClick();
 					var accounts = CompanyAccountsForm.CurrentInstance;
@@ -226,13 +184,11 @@ namespace RenneLia.Tests.Tray
 					Assert.NotSame(accounts, CompanyAccountsForm.CurrentInstance);
 
 					string aboutText = null;
-					var about = Tray.WhenShown<About>(form =>
+					WithDialog<About>(tray.Item("toolStripMenuItemAbout").PerformClick, form =>
 					{
 						aboutText = form.Controls["labelDetails"].Text;
 						form.Close();
 					});
-					tray.Item("toolStripMenuItemAbout").PerformClick();
-					Assert.Single(about);
 					Assert.StartsWith("RenneLia\r\n", aboutText);
 				}
 				finally
@@ -284,7 +240,7 @@ namespace RenneLia.Tests.Tray
 				string id = link.Settings.UniqueId;
 				link.Settings.ConnectionSettings[0].IsDefault = true;
 				var mapping = new PortsMapping();
-				mapping.Add(Products.MicrocatEPCToyota, "jo", PortSetup.FreePort().ToString(), id, "WS", "127.0.0.1", ClientConfig.key.ToString());
+				mapping.Add(Products.MicrocatEPCToyota, "jo", FreePort().ToString(), id, "WS", "127.0.0.1", ClientConfig.key.ToString());
 				mapping.Save();
 				try
 				{
@@ -301,7 +257,7 @@ namespace RenneLia.Tests.Tray
 						Assert.True(item.Enabled);
 						item.PerformClick();
 
-						MmpLink.Wait(() => link.Dms.Last("ORDER_TRA") != null);
+						Assert.True(WaitFor(() => link.Dms.Last("ORDER_TRA") != null));
 
 						// The app lets its DMS go before the peer stops, and its state change (sent a second after the
 						// last) reaches the client while the link is up.
@@ -337,21 +293,20 @@ namespace RenneLia.Tests.Tray
 
 					Assert.False(StompClient.Instance.IsConnected);
 					Assert.Null(ApplicationConfigSettings.ZENNETRAToken);
-					Assert.True(Tray.Pump(() => !tray.IconIsGreen));
+					Assert.True(WaitFor(() => !tray.IconIsGreen, 15000, pump: true));
 					tray.OpenMenu();
 					Assert.True(tray.Item("logInToolStripMenuItem").Enabled);
 
 					// Log In waits for the user (no auto-login): here the saved details are sent with OK.
 					bool onMenusThread = false;
-					var login = Tray.WhenShown<ZENNETRALoginForm>(form =>
+					WithDialog<ZENNETRALoginForm>(tray.Item("logInToolStripMenuItem").PerformClick, form =>
 					{
 						onMenusThread = !form.InvokeRequired;
 						form.AcceptButton.PerformClick();
+						WaitFor(() => form.DialogResult == DialogResult.OK, 15000, pump: true);
 					});
-					tray.Item("logInToolStripMenuItem").PerformClick();
 
-					Assert.True(Tray.Pump(() => StompClient.Instance.IsConnected && tray.IconIsGreen));
-					Assert.Single(login);
+					Assert.True(WaitFor(() => StompClient.Instance.IsConnected && tray.IconIsGreen, 15000, pump: true));
 					Assert.True(onMenusThread);
 				}
 				finally
@@ -373,17 +328,14 @@ namespace RenneLia.Tests.Tray
 					StompConfig.ZENNETRAPassword = "wrong";
 					string message = null;
 					bool stayedOpen = false;
-					var login = Tray.WhenShown<ZENNETRALoginForm>(form =>
+					WithDialog<ZENNETRALoginForm>(() => tray.Start(), form =>
 					{
-						Tray.Pump(() => form.Controls["labelMessage"].Text.Length > 0);
+						WaitFor(() => form.Controls["labelMessage"].Text.Length > 0, 15000, pump: true);
 						message = form.Controls["labelMessage"].Text;
 						stayedOpen = form.Visible;
 						form.Close();
 					});
 
-					tray.Start();
-
-					Assert.Single(login);
 					Assert.StartsWith("Invalid user name or password", message);
 					Assert.True(stayedOpen);
 					Assert.False(StompClient.Instance.IsConnected);
@@ -449,14 +401,14 @@ namespace RenneLia.Tests.Tray
 				Assert.False(stop.Enabled);
 
 				new RAGState(ragFile).Write(RAGState.State.Green);
-				Assert.True(Tray.Pump(() => stop.Enabled && !start.Enabled && tray.IconIsGreen));
+				Assert.True(WaitFor(() => stop.Enabled && !start.Enabled && tray.IconIsGreen, 15000, pump: true));
 
 				// Mono has no service manager: the request fails, is logged, and the item waits for the state file.
 				stop.PerformClick();
 				Assert.False(stop.Enabled);
 
 				new RAGState(ragFile).Write(RAGState.State.Red);
-				Assert.True(Tray.Pump(() => start.Enabled && !stop.Enabled && !tray.IconIsGreen));
+				Assert.True(WaitFor(() => start.Enabled && !stop.Enabled && !tray.IconIsGreen, 15000, pump: true));
 
 				start.PerformClick();
 				Assert.False(start.Enabled);

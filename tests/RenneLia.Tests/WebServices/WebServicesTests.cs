@@ -15,6 +15,7 @@ using ProviderSettings = Belrera.DMSIntegration.Data.ProviderSettings;
 using DealerTrackServer;
 using FcsdEServer;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.WebServices
 {
@@ -48,15 +49,6 @@ namespace RenneLia.Tests.WebServices
 			return new WebServicesConnection(settings, null);
 		}
 
-		public static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		public static DataTable Related(IntegrationResult result, Type table)
 		{
 			return result.Data.DataSet.Tables[table.Name];
@@ -83,7 +75,7 @@ namespace RenneLia.Tests.WebServices
 		[Fact]
 		public void ConnectLogOnInquireTransferAndLogOff()
 		{
-			using (var server = new FcsdEService(WebServiceConnections.FreePort()))
+			using (var server = new FcsdEService(FreePort()))
 			{
 				server.Start();
 				var connection = WebServiceConnections.Open(WebServiceConnections.Settings("FCSD-E", "FO", ("Url", server.Url)));
@@ -139,7 +131,7 @@ namespace RenneLia.Tests.WebServices
 		[Fact]
 		public void ErrorCodeFromTheServerComesBackAsTheDmsError()
 		{
-			using (var server = new FcsdEService(WebServiceConnections.FreePort()))
+			using (var server = new FcsdEService(FreePort()))
 			{
 				server.Start();
 				var connection = WebServiceConnections.Open(WebServiceConnections.Settings("FCSD-E", "FO", ("Url", server.Url)));
@@ -159,7 +151,7 @@ namespace RenneLia.Tests.WebServices
 		[Fact]
 		public void InquiriesAndTransferBeforeLogOnAreRefusedWithoutAnyHttpCall()
 		{
-			using (var server = new FcsdEService(WebServiceConnections.FreePort()))
+			using (var server = new FcsdEService(FreePort()))
 			{
 				server.Start();
 				var connection = WebServiceConnections.Open(WebServiceConnections.Settings("FCSD-E", "FO", ("Url", server.Url)));
@@ -185,7 +177,7 @@ namespace RenneLia.Tests.WebServices
 		[Fact]
 		public void XmlEncodingSendsTheOrderAsEscapedText()
 		{
-			using (var server = new FcsdEService(WebServiceConnections.FreePort()))
+			using (var server = new FcsdEService(FreePort()))
 			{
 				server.Start();
 				var connection = WebServiceConnections.Open(WebServiceConnections.Settings("FCSD-E", "FO", ("Url", server.Url), ("Encoding", "XML")));
@@ -384,7 +376,7 @@ namespace RenneLia.Tests.WebServices
 		[Fact]
 		public void SettingsSavedByThePageReachTheStandIn()
 		{
-			using (var server = new FcsdEService(WebServiceConnections.FreePort()))
+			using (var server = new FcsdEService(FreePort()))
 			{
 				server.Start();
 				var model = new DmsConnection();
