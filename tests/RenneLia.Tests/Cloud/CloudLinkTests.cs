@@ -41,8 +41,8 @@ namespace RenneLia.Tests.Cloud
 		{
 			Server = NewServer(0, country);
 			Server.Start();
-			setSetting("ZENNETRAAuthUrl", $"http://127.0.0.1:{Server.Port}/v1/auth/");
-			setSetting("WebSocketServerUrl", $"ws://127.0.0.1:{Server.Port}/{{REGION}}/websocket");
+			SetSetting("ZENNETRAAuthUrl", $"http://127.0.0.1:{Server.Port}/v1/auth/");
+			SetSetting("WebSocketServerUrl", $"ws://127.0.0.1:{Server.Port}/{{REGION}}/websocket");
 			ApplicationConfigSettings.ZENNETRAToken = null;
 			ApplicationConfigSettings.ZENNETRARefreshToken = null;
 		}
@@ -109,7 +109,7 @@ namespace RenneLia.Tests.Cloud
 		/// The settings are read once from App.config and can't be changed through the API; the server's
 		/// port is only known now.
 		/// </summary>
-		static void setSetting(string key, string value)
+		public static void SetSetting(string key, string value)
 		{
 			var field = typeof(ApplicationConfigSettings).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance);
 			((NameValueCollection)field.GetValue(ApplicationConfigSettings.Instance))[key] = value;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -156,6 +157,58 @@ namespace RenneLia.Tests.Tray
 			finally
 			{
 				ConnectionSettings.Instance.Connections.AddRange(saved);
+			}
+		}
+
+		/// <summary>
+		/// The tray started by its own Program.Main, on this thread (which makes RenneLia the entry assembly that
+		/// names the single-instance lock); a second start, a process of its own, asks it to open its Settings and ends.
+		/// </summary>
+		[Fact]
+		public void ASecondStartOpensTheSettingsOfTheRunningOne()
+		{
+			string folder = PortSetup.NewFolder();
+			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var tray = new Tray())
+			using (var timer = new System.Windows.Forms.Timer { Interval = 500 })
+			{
+				StompConfig.Save();
+				string exe = typeof(MainForm).Assembly.Location;
+				var seconds = new List<Process>();
+				bool settingsOpened = false;
+				var watch = Stopwatch.StartNew();
+				long asked = -5000;
+				timer.Tick += (sender, e) =>
+				{
+					tray.Form = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+					var settings = Application.OpenForms.OfType<IntegrationPreferencesForm>().FirstOrDefault(f => f.Visible);
+					if (settings != null)
+					{
+						settingsOpened = true;
+						Close(settings);
+					}
+					else if (tray.Form != null && (settingsOpened || watch.ElapsedMilliseconds > 60000))
+						tray.Item("exitToolStripMenuItem").PerformClick();
+					else if (tray.Form != null && watch.ElapsedMilliseconds - asked > 5000)
+					{
+						// Until the first start has its form, the signal finds nothing to show: the second start is made again.
+						asked = watch.ElapsedMilliseconds;
+						seconds.Add(Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false }));
+					}
+				};
+				timer.Start();
+
+				AppDomain.CurrentDomain.ExecuteAssembly(exe);
+
+				Assert.True(settingsOpened);
+				foreach (var second in seconds)
+				{
+					bool ended = second.WaitForExit(30000);
+					if (!ended)
+						second.Kill();
+					Assert.True(ended && second.ExitCode == 0, "the second start did not end");
+				}
+				PortSetup.DeleteFolder(folder);
 			}
 		}
 	}
@@ -414,6 +467,40 @@ namespace RenneLia.Tests.Tray
 				Assert.False(start.Enabled);
 			}
 			File.Delete(ragFile);
+		}
+
+		/// <summary>
+		/// Refresh Server Authentication (client mode, as Program starts it with ConnectToService=true) asks for the
+		/// login and leaves a new refresh token for the service in the shared StompConfig.xml.
+		/// </summary>
+		[Fact]
+		public void RefreshServerAuthenticationLeavesANewRefreshTokenForTheService()
+		{
+			CloudFixture.SetSetting("ConnectToService", "true");
+			try
+			{
+				using (var tray = new Tray())
+				{
+					tray.Start(ClientConfig.ConnectsToService);
+					string before = ApplicationConfigSettings.ZENNETRARefreshToken;
+
+					WithDialog<ZENNETRALoginForm>(tray.Item("refreshToolStripMenuItem").PerformClick, form =>
+					{
+						form.AcceptButton.PerformClick();
+						WaitFor(() => form.DialogResult == DialogResult.OK, 15000, pump: true);
+					});
+
+					string refreshed = ApplicationConfigSettings.ZENNETRARefreshToken;
+					Assert.NotEqual(before, refreshed);
+					ApplicationConfigSettings.ZENNETRARefreshToken = null;
+					StompConfig.Load();
+					Assert.Equal(refreshed, ApplicationConfigSettings.ZENNETRARefreshToken);
+				}
+			}
+			finally
+			{
+				CloudFixture.SetSetting("ConnectToService", null);
+			}
 		}
 	}
 }
