@@ -10,6 +10,7 @@ using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.MMP;
 using Belrera.DMSIntegration.UI;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.SettingsUi
 {
@@ -70,7 +71,7 @@ namespace RenneLia.Tests.SettingsUi
 		/// </summary>
 		public void Settings(Action<IntegrationPreferencesForm> act)
 		{
-			Ui.WithDialog(() => Manager.ShowIntegrationPreferences(), act);
+			WithDialog(() => Manager.ShowIntegrationPreferences(), act);
 		}
 
 		/// <summary>
@@ -160,11 +161,11 @@ namespace RenneLia.Tests.SettingsUi
 		/// </summary>
 		public static void AddWithWizard(IntegrationPreferencesForm settings, int port, DmsConnectionTypes type, Action<NewDmsConfigurationWizard> details)
 		{
-			Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+			WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 			{
 				Assert.False(Ui.Find<Button>(form, "buttonAddNew").Enabled, "Add New acts without a franchise");
 				FillConnectionSettings(form, port);
-				Ui.WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
+				WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
 				{
 					Ui.Find<RadioButton>(wizard, "radioButton" + type).Checked = true;
 					Ui.Button(wizard, "Next").PerformClick();

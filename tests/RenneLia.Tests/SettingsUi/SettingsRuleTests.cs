@@ -11,6 +11,7 @@ using Belrera.DMSIntegration.Core;
 using Belrera.DMSIntegration.Data;
 using Belrera.DMSIntegration.UI;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.SettingsUi
 {
@@ -24,7 +25,7 @@ namespace RenneLia.Tests.SettingsUi
 
 		static void addPreset(IntegrationPreferencesForm settings, int port)
 		{
-			Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+			WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 			{
 				SettingsProgram.FillConnectionSettings(form, port);
 				var presets = Ui.Find<ComboBox>(form, "comboBoxPreconfiguredConnections");
@@ -59,10 +60,10 @@ namespace RenneLia.Tests.SettingsUi
 					Assert.True(SettingsProgram.Saved(second.UniqueId).ConnectionSettings[0].IsDefault);
 
 					SettingsProgram.Select(settings, first.UniqueId);
-					Ui.WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonCancel"));
+					WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonCancel"));
 					Assert.NotNull(SettingsProgram.Row(settings, first.UniqueId));
 
-					Ui.WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonOK"));
+					WithDialog<MessageBoxTranslated>(() => Ui.Click(settings, "buttonDelete"), box => Ui.Click(box, "buttonOK"));
 					Assert.Null(SettingsProgram.Saved(first.UniqueId));
 					Assert.Equal("16151 shutdown", program.ActiveConnectionChanges.Last());
 					Assert.True(SettingsProgram.Saved(second.UniqueId).ConnectionSettings[0].IsDefault);
@@ -87,10 +88,10 @@ namespace RenneLia.Tests.SettingsUi
 			{
 				Ui.Run(() => program.Settings(settings =>
 				{
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 					{
 						SettingsProgram.FillConnectionSettings(form, 16153);
-						Ui.WithDialog<MessageBoxTranslated>(() =>
+						WithDialog<MessageBoxTranslated>(() =>
 							Ui.WithForm(f => f.GetType().Name == "DialogForm", () => Ui.Click(form, "buttonImport"), dialog =>
 							{
 								Ui.All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = termPref;
@@ -131,10 +132,10 @@ namespace RenneLia.Tests.SettingsUi
 					SettingsProgram.AddWithWizard(settings, 16161, DmsConnectionTypes.MmpListenForConnection, wizard =>
 						((MmpListenSettingsControl)wizard.ConnectionDetailsView).Port = "16195");
 
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 					{
 						SettingsProgram.FillConnectionSettings(form, 16162);
-						Ui.WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
+						WithDialog<NewDmsConfigurationWizard>(() => Ui.Click(form, "buttonAddNew"), wizard =>
 						{
 							var next = Ui.Button(wizard, "Next");
 							Ui.Find<RadioButton>(wizard, "radioButtonBatchFileDelimited").Checked = true;
@@ -205,9 +206,9 @@ namespace RenneLia.Tests.SettingsUi
 				Ui.Run(() => program.Settings(settings =>
 				{
 					SettingsProgram.Select(settings, connection.UniqueId);
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
 					{
-						Ui.WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), dmsSettings =>
+						WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), dmsSettings =>
 						{
 							var page = (KeystrokeBatchSettingsControl)dmsSettings.ConnectionDetailsView;
 							var sequence = (Control)page.TransferLineItemSequenceControl;
@@ -218,7 +219,7 @@ namespace RenneLia.Tests.SettingsUi
 							list.SelectedIndex = 2;
 							Ui.Click(sequence, "buttonMoveUp");
 							list.SelectedIndex = 0;
-							Ui.WithDialog<AddField>(() => Ui.Click(sequence, "buttonEdit"), field =>
+							WithDialog<AddField>(() => Ui.Click(sequence, "buttonEdit"), field =>
 							{
 								Assert.Equal("ItemNumber", field.FieldTypeSelectedComboItem.EnumStringValue);
 								field.ChangeCaseToSelected = true;
@@ -252,7 +253,7 @@ namespace RenneLia.Tests.SettingsUi
 				{
 					addPreset(settings, 16191);
 					var tcp = program.Added().Single();
-					Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+					WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 					{
 						SettingsProgram.FillConnectionSettings(form, 16191);
 						Ui.Find<ComboBox>(form, "comboBoxProtocol").SelectedItem = SupportedProtocols.WebSocket;
@@ -286,7 +287,7 @@ namespace RenneLia.Tests.SettingsUi
 				{
 					Ui.Run(() => program.Settings(settings =>
 					{
-						Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
+						WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonAddConnectionSettings"), form =>
 						{
 							SettingsProgram.FillConnectionSettings(form, 16196);
 							Ui.Find<ComboBox>(form, "comboBoxFranchise").SelectedItem = Products.SuperserviceMenusAllFranchises;
@@ -297,7 +298,7 @@ namespace RenneLia.Tests.SettingsUi
 						var ssm = program.Added().Single();
 						Assert.Equal(DmsConnectionTypes.SsmFileTransfer, SettingsProgram.Saved(ssm.UniqueId).GetConnectionType());
 						SettingsProgram.Select(settings, ssm.UniqueId);
-						Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
+						WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
 						{
 							Ui.Find<TextBox>(form, "textBoxConnectionName").Text = "Menus";
 							Ui.Click(form, "buttonOK");
@@ -346,9 +347,9 @@ namespace RenneLia.Tests.SettingsUi
 					void dmsSettings(string uniqueId, Action<DmsSettingsForm> act)
 					{
 						SettingsProgram.Select(settings, uniqueId);
-						Ui.WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
+						WithDialog<ConnectionSettingsForm>(() => Ui.Click(settings, "buttonSettings"), form =>
 						{
-							Ui.WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), act);
+							WithDialog<DmsSettingsForm>(() => Ui.Click(form, "buttonEditDms"), act);
 							Ui.Click(form, "buttonOK");
 						});
 					}
@@ -392,7 +393,7 @@ namespace RenneLia.Tests.SettingsUi
 						page.WindowTitle = "DMS";
 						void advanced(string type, Action<AddField> set)
 						{
-							Ui.WithDialog<AddField>(() => SettingsProgram.AddField(page.TransferFooterSequenceControl, "buttonAdvanced"), field =>
+							WithDialog<AddField>(() => SettingsProgram.AddField(page.TransferFooterSequenceControl, "buttonAdvanced"), field =>
 							{
 								var list = Ui.Find<ListBox>(field, "listBoxFieldType");
 								list.SelectedItem = list.Items.Cast<Belrera.DMSIntegration.Core.AddField.ComboItem>().Single(i => i.EnumStringValue == type);

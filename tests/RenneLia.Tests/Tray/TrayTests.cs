@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -23,6 +24,7 @@ using CloudFixture = RenneLia.Tests.Cloud.Cloud;
 using RenneLia.Tests.Messaging;
 using RenneLia.Tests.Mmp;
 using Xunit;
+using static RenneLia.Tests.TestSupport;
 
 namespace RenneLia.Tests.Tray
 {
@@ -95,43 +97,6 @@ namespace RenneLia.Tests.Tray
 			menu.Close();
 		}
 
-		/// <summary>
-		/// Runs act on the first shown form of type T once it opens (a modal dialog included), from a
-		/// timer of this thread; the returned list holds the forms handled.
-		/// </summary>
-		public static List<T> WhenShown<T>(Action<T> act) where T : Form
-		{
-			var handled = new List<T>();
-			var timer = new System.Windows.Forms.Timer { Interval = 50 };
-			timer.Tick += (sender, e) =>
-			{
-				var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-				if (form != null)
-				{
-					timer.Stop();
-					handled.Add(form);
-					act(form);
-				}
-			};
-			timer.Start();
-			return handled;
-		}
-
-		/// <summary>
-		/// Waits with this thread's messages pumped (the form's Invoke calls land here).
-		/// </summary>
-		public static bool Pump(Func<bool> condition, int milliseconds = 15000)
-		{
-			for (int waited = 0; !condition(); waited += 20)
-			{
-				if (waited >= milliseconds)
-					return false;
-				Application.DoEvents();
-				Thread.Sleep(20);
-			}
-			return true;
-		}
-
 		public void Dispose()
 		{
 			messageTimer.Dispose();
@@ -164,7 +129,8 @@ namespace RenneLia.Tests.Tray
 
 					Assert.Empty(tray.Messages);
 					Assert.True(StompClient.Instance.IsConnected);
-					Assert.NotNull(tray.Cloud.Dmsi);
+					using (var remote = new RemoteClient())
+						Assert.Equal(ClientConfig.key.ToString(), (string)remote.Search()?["installationId"]);
 					Assert.True(tray.IconIsGreen);
 					using (var client = new XmlSocketClient(tcp.Port))
 						Assert.Equal("OK", (string)client.Request("getdmscapabilities").Attribute("status"));
@@ -221,16 +187,64 @@ namespace RenneLia.Tests.Tray
 			{
 				using (var tray = new Tray())
 				{
-					var settings = Tray.WhenShown<IntegrationPreferencesForm>(form => form.Close());
-
-					tray.Start();
-
-					Assert.Single(settings);
+					WithDialog<IntegrationPreferencesForm>(() => tray.Start(), form => form.Close());
 				}
 			}
 			finally
 			{
 				ConnectionSettings.Instance.Connections.AddRange(saved);
+			}
+		}
+
+		/// <summary>
+		/// The tray started by its own Program.Main, on this thread (which makes RenneLia the entry assembly that
+		/// names the single-instance lock); a second start, a process of its own, asks it to open its Settings and ends.
+		/// </summary>
+		[Fact]
+		public void ASecondStartOpensTheSettingsOfTheRunningOne()
+		{
+			string folder = PortSetup.NewFolder();
+			using (var setup = new PortSetup(PortSetup.BatchFile(folder), "TCP"))
+			using (var tray = new Tray())
+			using (var timer = new System.Windows.Forms.Timer { Interval = 500 })
+			{
+				StompConfig.Save();
+				string exe = typeof(MainForm).Assembly.Location;
+				var seconds = new List<Process>();
+				bool settingsOpened = false;
+				var watch = Stopwatch.StartNew();
+				long asked = -5000;
+				timer.Tick += (sender, e) =>
+				{
+					tray.Form = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+					var settings = Application.OpenForms.OfType<IntegrationPreferencesForm>().FirstOrDefault(f => f.Visible);
+					if (settings != null)
+					{
+						settingsOpened = true;
+						Close(settings);
+					}
+					else if (tray.Form != null && (settingsOpened || watch.ElapsedMilliseconds > 60000))
+						tray.Item("exitToolStripMenuItem").PerformClick();
+					else if (tray.Form != null && watch.ElapsedMilliseconds - asked > 5000)
+					{
+						// Until the first start has its form, the signal finds nothing to show: the second start is made again.
+						asked = watch.ElapsedMilliseconds;
+						seconds.Add(Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false }));
+					}
+				};
+				timer.Start();
+
+				AppDomain.CurrentDomain.ExecuteAssembly(exe);
+
+				Assert.True(settingsOpened);
+				foreach (var second in seconds)
+				{
+					bool ended = second.WaitForExit(30000);
+					if (!ended)
+						second.Kill();
+					Assert.True(ended && second.ExitCode == 0, "the second start did not end");
+				}
+				PortSetup.DeleteFolder(folder);
 			}
 		}
 	}
@@ -248,9 +262,7 @@ namespace RenneLia.Tests.Tray
 				{
 					tray.Start();
 
-					var settings = Tray.WhenShown<IntegrationPreferencesForm>(form => form.Close());
-					tray.Item("showSettingsToolStripMenuItem").PerformClick();
-					Assert.Single(settings);
+					WithDialog<IntegrationPreferencesForm>(tray.Item("showSettingsToolStripMenuItem").PerformClick, form => form.Close());
 
 					tray.Item("companyAccountsToolStripMenuItem").PerformClick();
 					var accounts = CompanyAccountsForm.CurrentInstance;
@@ -261,13 +273,11 @@ namespace RenneLia.Tests.Tray
 					Assert.NotSame(accounts, CompanyAccountsForm.CurrentInstance);
 
 					string aboutText = null;
-					var about = Tray.WhenShown<About>(form =>
+					WithDialog<About>(tray.Item("toolStripMenuItemAbout").PerformClick, form =>
 					{
 						aboutText = form.Controls["labelDetails"].Text;
 						form.Close();
 					});
-					tray.Item("toolStripMenuItemAbout").PerformClick();
-					Assert.Single(about);
 					Assert.StartsWith("RenneLia\r\n", aboutText);
 				}
 				finally
@@ -319,7 +329,7 @@ namespace RenneLia.Tests.Tray
 				string id = link.Settings.UniqueId;
 				link.Settings.ConnectionSettings[0].IsDefault = true;
 				var mapping = new PortsMapping();
-				mapping.Add(Products.MicrocatEPCToyota, "jo", PortSetup.FreePort().ToString(), id, "WS", "127.0.0.1", ClientConfig.key.ToString());
+				mapping.Add(Products.MicrocatEPCToyota, "jo", FreePort().ToString(), id, "WS", "127.0.0.1", ClientConfig.key.ToString());
 				mapping.Save();
 				try
 				{
@@ -336,7 +346,7 @@ namespace RenneLia.Tests.Tray
 						Assert.True(item.Enabled);
 						item.PerformClick();
 
-						MmpLink.Wait(() => link.Dms.Last("ORDER_TRA") != null);
+						Assert.True(WaitFor(() => link.Dms.Last("ORDER_TRA") != null));
 
 						// The app lets its DMS go before the peer stops, and its state change (sent a second after the
 						// last) reaches the client while the link is up.
@@ -372,21 +382,20 @@ namespace RenneLia.Tests.Tray
 
 					Assert.False(StompClient.Instance.IsConnected);
 					Assert.Null(ApplicationConfigSettings.ZENNETRAToken);
-					Assert.True(Tray.Pump(() => !tray.IconIsGreen));
+					Assert.True(WaitFor(() => !tray.IconIsGreen, 15000, pump: true));
 					tray.OpenMenu();
 					Assert.True(tray.Item("logInToolStripMenuItem").Enabled);
 
 					// Log In waits for the user (no auto-login): here the saved details are sent with OK.
 					bool onMenusThread = false;
-					var login = Tray.WhenShown<ZENNETRALoginForm>(form =>
+					WithDialog<ZENNETRALoginForm>(tray.Item("logInToolStripMenuItem").PerformClick, form =>
 					{
 						onMenusThread = !form.InvokeRequired;
 						form.AcceptButton.PerformClick();
+						WaitFor(() => form.DialogResult == DialogResult.OK, 15000, pump: true);
 					});
-					tray.Item("logInToolStripMenuItem").PerformClick();
 
-					Assert.True(Tray.Pump(() => StompClient.Instance.IsConnected && tray.IconIsGreen));
-					Assert.Single(login);
+					Assert.True(WaitFor(() => StompClient.Instance.IsConnected && tray.IconIsGreen, 15000, pump: true));
 					Assert.True(onMenusThread);
 				}
 				finally
@@ -408,17 +417,14 @@ namespace RenneLia.Tests.Tray
 					StompConfig.ZENNETRAPassword = "wrong";
 					string message = null;
 					bool stayedOpen = false;
-					var login = Tray.WhenShown<ZENNETRALoginForm>(form =>
+					WithDialog<ZENNETRALoginForm>(() => tray.Start(), form =>
 					{
-						Tray.Pump(() => form.Controls["labelMessage"].Text.Length > 0);
+						WaitFor(() => form.Controls["labelMessage"].Text.Length > 0, 15000, pump: true);
 						message = form.Controls["labelMessage"].Text;
 						stayedOpen = form.Visible;
 						form.Close();
 					});
 
-					tray.Start();
-
-					Assert.Single(login);
 					Assert.StartsWith("Invalid user name or password", message);
 					Assert.True(stayedOpen);
 					Assert.False(StompClient.Instance.IsConnected);
@@ -484,19 +490,53 @@ namespace RenneLia.Tests.Tray
 				Assert.False(stop.Enabled);
 
 				new RAGState(ragFile).Write(RAGState.State.Green);
-				Assert.True(Tray.Pump(() => stop.Enabled && !start.Enabled && tray.IconIsGreen));
+				Assert.True(WaitFor(() => stop.Enabled && !start.Enabled && tray.IconIsGreen, 15000, pump: true));
 
 				// Mono has no service manager: the request fails, is logged, and the item waits for the state file.
 				stop.PerformClick();
 				Assert.False(stop.Enabled);
 
 				new RAGState(ragFile).Write(RAGState.State.Red);
-				Assert.True(Tray.Pump(() => start.Enabled && !stop.Enabled && !tray.IconIsGreen));
+				Assert.True(WaitFor(() => start.Enabled && !stop.Enabled && !tray.IconIsGreen, 15000, pump: true));
 
 				start.PerformClick();
 				Assert.False(start.Enabled);
 			}
 			File.Delete(ragFile);
+		}
+
+		/// <summary>
+		/// Refresh Server Authentication (client mode, as Program starts it with ConnectToService=true) asks for the
+		/// login and leaves a new refresh token for the service in the shared StompConfig.xml.
+		/// </summary>
+		[Fact]
+		public void RefreshServerAuthenticationLeavesANewRefreshTokenForTheService()
+		{
+			CloudFixture.SetSetting("ConnectToService", "true");
+			try
+			{
+				using (var tray = new Tray())
+				{
+					tray.Start(ClientConfig.ConnectsToService);
+					string before = ApplicationConfigSettings.ZENNETRARefreshToken;
+
+					WithDialog<ZENNETRALoginForm>(tray.Item("refreshToolStripMenuItem").PerformClick, form =>
+					{
+						form.AcceptButton.PerformClick();
+						WaitFor(() => form.DialogResult == DialogResult.OK, 15000, pump: true);
+					});
+
+					string refreshed = ApplicationConfigSettings.ZENNETRARefreshToken;
+					Assert.NotEqual(before, refreshed);
+					ApplicationConfigSettings.ZENNETRARefreshToken = null;
+					StompConfig.Load();
+					Assert.Equal(refreshed, ApplicationConfigSettings.ZENNETRARefreshToken);
+				}
+			}
+			finally
+			{
+				CloudFixture.SetSetting("ConnectToService", null);
+			}
 		}
 	}
 }
