@@ -225,34 +225,6 @@ namespace RenneLia.Tests.Messaging
 	/// </summary>
 	public class DmsStartedMessageTests
 	{
-		static DmsConnection mmpSettings(DmsConnectionTypes type, int port, string folder)
-		{
-			var ds = new DmsConnection();
-			ds.ConnectionSettings.AddConnectionSettingsRow("MMP test", false, type.ToString(), Guid.NewGuid().ToString());
-			var m = ds.MmpSettings.NewMmpSettingsRow();
-			ds.MmpSettings.AddMmpSettingsRow(m);
-			var info = MicrocatMessagingProtocol.GetMmpVersions()[0];
-			m.Version = info.Version;
-			m.ListeningPort = port.ToString();
-			m.Server = "127.0.0.1";
-			m.ServerPort = port.ToString();
-			m.InquiryTimeout = 5;
-			m.InquiryResultsLimit = 100;
-			m.LogonDetails = LogonDetails.UseMicrocatDetails.ToString();
-			m.StartSequence = info.DefaultStartSequence;
-			m.EndSequence = info.DefaultEndSequence;
-			m.FieldSequence = info.DefaultFieldSequence;
-			m.RecordSequence = info.DefaultRecordSequence;
-			m.RepeatingFieldSequence = info.DefaultRepeatFieldSequence;
-			m.RepeatingRecordSequence = info.DefaultRepeatRecordSequence;
-			m.ImportFolderLocation = folder;
-			m.ImportFileName = "in.txt";
-			m.ExportFolderLocation = folder;
-			m.ExportFileName = "out.txt";
-			ds.MmpUserSettings.AddMmpUserSettingsRow(TemporaryStaticClass.Instance.CurrentUserName, "S42", "host1", 0);
-			return ds;
-		}
-
 		/// <summary>
 		/// A DMSi client on the port of an MMP connection to a DMS listening on 127.0.0.1; the test
 		/// starts once the client has connected the DMS and had the state update telling so.
@@ -262,12 +234,12 @@ namespace RenneLia.Tests.Messaging
 			int mmpPort = FreePort();
 			string folder = PortSetup.NewFolder();
 			var dms = new DmsPeer();
-			using (var setup = new PortSetup(mmpSettings(DmsConnectionTypes.MmpConnectToServer, mmpPort, folder), "TCP"))
+			using (var setup = new PortSetup(MmpLink.NewSettings(DmsConnectionTypes.MmpConnectToServer, mmpPort, folder, "in.txt", "out.txt"), "TCP"))
 			{
 				var server = new DMSiSocketServer(setup.Port, setup.Form);
 				try
 				{
-					dms.Spec = MicrocatMessagingProtocol.GetSpecification(mmpSettings(DmsConnectionTypes.MmpListenForConnection, mmpPort, folder), MMPDirections.DMS2MicroCAT);
+					dms.Spec = MicrocatMessagingProtocol.GetSpecification(MmpLink.NewSettings(DmsConnectionTypes.MmpListenForConnection, mmpPort, folder, "in.txt", "out.txt"), MMPDirections.DMS2MicroCAT);
 					dms.Protocol = new TCPIP(dms.Spec, null);
 					dms.Protocol.Attach(dms);
 					dms.Protocol.Initialise();

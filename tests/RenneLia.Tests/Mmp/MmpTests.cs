@@ -114,8 +114,8 @@ namespace RenneLia.Tests.Mmp
 			int port = FreePort();
 			folder = Path.Combine(Path.GetTempPath(), "mmp-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
-			Settings = settings(type, port, "in.txt", "out.txt");
-			var dmsSettings = settings(type == DmsConnectionTypes.MmpListenForConnection ? DmsConnectionTypes.MmpConnectToServer : DmsConnectionTypes.MmpListenForConnection, port, "out.txt", "in.txt");
+			Settings = NewSettings(type, port, folder, "in.txt", "out.txt");
+			var dmsSettings = NewSettings(type == DmsConnectionTypes.MmpListenForConnection ? DmsConnectionTypes.MmpConnectToServer : DmsConnectionTypes.MmpListenForConnection, port, folder, "out.txt", "in.txt");
 
 			ConnectionSettings.Instance.Connections.Add(Settings);
 			try
@@ -146,7 +146,7 @@ namespace RenneLia.Tests.Mmp
 			}
 		}
 
-		DmsConnection settings(DmsConnectionTypes type, int port, string importFile, string exportFile)
+		internal static DmsConnection NewSettings(DmsConnectionTypes type, int port, string folder, string importFile, string exportFile)
 		{
 			var ds = new DmsConnection();
 			ds.ConnectionSettings.AddConnectionSettingsRow("MMP test", false, type.ToString(), Guid.NewGuid().ToString());
