@@ -8,6 +8,7 @@ using Belrera.DMSIntegration.DMSiMessaging;
 using Belrera.DMSIntegration.DMSiStompMessaging;
 using Belrera.DMSIntegration.MMP;
 using Belrera.DMSIntegration.OrderMessaging;
+using Belrera.DMSIntegration.UI;
 using Belrera.DMSIntegration.XmlSockets;
 using System;
 using System.Collections.Generic;
@@ -109,7 +110,7 @@ namespace MicrocatLiveIntegrationService
         /// <param name="obj"></param>
         public static void ConfigureConnections(object obj = null)
         {
-            _dmsManager = new DmsManager(true);
+            _dmsManager = new IntegrationView(new Form()).DmsManager;
 
             // Create the rag service state file
             ragState = new RAGState(Path.GetDirectoryName(StompConfig.ConfigFilePath), RAGStateFileName);
@@ -232,6 +233,7 @@ namespace MicrocatLiveIntegrationService
                     }
                     else
                     {
+                        _dmsManager.SetActiveConnectionToDefault();
                         socketServer = new OrderSocketServer(int.Parse(port), _dmsManager);
                     }
                     socketServer.PreloadConnections(2);

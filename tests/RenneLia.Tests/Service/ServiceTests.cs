@@ -16,6 +16,7 @@ using Belrera.DMSIntegration.Data;
 using CloudStandIn;
 using Newtonsoft.Json.Linq;
 using RenneLia.Tests.Core;
+using RenneLia.Tests.Messaging;
 using Xunit;
 using static RenneLia.Tests.TestSupport;
 
@@ -37,7 +38,8 @@ namespace RenneLia.Tests.Service
 		Process process;
 
 		/// <param name="cloudPort">Port of the cloud stand-in (sign-in service and STOMP broker).</param>
-		public ServiceRun(int cloudPort)
+		/// <param name="dmsiEnabled">DMSiEnabled: false makes the TCP listeners order sockets.</param>
+		public ServiceRun(int cloudPort, bool dmsiEnabled = true)
 		{
 			string bin = AppDomain.CurrentDomain.BaseDirectory;
 			foreach (var file in Directory.GetFiles(bin, "*.dll").Concat(new[] { Path.Combine(bin, Exe) }))
@@ -52,6 +54,7 @@ namespace RenneLia.Tests.Service
 				{ "CommonData", Path.Combine(Folder, "data", "common") },
 				{ "ZENNETRAAuthUrl", $"http://127.0.0.1:{cloudPort}/v1/auth/" },
 				{ "WebSocketServerUrl", $"ws://127.0.0.1:{cloudPort}/{{REGION}}/websocket" },
+				{ "DMSiEnabled", dmsiEnabled.ToString() },
 			};
 			var appSettings = config.Root.Element("appSettings");
 			foreach (string name in settings)
@@ -327,6 +330,41 @@ namespace RenneLia.Tests.Service
 				connection.ConnectionSettings[0].IsDefault = false;
 				service.SaveConnections(connection);
 				Assert.True(WaitFor(() => !ServiceRun.Listening(newPort)));
+			}
+		}
+
+		[Fact]
+		public void WithoutDmsiTheOrderSocketTransfersEachOrderToTheDefaultConnectionAlsoAfterAReload()
+		{
+			using (var service = new ServiceRun(FreePort(), false))
+			{
+				var connection = PortSetup.BatchFile(service.Folder);
+				connection.ConnectionSettings[0].IsDefault = true;
+				int port = FreePort();
+				service.SaveConnections(connection);
+				service.SavePortsMapping(new Dictionary<DmsConnection, int> { { connection, port } });
+				service.Start();
+				string file = Path.Combine(service.Folder, "order.txt");
+				using (var client = new XmlSocketClient(port))
+				{
+					client.Send(Dms.OrderXml);
+					Assert.Equal("<ok />", client.Receive());
+					Assert.Equal("F2WY 1007-A\nP2\n", File.ReadAllText(file));
+					client.Send(Dms.OrderXml.Replace("F2WY 1007-A", "K9"));
+					Assert.Equal("<ok />", client.Receive());
+					Assert.Equal("K9\nP2\n", File.ReadAllText(file));
+				}
+
+				File.Delete(service.RagFile);
+				using (var control = new ControlClient(service.ControlPort))
+					Assert.Equal("RefreshCNN:", control.Request("RefreshCNN:<EOF>"));
+				Assert.True(WaitFor(() => service.Rag != null && ServiceRun.Listening(port)));
+				using (var client = new XmlSocketClient(port))
+				{
+					client.Send(Dms.OrderXml.Replace("F2WY 1007-A", "Z7"));
+					Assert.Equal("<ok />", client.Receive());
+					Assert.Equal("Z7\nP2\n", File.ReadAllText(file));
+				}
 			}
 		}
 
