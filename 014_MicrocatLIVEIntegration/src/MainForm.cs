@@ -1226,6 +1226,9 @@ namespace MicrocatLIVEIntegration
         {
           components.Dispose();
         }
+        // Mono's NotifyIcon(IContainer) leaves the icon out of components: left to its finalizer, it
+        // would remove itself from the tray after the X11 driver has shut down.
+        notifyIcon.Dispose();
       }
       base.Dispose(disposing);
     }
