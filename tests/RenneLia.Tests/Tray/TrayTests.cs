@@ -123,10 +123,15 @@ namespace RenneLia.Tests.Tray
 			using (var http = new PortSetup(PortSetup.BatchFile(folder), "HTTP"))
 			using (var tray = new Tray())
 			{
+				// An FEU preset that the manifest does not list is deleted at start; the shipped one stays.
+				string presets = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DMS Connection Presets", "FEU");
+				File.Copy(Path.Combine(presets, "Batch file.xml"), Path.Combine(presets, "Old.xml"), true);
 				try
 				{
 					tray.Start();
 
+					Assert.True(WaitFor(() => !File.Exists(Path.Combine(presets, "Old.xml")), pump: true));
+					Assert.True(File.Exists(Path.Combine(presets, "Batch file.xml")));
 					Assert.Empty(tray.Messages);
 					Assert.True(StompClient.Instance.IsConnected);
 					using (var remote = new RemoteClient())
