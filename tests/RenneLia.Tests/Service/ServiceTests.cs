@@ -358,13 +358,24 @@ namespace RenneLia.Tests.Service
 				File.Delete(service.RagFile);
 				using (var control = new ControlClient(service.ControlPort))
 					Assert.Equal("RefreshCNN:", control.Request("RefreshCNN:<EOF>"));
-				Assert.True(WaitFor(() => service.Rag != null && ServiceRun.Listening(port)));
-				using (var client = new XmlSocketClient(port))
+				Assert.True(WaitFor(() => service.Rag != null));
+				// The reload stops the order socket and opens it again: a client that comes in between is cut off.
+				Assert.True(WaitFor(() =>
 				{
-					client.Send(Dms.OrderXml.Replace("F2WY 1007-A", "Z7"));
-					Assert.Equal("<ok />", client.Receive());
-					Assert.Equal("Z7\nP2\n", File.ReadAllText(file));
-				}
+					try
+					{
+						using (var client = new XmlSocketClient(port))
+						{
+							client.Send(Dms.OrderXml.Replace("F2WY 1007-A", "Z7"));
+							return client.Receive() == "<ok />";
+						}
+					}
+					catch (Exception e) when (e is IOException || e is SocketException)
+					{
+						return false;
+					}
+				}));
+				Assert.Equal("Z7\nP2\n", File.ReadAllText(file));
 			}
 		}
 
