@@ -110,7 +110,8 @@ namespace MicrocatLiveIntegrationService
         /// <param name="obj"></param>
         public static void ConfigureConnections(object obj = null)
         {
-            _dmsManager = new IntegrationView(new Form()).DmsManager;
+            // One manager for every reload, so activating the default connection again ends the one it replaces.
+            _dmsManager = _dmsManager ?? new IntegrationView(new Form()).DmsManager;
 
             // Create the rag service state file
             ragState = new RAGState(Path.GetDirectoryName(StompConfig.ConfigFilePath), RAGStateFileName);
