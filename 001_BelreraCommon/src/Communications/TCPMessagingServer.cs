@@ -222,6 +222,7 @@ namespace Belrera.Common.Communications
 		{
 			InstrumentationWrite("SendMessageToAllClients method entered");
 
+			lock (this)
 			if (clientConnections != null)
 			{
 				foreach (TCPMessagingServerClientHandler client in clientConnections)
