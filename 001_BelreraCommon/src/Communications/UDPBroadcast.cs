@@ -34,11 +34,12 @@ namespace Belrera.Common.Communications
 			Log.Info.In(port, message, timeout, exitIfFound, maxResponseLength);
 
 			ByteBuffer result = new ByteBuffer();
+			Socket socketUDP = null;
  
 			try
 			{
 				//client broadcast socket
-				Socket socketUDP = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+				socketUDP = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 
 				// Without the Broadcast option, SendTo to the broadcast address fails.
 				socketUDP.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
@@ -116,6 +117,10 @@ namespace Belrera.Common.Communications
 			}
 			finally
 			{
+				if (socketUDP != null)
+				{
+					socketUDP.Close();
+				}
 				Log.Info.Out(result);
 			}
 
