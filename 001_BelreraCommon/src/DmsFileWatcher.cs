@@ -162,7 +162,9 @@ namespace Belrera.Common
 						using (FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.None))
 						{
 							result = new byte[stream.Length];
-							stream.Read(result, 0, result.Length);
+							int offset = 0, count;
+							while (offset < result.Length && (count = stream.Read(result, offset, result.Length - offset)) > 0)
+								offset += count;
 							break;
 						}
 					}
