@@ -166,7 +166,8 @@ namespace Belrera.Common
 				if (instance is Control)
 				{
 					// Try getting control event key object
-					eventField = type.GetField("Event" + eventName,BindingFlags.Static | BindingFlags.NonPublic);
+					for (Type keyType = type; eventField == null && keyType != null; keyType = keyType.BaseType)
+						eventField = keyType.GetField("Event" + eventName,BindingFlags.Static | BindingFlags.NonPublic);
 					if (eventField != null)
 					{
 						// Get key object for event
