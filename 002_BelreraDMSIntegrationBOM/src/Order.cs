@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Xml.XPath;
@@ -126,7 +127,7 @@ namespace Belrera.DMSIntegration.BOM
 					// quantity
 					string quantity = partsIterator.Current.GetAttribute( partQuantityAttributeName,"");
 					double quantityValue;
-					if (quantity != null && quantity.Length > 0 && Double.TryParse( quantity, out quantityValue ))
+					if (quantity != null && quantity.Length > 0 && Double.TryParse( quantity, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out quantityValue ))
 					{
 						orderItem.QuantityToOrder = quantityValue;
 					}
@@ -138,7 +139,7 @@ namespace Belrera.DMSIntegration.BOM
 					// price
 					string price = partsIterator.Current.GetAttribute( partPriceAttributeName,"");
 					double priceValue;
-					if (price != null && price.Length > 0 && Double.TryParse( price, out priceValue ))
+					if (price != null && price.Length > 0 && Double.TryParse( price, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out priceValue ))
 					{
 						orderItem.PriceValue = priceValue;
 					}

@@ -49,6 +49,18 @@ namespace RenneLia.Tests.Foundation
 			Assert.Same(order.Vehicle, order.OrderItems[0].Vehicle);
 			Assert.Equal("OTHER", order.OrderItems[1].Vehicle.VehicleIdentificationNumber);
 			Assert.Equal(25.0, order.TotalPrice, 3);
+
+			// The same on a machine whose culture has a decimal comma.
+			var culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(25.0, Order.Create(new XPathDocument(new StringReader(orderXml)).CreateNavigator(), "FOA").TotalPrice, 3);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
