@@ -350,7 +350,10 @@ namespace Belrera.DMSIntegration.BOM
         {
             get
             {
-                return this.TryCalculateSumAndMultiplyByQuantity(this.workbenchPrice, this.priceValue, this.AdjustmentAmount, this.TaxAmount, this.SurchargeTotalPrice);
+                if (!Double.IsNaN(this.workbenchPrice))
+                    return this.workbenchPrice;
+
+                return this.TryCalculateSumAndMultiplyByQuantity(this.workbenchPrice, this.priceValue, this.AdjustmentAmount, this.TaxAmount) + DoubleUtil.NanAsZero(this.SurchargeTotalPrice);
             }
             set
             {
