@@ -134,12 +134,12 @@ namespace Belrera.DMSIntegration.Core.AddField
                 row.FixedWidthSize = view.FieldWidthSize;
             }
 
+            row.IsFixedWidthLayout = tempDataRow.IsFixedWidthLayout;
+            row.LayoutAlignTo = tempDataRow.LayoutAlignTo;
+            row.LayoutPadWith = tempDataRow.LayoutPadWith;
             if (tempDataRow.IsFixedWidthLayout)
             {
-                row.IsFixedWidthLayout = tempDataRow.IsFixedWidthLayout;
                 row.FixedWidthSize = tempDataRow.FixedWidthSize;
-                row.LayoutAlignTo = tempDataRow.LayoutAlignTo;
-                row.LayoutPadWith = tempDataRow.LayoutPadWith;
             }
 
             //Checking to see if it is item number or retail price, then will set to appropriate values
