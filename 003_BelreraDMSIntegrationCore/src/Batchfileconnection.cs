@@ -61,11 +61,13 @@ namespace Belrera.DMSIntegration.Core {
     #region Overrides
 
     public override IntegrationResult Transfer(Order order) {
-      Log.Info.In("(hash = " + order.GetHashCode().ToString("X8") + ") " + order.orderXml + ", lines = " + order.OrderItems.Count);
+      Log.Info.In(order == null ? "(order = null)" : "(hash = " + order.GetHashCode().ToString("X8") + ") " + order.orderXml + ", lines = " + order.OrderItems.Count);
 
       // Nested section items are flattened first. The ungrouped order replaces the one passed in.
-      order = order.UngroupSectionItems();
-      Log.Info.Write("Unshelled (hash = " + order.GetHashCode().ToString("X8") + ") " + order.orderXml + ", lines = " + order.OrderItems.Count);
+      if (order != null) {
+        order = order.UngroupSectionItems();
+        Log.Info.Write("Unshelled (hash = " + order.GetHashCode().ToString("X8") + ") " + order.orderXml + ", lines = " + order.OrderItems.Count);
+      }
 
       IntegrationResult result;
 
