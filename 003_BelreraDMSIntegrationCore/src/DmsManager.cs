@@ -387,7 +387,7 @@ namespace Belrera.DMSIntegration.Core
             deactivateActiveConnection();
 
             // Tracked on every call, including pure deactivation.
-            GoogleAnalyticsTracker.TrackAppEvent("DMSi", DMSiApplication.EventCategory.Click, integrationView.FranchiseCode, string.Empty);
+            GoogleAnalyticsTracker.TrackAppEvent("DMSi", DMSiApplication.EventCategory.Click, integrationView?.FranchiseCode ?? string.Empty, string.Empty);
 
             // Null settings or an inert manager leave no active connection.
             if (connectionSettings != null && !inert)
