@@ -638,7 +638,7 @@ namespace Belrera.DMSIntegration.Core
                     // view. A null IP is stored as an empty string.
                     _portsMapping.Add(
                         view.CurrentSelectedFranchise.ToString(),
-                        view.CurrentMicrocatUser.ToString(),
+                        view.CurrentMicrocatUser?.ToString() ?? "",
                         view.CurrentMicrocatPort.ToString(),
                         this._newConnection.Connection.UniqueId,
                         SupportedProtocols.IfCurrentProtocolNullDefault(view),
@@ -661,7 +661,7 @@ namespace Belrera.DMSIntegration.Core
                                 mapped.listeningPort,
                                 mapped.connectionUID,
                                 mapped.protocol,
-                                view.CurrentMicrocatIp.ToString(),
+                                view.CurrentMicrocatIp?.ToString() ?? "",
                                 view.CurrentMicrocatClientKey.ToString()
                             );
                         }
