@@ -22,7 +22,7 @@ namespace Belrera.DMSIntegration.Core
 
         /// <summary>
         /// Tries a literal address match first, then resolves the name through DNS. A null or blank
-        /// server makes Dns.GetHostAddresses throw, and so does a name that cannot be resolved.
+        /// server, or a name that cannot be resolved, is not treated as local.
         /// </summary>
         protected bool IsLocalHost(string server)
         {
@@ -32,8 +32,18 @@ namespace Belrera.DMSIntegration.Core
             if (addresses.Contains(tmpServer))
                 return true;
 
-            return Dns.GetHostAddresses(tmpServer)
-                    .Any(address => addresses.Contains(address.ToString()));
+            if (string.IsNullOrEmpty(tmpServer))
+                return false;
+
+            try
+            {
+                return Dns.GetHostAddresses(tmpServer)
+                        .Any(address => addresses.Contains(address.ToString()));
+            }
+            catch (Exception ex) when (ex is SocketException || ex is ArgumentException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
