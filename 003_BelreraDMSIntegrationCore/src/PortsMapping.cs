@@ -253,7 +253,11 @@ namespace Belrera.DMSIntegration.Core
                     clientKeys = new List<string> { ClientConfig.key.ToString() };
                 }
                 else //admin client saves all settings into separate files            
-                    clientKeys = mapping.DocumentElement.SelectNodes("//setting/clientKey").Cast<XmlNode>().Select(c => c.InnerText).Distinct();//get all unique client keys used          
+                    clientKeys = mapping.DocumentElement.SelectNodes("//setting/clientKey").Cast<XmlNode>().Select(c => c.InnerText)
+                        .Union(new DirectoryInfo(Paths.BelreraApplicationData).GetFiles(PortsMappingFileNamePrefix + "*.xml")
+                            .Where(f => f.Name.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
+                            .Select(f => Path.GetFileNameWithoutExtension(f.Name).Substring(PortsMappingFileNamePrefix.Length)))
+                        .Distinct();//get all unique client keys used, including those of existing files
                 foreach (string clientKey in clientKeys)
                 {
                     XmlDocument map = new XmlDocument();
