@@ -11,7 +11,7 @@ namespace Belrera.DMSIntegration.Core {
         /// <summary>
         /// Folder name → (file name → file content).
         /// </summary>
-        Dictionary<string/*folderName := Franchise.GemeinschaftId*/, Dictionary<string /*fileName := Presetname.xml*/, string/*fileContent*/>> serverPresets = new Dictionary<string, Dictionary<string, string>>();
+        Dictionary<string/*folderName := Franchise.GemeinschaftId*/, Dictionary<string /*fileName := Presetname.xml*/, string/*fileContent*/>> serverPresets = null;
 
         public PresetManager() {
         }
@@ -26,7 +26,7 @@ namespace Belrera.DMSIntegration.Core {
         }
 
         public void UpdateLocalPresets() {
-            foreach(var franchise in serverPresets) {
+            foreach(var franchise in ServerPresets) {
                 string franchiseDirectoryPath = Path.Combine(Path.Combine(CommonPaths.Data, presetsFolderName), franchise.Key);
                 if(Directory.Exists(franchiseDirectoryPath)) {
                     foreach(var presetFile in franchise.Value) {
