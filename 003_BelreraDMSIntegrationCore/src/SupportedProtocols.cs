@@ -46,7 +46,7 @@ namespace Belrera.DMSIntegration.Core
 			.Select(expectedProtocol => _map.ContainsKey(expectedProtocol)
 				                            ? string.Equals(testingProtocol, expectedProtocol, StringComparison.OrdinalIgnoreCase)
 				                            : throw new NotSupportedException("Not supported protocol: " + expectedProtocol))
-			.FirstOrDefault();
+			.Any(match => match);
 
 		/// <summary>
 		/// A missing view or a missing current protocol both give false, never an exception.
