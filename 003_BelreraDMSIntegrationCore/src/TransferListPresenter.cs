@@ -116,6 +116,10 @@ namespace Belrera.DMSIntegration.Core
             view.PostionToolBars (windowMode);
             positionWindows ();
             dmsApplication.BringToFront ();
+            if (checkDmsTimer != null) {
+                checkDmsTimer.Stop ();
+                checkDmsTimer.Dispose ();
+            }
             checkDmsTimer = new Timer ();
             checkDmsTimer.Tick += checkDmsTimer_Tick;
             checkDmsTimer.Interval = 100;
@@ -163,6 +167,11 @@ namespace Belrera.DMSIntegration.Core
             // Set windowMode back to the configured mode, because setTransferListWindowSize can
             // switch Custom to Landscape while the view is open.
             windowMode = EnumHelper.StringToEnum<WindowMode> (dmsConnection.KeystrokeSettings[0].WindowMode);
+            if (checkDmsTimer != null) {
+                checkDmsTimer.Stop ();
+                checkDmsTimer.Dispose ();
+                checkDmsTimer = null;
+            }
             if (ViewClosed != null) {
                 ViewClosed ();
             }
@@ -336,12 +345,12 @@ namespace Belrera.DMSIntegration.Core
                     // height 300.
                     dmsApplication.MoveWindow (
                         dmsWindow.Left,
-                        0,
+                        screenSize.Top,
                         dmsWindow.Width,
                         screenSize.Height - transferWindow.Height);
                     view.SetViewBounds (
                         dmsWindow.Left,
-                        screenSize.Height - transferWindow.Height,
+                        screenSize.Bottom - transferWindow.Height,
                         dmsWindow.Width,
                         transferWindow.Height);
                     break;
@@ -350,12 +359,12 @@ namespace Belrera.DMSIntegration.Core
                     // ForceRight narrows the DMS. Example: a working width of 1920 gives the DMS
                     // 1654 and puts the list at x 1654.
                     dmsApplication.MoveWindow (
-                        0,
+                        screenSize.Left,
                         dmsWindow.Top,
                         screenSize.Width - transferWindow.Width,
                         dmsWindow.Height);
                     view.SetViewBounds (
-                        screenSize.Width - transferWindow.Width,
+                        screenSize.Right - transferWindow.Width,
                         dmsWindow.Top,
                         transferWindow.Width,
                         dmsWindow.Height);
