@@ -101,7 +101,7 @@ namespace Belrera.DMSIntegration.Core.TransferMechanisms
                 id = FindPasteID(windowHandle, message);
             }
 
-            SendMessageW(windowHandle, message, (uint)id, 0);
+            SendMessageW(windowHandle, message, (uint)(ushort)id, 0);
 
             // We do not really need to clear the clipboard now, but just in case...
             Clipboard.Clear();
