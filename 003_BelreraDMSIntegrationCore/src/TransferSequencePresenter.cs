@@ -132,7 +132,7 @@ namespace Belrera.DMSIntegration.Core
         {
             int index = view.TransferSequence.IndexOf(view.CurrentSelectedSequence);
             object currentItem = view.CurrentSelectedSequence;
-            if (index < view.TransferSequence.Count - 1)
+            if (index >= 0 && index < view.TransferSequence.Count - 1)
             {
                 view.TransferSequence.RemoveAt(index);
                 view.TransferSequence.Insert(index + 1, currentItem);
@@ -172,7 +172,7 @@ namespace Belrera.DMSIntegration.Core
             view.TransferSequence.Remove(view.CurrentSelectedSequence);
             // After removal, the item that moved into the freed slot is selected. If the last item
             // was removed, the selection is not reset.
-            if (index < view.TransferSequence.Count)
+            if (index >= 0 && index < view.TransferSequence.Count)
             {
                 view.CurrentSelectedSequence = view.TransferSequence[index];
             }
