@@ -44,7 +44,10 @@ namespace Belrera.DMSIntegration.Core
 		{
 			DmsConnection.WebServiceSettingsRow settings;
 
-			if (view?.Provider == null || !_providerSettingCache.TryGetValue(view.Provider, out settings) || settings == null)
+			if (view?.Provider == null)
+				return;
+
+			if (!_providerSettingCache.TryGetValue(view.Provider, out settings) || settings == null)
 				_providerSettingCache[view.Provider] = settings = CreateDefaultWebServiceSettings(view.Provider);
 
 			UpdateView(settings);
