@@ -102,6 +102,14 @@ namespace Belrera.DMSIntegration.Data
 		}
 
 		/// <summary>
+		/// Called after the contents of the list are cleared.
+		/// </summary>
+		protected override void OnClearComplete()
+		{
+			_defaultDmsOrderType = null;
+		}
+
+		/// <summary>
 		///  Called whenever an item is removed from a given position in the list.
 		/// </summary>
 		/// <param name="index">Index</param>
