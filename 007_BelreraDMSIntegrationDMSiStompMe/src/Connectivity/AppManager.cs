@@ -25,7 +25,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Connectivity
 
         public void Activate(string clientId, string connectionId, ISender sender)
         {
-            if (!GetOrCreateApp(clientId, connectionId, sender, true, out App app))
+            if (!GetOrCreateApp(clientId, connectionId, sender, true, out App app) && app != null)
             {
                 Activate(app);
             }
@@ -105,6 +105,11 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Connectivity
         public IEnumerable<App> GetAppsByConnectionId(string connectionId, Func<App, bool> filter)
         {
             _activeAppSet.TryGetValue(connectionId ?? throw new ArgumentNullException(nameof(connectionId)), out var set);
+
+            if (set == null)
+            {
+                return Enumerable.Empty<App>();
+            }
 
             return set.Find(filter);
         }
