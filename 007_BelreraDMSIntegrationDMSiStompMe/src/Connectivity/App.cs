@@ -154,7 +154,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Connectivity
 
         /// <summary>
         /// After the link to the broker is back: attaches the DMS again, with the DMS message handling
-        /// as it was.
+        /// as it was, and sends the messages that failed while it was down.
         /// </summary>
         public void TryReconnect()
         {
@@ -164,6 +164,8 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Connectivity
                 {
                     StompMessageHandler.Reattach(_isDmsMessageHandlingEnabled);
                 }
+
+                TrySendingOutQueuedMessages();
             }
             catch (Exception ex)
             {

@@ -70,6 +70,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Connectivity
             }
 
             StartMonitoring();
+            TrySendingOutQueuedMessages();
 
             var apps = AppManager.Instance.GetAppsByClientId(Id);
             if (apps == null)

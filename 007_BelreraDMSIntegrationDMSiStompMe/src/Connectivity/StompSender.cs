@@ -81,7 +81,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Connectivity
 
         protected bool                                  CanStartSendingQueuedMessages()
         {
-            return _producer != null && _queuedMessages.Any();
+            return _queuedMessages.Any();
         }
 
         protected void                                  TrySendingOutQueuedMessages()
@@ -131,6 +131,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging.Connectivity
         {
             Log.Warn.Write($"Failed to send message {message.Message.StompMessageId} (count={message.FailedCount}):{ (ex == null ? "no connection" : "\r\n"+ ex.ToString())}");
             message.Failed();
+            _queuedMessages.Enqueue(message);
         }
     }
 }
