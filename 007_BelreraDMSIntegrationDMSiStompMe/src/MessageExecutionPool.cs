@@ -85,6 +85,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
             Log.Debug.Write($@"MPOOL[{Thread.CurrentThread.ManagedThreadId}]: Start lane in {Name} for client: {clientId} = {lane?.GetHashCode():X8}");
 
             var count = 0;
+            while (!lane.IsEmpty)
             try
             {
                 while (lane.TryDequeue(out var processor))
