@@ -227,12 +227,13 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
                 Interlocked.Exchange(ref this._isReconnecting, 0);
 
                 // A true result from ConnectCore clears the stored token and schedules no retry.
-                // Any other outcome that leaves the client unconnected starts a retry.
+                // Any other outcome that leaves the client unconnected starts a retry, unless only
+                // a temporary connect was asked for.
                 if (hasActionError)
                 {
                     Belrera.Common.ApplicationConfigSettings.ZENNETRAToken = null;
                 }
-                else if (!this.IsConnected)
+                else if (!this.IsConnected && !onlyTemporaryConnect)
                 {
                     this.InitiateRetryConnectingIfNotYet();
                 }
@@ -242,8 +243,8 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
         }
 
         /// <summary>
-        /// Returns true when the token check stops with its second value set, or after a temporary
-        /// connect. Otherwise it returns false, including after an exception, which is logged and
+        /// Returns true when the token check stops with its second value set. Otherwise it returns
+        /// false, including after a temporary connect and after an exception, which is logged and
         /// turned into Disconnected.
         /// </summary>
         private bool ConnectCore(bool onlyTemporaryConnect)
@@ -282,7 +283,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
                         // Companies from the response header are already saved; tear down before
                         // any session or consumer is created.
                         this.DisconnectAndDropReverseHandler();
-                        return true;
+                        return false;
                     }
 
                     // Created after SetupCompanies, so the consumers below cover companies the

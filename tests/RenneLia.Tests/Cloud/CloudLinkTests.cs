@@ -199,6 +199,11 @@ namespace RenneLia.Tests.Cloud
 
 				Assert.False(StompClient.Instance.IsConnected);
 				Assert.Null(remote.Search(tries: 1));
+
+				// The tray's temporary connect in client mode reads the companies and keeps the token.
+				StompClient.Instance.Connect(true);
+				Assert.False(StompClient.Instance.IsConnected);
+				Assert.NotNull(ApplicationConfigSettings.ZENNETRAToken);
 			}
 		}
 
