@@ -122,10 +122,7 @@ namespace Belrera.DMSIntegration.MMP
                 string messageAttribute = XmlUtils.GetAttribute(fieldDefinition, "messageattribute");
                 bool.TryParse(messageAttribute, out this.isMessageAttribute);
                 string valueRequired = XmlUtils.GetAttribute(fieldDefinition, "valuerequired");
-                if (bool.TryParse(messageAttribute, out this.isValueRequired))
-                {
-                    this.isValueRequired = true;
-                }
+                bool.TryParse(valueRequired, out this.isValueRequired);
 
                 // All message fields have a resource indicating what
                 // values they can possibly return/receive in an xml
