@@ -1047,7 +1047,7 @@ namespace Belrera.DMSIntegration.MMP
                 orderTranResposeItemresultsChildCount = nodeList[0].ChildNodes.Count;
                 orderTransferResposeItemCount = nodeList[0].ParentNode.ChildNodes.Count;
                 int trailingCount = orderTransferResposeItemCount - 1 - orderTransferResposeItemresultsIndex;
-                if (temparray.Length >= trailingCount)
+                if (temparray.Length > orderTransferResposeItemCount)
                 {
                     int orderItemCount =
                         (temparray.Length - 2 - trailingCount - orderTransferResposeItemresultsIndex) / (1 + orderTranResposeItemresultsChildCount);
@@ -1133,7 +1133,7 @@ namespace Belrera.DMSIntegration.MMP
             List<string> newRepeatingReordList = new List<string>();
             for (int i = 1; i <= orderItemCount; i++)
             {
-                newRepeatingReordList.Add(string.Join(delimiters.RepeatingFieldDelimiter, newTempList.GetRange(start, count).ToArray()));
+                newRepeatingReordList.Add(string.Join(delimiters.RepeatingFieldDelimiter, newTempList.GetRange(start, Math.Min(count, newTempList.Count - start)).ToArray()));
                 start += count;
             }
             return newRepeatingReordList.ToArray();
@@ -1147,7 +1147,7 @@ namespace Belrera.DMSIntegration.MMP
 
         for (int i = 0; i < sourceFields.Length; i++)
         {
-            if (newTempList.Count > recSize && (newTempList.Count - start) % recSize == 0)  
+            if (newTempList.Count > recSize && (newTempList.Count - start) % recSize == 0 && i + 1 < sourceFields.Length)  
             {
                 newTempList.Add(delimiters.RecordDelimiter + sourceFields[i + 1]);
                 i++;
