@@ -153,7 +153,8 @@ namespace Belrera.DMSIntegration.MMP
                 DataColumn parentCol = resultTable.Columns["_Int_RelId"];
                 DataColumn childCol = dtReturn.Columns["_Int_RelId"];
 
-                var rel = new DataRelation("_Int_RelId", parentCol, childCol);
+                string relName = resultTable.DataSet.Relations.Contains("_Int_RelId") ? "_Int_RelId_" + dtReturn.TableName : "_Int_RelId";
+                var rel = new DataRelation(relName, parentCol, childCol);
                 resultTable.DataSet.Relations.Add(rel);
             }
 
