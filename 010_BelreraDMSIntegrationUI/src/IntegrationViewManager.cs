@@ -232,7 +232,7 @@ namespace Belrera.DMSIntegration.UI
 
 		private void closeCurrentForm()
 		{
-			if (this.currentFormWindow != null && !this.currentFormWindow.IsDisposed)
+			if (this.currentFormWindow != null && this.currentFormWindow != this.mainForm && !this.currentFormWindow.IsDisposed)
 				this.currentFormWindow.Close();
 		}
 
