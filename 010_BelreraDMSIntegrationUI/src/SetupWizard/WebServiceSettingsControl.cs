@@ -214,8 +214,8 @@ namespace Belrera.DMSIntegration.UI.SetupWizard
 					// Add the market to the dropdown.
 					comboBoxMarket.Items.Add(market);
 				}
-				// With exactly one market, nothing is selected here.
-				if (comboBoxMarket.Items.Count > 1)
+				// The first market is selected whenever any markets exist.
+				if (comboBoxMarket.Items.Count > 0)
 					comboBoxMarket.SelectedIndex = 0;
 			}
 		}
