@@ -216,7 +216,7 @@ namespace Belrera.DMSIntegration.UI
 
         public void SelectItems(List<int> indices)
         {
-            transferListGridEX.ClearItems();
+            transferListGridEX.SelectedItems.Clear();
 
             foreach (int index in indices)
                 transferListGridEX.SelectedItems.Add(index);

@@ -486,14 +486,6 @@ namespace Janus.Windows.GridEX
 			return true;
 		}
 
-		/// <summary>
-		/// Clears the selection; the rows stay.
-		/// </summary>
-		public void ClearItems()
-		{
-			view.ClearSelection();
-		}
-
 		private void view_SelectionChanged(object sender, EventArgs e)
 		{
 			SelectionChanged?.Invoke(this, e);
