@@ -175,15 +175,15 @@ namespace Belrera.DMSIntegration.WebServices.Arkona
                 }
                 else if (parameters[CustomerSearchFields.Name] == null)
                 {
-                    if (!(string.IsNullOrEmpty(parameters[CustomerSearchFields.CustomerFirstName].ToString()))
-                        && !(string.IsNullOrEmpty(parameters[CustomerSearchFields.CustomerLastName].ToString())))
+                    if (!(string.IsNullOrEmpty(parameters[CustomerSearchFields.CustomerFirstName] as string))
+                        && !(string.IsNullOrEmpty(parameters[CustomerSearchFields.CustomerLastName] as string)))
                     {
                         msgToSend = createCustomerSearchMessage(providersettings, parameters[CustomerSearchFields.CustomerFirstName].ToString(), parameters[CustomerSearchFields.CustomerLastName].ToString());
                         integrationResult = ProcessCustomerMessage(result, msgToSend);
                     }
                     else
                     {
-                        msgToSend = createCustomerSearchMessage(providersettings, null, parameters[CustomerSearchFields.CustomerFirstName].ToString());
+                        msgToSend = createCustomerSearchMessage(providersettings, null, parameters[CustomerSearchFields.CustomerFirstName] as string);
                         integrationResult = ProcessCustomerMessage(result, msgToSend);
 
                         if (integrationResult.Code == IntegrationReturnCodes.NoRowsFound)

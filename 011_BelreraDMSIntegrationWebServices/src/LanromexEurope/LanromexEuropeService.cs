@@ -405,7 +405,7 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
             string lastName = parameters[CustomerSearchFields.CustomerLastName] as string;
             if(string.IsNullOrEmpty(firstName) && string.IsNullOrEmpty(lastName))
             {
-                var names = cn.Split(_NameSplitter, 2, StringSplitOptions.RemoveEmptyEntries);
+                var names = (cn ?? string.Empty).Split(_NameSplitter, 2, StringSplitOptions.RemoveEmptyEntries);
                 firstName = names.Length > 0 ? names[0] : null;
                 lastName = names.Length > 1 ? names[1] : null;
             }
@@ -573,6 +573,7 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
             using (var writer = XmlWriter.Create(stream, settings))
             {
                 xml.Save(writer);
+                writer.Flush();
                 return Encoding.UTF8.GetString(stream.ToArray());
             }
         }

@@ -102,6 +102,8 @@ namespace RenneLia.Tests.WebServices
 				Assert.Equal("1 customer(s) found.", WebServiceConnections.Info(customers, "DMSMessage"));
 				var current = connection.CurrentCustomersInquiry(session);
 				Assert.Equal("100234", current.Data.Rows.Cast<DataRow>().Single()["UniqueKey"]);
+				var byAccount = connection.CustomerInquiry(session, "100234", null, null, null, null);
+				Assert.Equal("Peter Jensen", byAccount.Data.Rows.Cast<DataRow>().Single()["CustomerName"]);
 
 				var parts = connection.PartInquiry(session, "100234", "FEU", new PartItems { Items = { new PartItem { Number = "1738664", Type = "SPN" }, new PartItem { Number = "1119987", Type = "SPN" } } });
 				Assert.Equal(IntegrationReturnCodes.OK, parts.Code);
@@ -254,6 +256,9 @@ namespace RenneLia.Tests.WebServices
 
 				var bySurname = connection.CustomerInquiry(null, null, "smith", null, null, null);
 				Assert.Equal(new[] { "1001", "1001", "1002" }, bySurname.Data.Rows.Cast<DataRow>().Select(r => (string)r["CustomerAccountNumber"]));
+
+				var byVinOnly = connection.CustomerInquiry(null, null, null, null, null, "1FAHP3F20CL123456");
+				Assert.Equal("No valid customer search parameters passed.", byVinOnly.Description);
 
 				var parts = connection.PartInquiry(null, "1001", "FNA", new PartItems { Items = { new PartItem { Number = "brf-1414" } } });
 				Assert.Equal(IntegrationReturnCodes.OK, parts.Code);
