@@ -81,6 +81,8 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
             public void Create(OrderItem orderItem, XmlElement parent)
             {
                 var rootNode = CreateItemOnly(orderItem, parent);
+                if (rootNode == null)
+                    return;
                 Build(orderItem, rootNode);
                 parent.AppendChild(rootNode);
             }
@@ -249,6 +251,7 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
                     return;
 
                 var lonNode =  parent.OwnerDocument.CreateElement("LON");
+                parent.AppendChild(lonNode);
 
                 if (ilon.Length < 1)
                     return;
@@ -261,8 +264,6 @@ namespace Belrera.DMSIntegration.WebServices.LanromexEurope
                 if (ilon.Length < 3)
                     return;
                 TryAddElement(lonNode, "LON14", ilon[2]);
-
-                parent.AppendChild(lonNode);
             }
 
             protected override void BuildTypeSpecificFields(OrderItem item, XmlElement parent)
