@@ -58,7 +58,7 @@ namespace Belrera.DMSIntegration.DMSiStompMessaging
         {
             var jwtToken = GetJwtToken();
 
-            var isExpired = !(jwtToken?.ValidTo is DateTime validTo && validTo > DateTime.Now + CheckTimeAhead);
+            var isExpired = !(jwtToken?.ValidTo is DateTime validTo && validTo > DateTime.UtcNow + CheckTimeAhead);
 
             if (ApplicationConfigSettings.ZENNETRAToken?.Expired != false)
                 isExpired = true;
