@@ -526,7 +526,7 @@ namespace MicrocatLIVEIntegration
           if (ConfigurationManager.AppSettings["Franchise"] != null &&
               Products.CodesAndProducts.ContainsKey(ConfigurationManager.AppSettings["Franchise"].ToUpper()))
           {
-            franchiseCode = Products.CodesAndProducts[ConfigurationManager.AppSettings["Franchise"]];
+            franchiseCode = Products.CodesAndProducts[ConfigurationManager.AppSettings["Franchise"].ToUpper()];
           }
 
           // Each connection without a mapping gets one built from app settings. Listeners start
