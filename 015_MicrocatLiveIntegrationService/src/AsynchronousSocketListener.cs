@@ -149,11 +149,18 @@ namespace MicrocatLiveIntegrationService
                 state.ClientId = listenerState.clientCounter;
                 state.Fails = 0;
                 state.Recognised = false;
-                socketStateList.AddLast(state);
+                lock (socketStateList)
+                {
+                    socketStateList.AddLast(state);
+                }
 
                 System.Threading.Interlocked.Increment(ref listenerState.connectsSinceCleanup); //Interlocked.Increment is thread safe  
                 //Receive is non blocking and will return immediately
                 workSocket.BeginReceive(state.Buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback(ReadCallback), state);
+            }
+            catch (ObjectDisposedException ex)
+            {
+                Log.Warn.Write("Listener closed during AcceptCallback: " + ex.Message);
             }
             catch (SocketException ex)
             {
