@@ -50,7 +50,7 @@ namespace MicrocatLiveIntegrationService
         }
 
         //Timer to Reload Configuration 1 sec delay
-        private static System.Threading.Timer ReloadConfigTimer = new System.Threading.Timer(ConfigureConnections, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+        private static System.Threading.Timer ReloadConfigTimer = new System.Threading.Timer(ReloadConnections, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
         private static System.Threading.Timer ReloadStompConfigTimer = new System.Threading.Timer(ConfigureStompClient, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
         private static List<string> _HTTPWCFServerPorts;
 
@@ -119,6 +119,18 @@ namespace MicrocatLiveIntegrationService
             ClientConfig.LoadKey();
             ConfigureStompClient();
             ConfigureAllLegacyListeners();
+        }
+
+        private static void ReloadConnections(object obj)
+        {
+            try
+            {
+                ConfigureConnections(obj);
+            }
+            catch (SocketException e)
+            {
+                Log.Error.Exception(e);
+            }
         }
 
         private static void ConfigureAllLegacyListeners()

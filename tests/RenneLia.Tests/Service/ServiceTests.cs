@@ -330,6 +330,22 @@ namespace RenneLia.Tests.Service
 				connection.ConnectionSettings[0].IsDefault = false;
 				service.SaveConnections(connection);
 				Assert.True(WaitFor(() => !ServiceRun.Listening(newPort)));
+
+				// Its port now held by another program: the reload fails to listen, and the service runs on.
+				var held = new TcpListener(IPAddress.Any, newPort);
+				held.Start();
+				try
+				{
+					File.Delete(service.RagFile);
+					connection.ConnectionSettings[0].IsDefault = true;
+					service.SaveConnections(connection);
+					Assert.True(WaitFor(() => service.Rag != null));
+					Assert.False(WaitFor(() => !ServiceRun.Listening(service.ControlPort), 3000));
+				}
+				finally
+				{
+					held.Stop();
+				}
 			}
 		}
 
