@@ -1,5 +1,5 @@
-// Stand-in for the cloud server of DMSi: the ZENNETRA sign-in service (012 ZENNETRAAuth: login, verify)
-// and the STOMP-over-WebSocket broker (007 StompClient). The real ones can't be reached here. One
+// Stand-in for the cloud server of DMSi: the ZENNETRA sign-in service (DMSiStompMessaging ZENNETRAAuth: login, verify)
+// and the STOMP-over-WebSocket broker (DMSiStompMessaging StompClient). The real ones can't be reached here. One
 // TcpListener on 127.0.0.1 serves plain HTTP for the sign-in and the WebSocket upgrade for the broker.
 using System;
 using System.Collections.Concurrent;

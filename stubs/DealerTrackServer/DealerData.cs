@@ -1,5 +1,5 @@
 // Stand-in for the DealerTrack (Arkona) DMS vendor's STAR web service, written for this project from the
-// requests of the DealerTrack provider (011 Arkona/ArkonaWebService). This file is the stand-in DMS's own small
+// requests of the DealerTrack provider (WebServices Arkona/ArkonaWebService). This file is the stand-in DMS's own small
 // data set: the dealers it serves (the request's <Dealer> must name one), their customers with vehicles, and
 // their parts inventory. The service answers every request by filtering these on the request's values.
 using System;

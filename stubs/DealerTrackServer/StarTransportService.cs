@@ -1,5 +1,5 @@
 // Stand-in for the DealerTrack (Arkona) DMS vendor's STAR web service, written for this project from the
-// requests of the DealerTrack provider (011 Arkona/ArkonaWebService, WCF client Arkona/starTransportClient) and the
+// requests of the DealerTrack provider (WebServices Arkona/ArkonaWebService, WCF client Arkona/starTransportClient) and the
 // reply shapes that provider parses. It listens as ../Shared/SoapStandIn.cs says for the one SOAP 1.1 call of
 // the STAR 2005/10 transport, ProcessMessage (basicHttpBinding, no message security; the payloadManifest header is
 // not needed and the reply leaves it out).

@@ -1,5 +1,5 @@
 // Stand-in for the third-party DevComponents.DotNetBar library, written for this project from its
-// callers (010 NewDmsConfigurationWizard, TransferListForm). Only what they use.
+// callers (UI NewDmsConfigurationWizard, TransferListForm). Only what they use.
 // A Bar shows its items in a WinForms MenuStrip (menu bar) or ToolStrip (toolbar); bars sit in
 // dock sites, in rows by DockLine. A click on an item raises the manager's ItemClick with the
 // item as sender.

@@ -1,12 +1,12 @@
 // Stand-in for the third-party DevComponents.DotNetBar library, written for this project from its
-// callers (010 NewDmsConfigurationWizard, TransferListForm). Only what they use.
+// callers (UI NewDmsConfigurationWizard, TransferListForm). Only what they use.
 using System;
 using System.Windows.Forms;
 
 namespace DevComponents.DotNetBar
 {
 	/// <summary>
-	/// Member names match ApplicationStyle (010), which is converted to this enum by name.
+	/// Member names match ApplicationStyle (UI), which is converted to this enum by name.
 	/// </summary>
 	public enum eDotNetBarStyle
 	{

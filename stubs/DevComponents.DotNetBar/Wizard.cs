@@ -1,5 +1,5 @@
 // Stand-in for the third-party DevComponents.DotNetBar library, written for this project from its
-// callers (010 NewDmsConfigurationWizard, TransferListForm). Only what they use.
+// callers (UI NewDmsConfigurationWizard, TransferListForm). Only what they use.
 // The wizard shows one page at a time under a header with the page's title and description, and
 // steps through its pages with Back, Next, Finish and Cancel buttons.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the FCSD-E ("Lanromex Europe") DMS vendor's web service, written for this project from the
-// requests of the FCSD-E provider (011 LanromexEurope/LanromexEuropeService). This file is the stand-in DMS's
+// requests of the FCSD-E provider (WebServices LanromexEurope/LanromexEuropeService). This file is the stand-in DMS's
 // own small data set: the operators who may log on, the customers with their vehicles, and the parts with
 // their prices and warehouse stock. The service answers every inquiry by filtering these on the request's values.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the FCSD-E ("Lanromex Europe") DMS vendor's SOAP 1.1 web service, written for this project from
-// the requests of the FCSD-E provider (011 LanromexEurope/LanromexEuropeService and its Resources/Lanromex_*.xml
+// the requests of the FCSD-E provider (WebServices LanromexEurope/LanromexEuropeService and its Resources/Lanromex_*.xml
 // templates) and the reply shapes that provider parses. It listens as ../Shared/SoapStandIn.cs says.
 //
 // Every call is a POST with SOAPAction "<Urn>/<op>" and a body element <op> in the Urn namespace. The reply is

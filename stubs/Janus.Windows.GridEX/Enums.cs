@@ -1,5 +1,5 @@
 // Stand-in for the third-party Janus.Windows.GridEX library, written for this project from its
-// callers (010 TransferListForm, CustomizeMMPVersionForm; 016 DmsDataForm). Only what they use.
+// callers (UI TransferListForm, CustomizeMMPVersionForm; MMPTest DmsDataForm). Only what they use.
 namespace Janus.Windows.GridEX
 {
 	/// <summary>

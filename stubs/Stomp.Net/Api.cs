@@ -1,5 +1,5 @@
 // Stand-in for the third-party Stomp.Net library (not served by NuGet), written for this project from its
-// callers in 007_BelreraDMSIntegrationDMSiStompMe. Only what those callers use is here.
+// callers in Belrera.DMSIntegration/DMSiStompMessaging. Only what those callers use is here.
 using System;
 using System.Collections.Generic;
 

@@ -15,7 +15,7 @@ using Xunit;
 namespace RenneLia.Tests
 {
 	/// <summary>
-	/// The host side of DmsManager, as 010 IntegrationView gives it, without the windows.
+	/// The host side of DmsManager, as UI IntegrationView gives it, without the windows.
 	/// </summary>
 	class TestView : IIntegrationView
 	{

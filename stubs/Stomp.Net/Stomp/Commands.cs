@@ -1,5 +1,5 @@
 // Stand-in for the third-party Stomp.Net library (not served by NuGet), written for this project from its
-// callers in 007_BelreraDMSIntegrationDMSiStompMe. The commands are what StompWireFormat turns into STOMP
+// callers in Belrera.DMSIntegration/DMSiStompMessaging. The commands are what StompWireFormat turns into STOMP
 // frames and back.
 using System;
 using System.Collections.Generic;

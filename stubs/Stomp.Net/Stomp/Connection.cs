@@ -1,5 +1,5 @@
 // Stand-in for the third-party Stomp.Net library (not served by NuGet), written for this project from its
-// callers in 007_BelreraDMSIntegrationDMSiStompMe (StompClient, StompSender, DMSiClient).
+// callers in Belrera.DMSIntegration/DMSiStompMessaging (StompClient, StompSender, DMSiClient).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

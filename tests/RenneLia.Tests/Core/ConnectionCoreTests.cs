@@ -63,7 +63,7 @@ namespace RenneLia.Tests.Core
 		}
 
 		/// <summary>
-		/// As 010 IntegrationView does: a DmsManager over the view, activated by the connection's id
+		/// As UI IntegrationView does: a DmsManager over the view, activated by the connection's id
 		/// from ConnectionSettings.
 		/// </summary>
 		public static DmsManager Activate(DmsConnection connection, IIntegrationView view = null)
@@ -106,7 +106,7 @@ namespace RenneLia.Tests.Core
 	public class ConnectionStoreTests
 	{
 		/// <summary>
-		/// Saves the connections the way 010 IntegrationViewManager does (client keys from the ports
+		/// Saves the connections the way UI IntegrationViewManager does (client keys from the ports
 		/// mapping) and waits until the file watcher has made ConnectionSettings read them back.
 		/// </summary>
 		static void saveAndAwaitReload(PortsMapping portsMapping, params DmsConnection[] connections)

@@ -220,7 +220,7 @@ namespace RenneLia.Tests.Messaging
 	}
 
 	/// <summary>
-	/// A DMSi client over an MMP connection to a DMS on 127.0.0.1 (008's own protocol in the DMS
+	/// A DMSi client over an MMP connection to a DMS on 127.0.0.1 (MMP's own protocol in the DMS
 	/// direction): what the DMS starts reaches the client, and the client's replies go back.
 	/// </summary>
 	public class DmsStartedMessageTests

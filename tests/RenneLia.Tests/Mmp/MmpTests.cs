@@ -17,7 +17,7 @@ using static RenneLia.Tests.TestSupport;
 namespace RenneLia.Tests.Mmp
 {
 	/// <summary>
-	/// A DMS on 008's own protocol in DMS direction (DMS2MicroCAT): it answers every request of the
+	/// A DMS on MMP's own protocol in DMS direction (DMS2MicroCAT): it answers every request of the
 	/// Microcat side and keeps what it received. Status codes per verb can be set by a test.
 	/// </summary>
 	class DmsPeer : IMMPMessageHandler

@@ -23,7 +23,7 @@ using static RenneLia.Tests.TestSupport;
 namespace RenneLia.Tests.Service
 {
 	/// <summary>
-	/// The service (015) started as README says: mono-service --no-daemon in the folder of its .exe, here a copy of
+	/// The service (MicrocatLiveIntegrationService) started as README says: mono-service --no-daemon in the folder of its .exe, here a copy of
 	/// the test folder's assemblies with the service's .config pointed at this test's settings folders, control
 	/// port and cloud stand-in. Its settings files are written as the tray program leaves them. Dispose kills a
 	/// service still running and deletes the folder.

@@ -15,7 +15,7 @@ using static RenneLia.Tests.TestSupport;
 namespace RenneLia.Tests.SettingsUi
 {
 	/// <summary>
-	/// The program's side of the settings, as 014 MainForm joins it: an IntegrationViewManager over
+	/// The program's side of the settings, as MicrocatLIVEIntegration MainForm joins it: an IntegrationViewManager over
 	/// the main window and a PortsMapping read from the settings folder, with the franchise and
 	/// active-connection events answered. Connections the test adds are removed again on Dispose.
 	/// </summary>
@@ -67,7 +67,7 @@ namespace RenneLia.Tests.SettingsUi
 		}
 
 		/// <summary>
-		/// Opens Settings (014 MainForm's showSettings) and lets act work in the window.
+		/// Opens Settings (MicrocatLIVEIntegration MainForm's showSettings) and lets act work in the window.
 		/// </summary>
 		public void Settings(Action<IntegrationPreferencesForm> act)
 		{

@@ -380,7 +380,7 @@ namespace RenneLia.Tests.SettingsUi
 		/// the transfer list with the order's lines; closing the list enables the main window. Two
 		/// steps need user32, which Mono lacks: placing the list beside the DMS window when it loads
 		/// (Win32APIHelper.FindWindow; the error goes to the tray program's ThreadException handler,
-		/// which logs it, as 014 Program does) and SetForegroundWindow after Show.
+		/// which logs it, as MicrocatLIVEIntegration Program does) and SetForegroundWindow after Show.
 		/// </summary>
 		[Fact]
 		public void TransferListWindowOpensWithTheOrderLinesForAKeystrokeTransfer()

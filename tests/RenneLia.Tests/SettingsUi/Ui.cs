@@ -11,7 +11,7 @@ namespace RenneLia.Tests.SettingsUi
 {
 	/// <summary>
 	/// One window thread for every settings test, holding the hidden main window that
-	/// IntegrationViewManager gets as its owner (014 MainForm). MessageBoxTranslated.BaseInstance
+	/// IntegrationViewManager gets as its owner (MicrocatLIVEIntegration MainForm). MessageBoxTranslated.BaseInstance
 	/// stays on the thread that first shows it, so all dialogs run on this one thread.
 	/// </summary>
 	static class Ui

@@ -1,5 +1,5 @@
 // Stand-in for the third-party Stomp.Net library (not served by NuGet), written for this project from its
-// callers in 007_BelreraDMSIntegrationDMSiStompMe (WSTransportFactory sets the properties, WSTransport calls
+// callers in Belrera.DMSIntegration/DMSiStompMessaging (WSTransportFactory sets the properties, WSTransport calls
 // Marshal/Unmarshal). STOMP 1.2 framing: command line, headers (escaped except on CONNECT/CONNECTED), blank
 // line, body, NUL; a lone EOL is a heart-beat.
 using System;

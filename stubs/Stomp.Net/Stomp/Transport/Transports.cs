@@ -1,5 +1,5 @@
 // Stand-in for the third-party Stomp.Net library (not served by NuGet), written for this project from its
-// callers in 007_BelreraDMSIntegrationDMSiStompMe. WSTransportFactory stacks these decorators on the
+// callers in Belrera.DMSIntegration/DMSiStompMessaging. WSTransportFactory stacks these decorators on the
 // project's WSTransport: ResponseCorrelator(MutexTransport(InactivityMonitor(LoggingTransport(WSTransport)))).
 using System;
 using System.Collections.Generic;
