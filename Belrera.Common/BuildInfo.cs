@@ -37,9 +37,9 @@ public record BuildInfo
         string buildDate = ApplicationConfigSettings.Instance["BuildDate"];
         BuildDate = string.IsNullOrWhiteSpace(buildDate) ? "unknown" : buildDate;
 
-        // The Version constructor throws when ProductVersion is not a dotted numeric version, so
-        // Instance would throw rather than default.
-        Version =  new Version(Application.ProductVersion);
+        // A suffix such as "-beta" or "+<commit hash>" is cut off before parsing; a version that
+        // still does not parse gives 0.0.
+        Version = Version.TryParse(Application.ProductVersion.Split('-', '+')[0], out Version version) ? version : new Version(0, 0);
     }
 
     [DataMember] public EnvironmentType EnvironmentType { get; private init; }

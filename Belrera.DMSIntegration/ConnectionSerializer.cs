@@ -89,8 +89,8 @@ namespace Belrera.DMSIntegration {
         /// </summary>
         public static List<T> ReloadDeserialize<T>(T activeConnection, string connectionsXml) where T : DataSet, IUniqueConnectionId, new() {
             var connections = new List<T>();
+            var activeConnectoinFound = false;
             try {
-                var activeConnectoinFound = false;
                 if (connectionsXml != null && connectionsXml.Length > 0) {
                     var xmlSerializer = new XmlSerializer(typeof(string[]));
                     var stringReader = new StringReader(connectionsXml);
@@ -128,15 +128,15 @@ namespace Belrera.DMSIntegration {
                         }
                     }
                 }
-
-                // The active connection is always in the result, appended last when the XML is
-                // empty, unreadable or lacks its id.
-                if (!activeConnectoinFound) {
-                    connections.Add(activeConnection);
-                }
             }
             catch (Exception ex) {
                 Error.Exception(ex);
+            }
+
+            // The active connection is always in the result, appended last when the XML is
+            // empty, unreadable or lacks its id.
+            if (!activeConnectoinFound) {
+                connections.Add(activeConnection);
             }
 
             return connections;

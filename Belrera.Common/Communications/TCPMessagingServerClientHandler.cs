@@ -563,11 +563,13 @@ namespace Belrera.Common.Communications
 				throw new System.ArgumentNullException("message", "The message should not be null.");
 			}
             
+            // Reset before the state changes, so a signal that the read thread gives for a message
+            // already buffered is not erased.
+            messageReadySignal.Reset();
 			// Set before sending, so a reply that arrives at once is held for this thread instead
 			// of going to ProcessServerMessage.
 			readState = ReadState.WaitingResponse;
 
-            messageReadySignal.Reset();
             SendMessage(message);
 
 			string result = null;

@@ -78,7 +78,7 @@ namespace Belrera.DMSIntegration.Core {
         int textEncoding = settings.BatchFileSettings[0].TextEncoding;
         // Reloaded on every transfer, so rule edits take effect without recreating the connection.
         customRules = BatchFileCustomRuleHelper.GetCustomRules(settings.BatchFileSettings[0].CustomRules);
-        bool appendToFile = settings.BatchFileSettings[0].AppendToFile;
+        bool appendToFile = settings.BatchFileSettings[0].AppendToFile || customRules.Contains(BatchFileCustomRules.AppendToFile);
 
 
         // Code pages outside 0..65535 fall back to 0, which Encoding.GetEncoding treats as the
@@ -152,7 +152,7 @@ namespace Belrera.DMSIntegration.Core {
 
       string fieldValue;
       // Output column order follows the order of the Field rows. Any failure, including an unknown
-      // group name, stops processing of all remaining fields.
+      // group name, ends the transfer with its exception, so no partial file is written.
       foreach (DmsConnection.FieldRow field in this.settings.Field) {
         try {
           FieldGroup fieldGroup = (FieldGroup)Enum.Parse(typeof(FieldGroup), field.Group);
@@ -182,7 +182,7 @@ namespace Belrera.DMSIntegration.Core {
               break;
           }
         } catch {
-          break;
+          throw;
         }
       }
 

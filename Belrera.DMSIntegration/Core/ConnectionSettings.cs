@@ -122,31 +122,37 @@ namespace Belrera.DMSIntegration.Core {
 
                 var dir = new DirectoryInfo(DmsConnectionFilePath);
                 foreach(FileInfo fileInfo in dir.GetFiles($"{DmsConnectionFileNamePrefix}*.xml")) {
-                    string connectionsXmlPerClientKey = null;
-                    using(Stream s = File.Open(fileInfo.FullName, FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read))
-                    using(StreamReader sr = new StreamReader(s)) {
-                        connectionsXmlPerClientKey = sr.ReadToEnd();
-                    }
-
-                    var connectionsPerClientKey = ConnectionSerializer.Deserialize<DmsConnection>(connectionsXmlPerClientKey);
-
-                    // WebSocket connections are made default before the service rule below can
-                    // reset them.
-                    ResetWebSocketFields(connectionsPerClientKey);
-
-                    // Behind the service, DMS and file connections are never default. An unknown
-                    // ConnectionType makes Enum.Parse throw and ends the reload partway.
-                    if(ClientConfig.ConnectsToService) {
-                        foreach(DmsConnection ds in connectionsPerClientKey) {
-                            DmsConnectionTypes connectionType = (DmsConnectionTypes)Enum.Parse(typeof(DmsConnectionTypes), ds.ConnectionSettings[0].ConnectionType);
-                            if(ClientConfig.ConnectsToService)
-                                if(ds.ConnectionSettings[0].IsDefault)
-                                    if(connectionType == DmsConnectionTypes.KeystrokeLineByLine || connectionType == DmsConnectionTypes.KeystrokeBatch || connectionType == DmsConnectionTypes.BatchFileFixed || connectionType == DmsConnectionTypes.BatchFileDelimited)
-                                        ds.ConnectionSettings[0].IsDefault = false;
+                    try {
+                        string connectionsXmlPerClientKey = null;
+                        using(Stream s = File.Open(fileInfo.FullName, FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read))
+                        using(StreamReader sr = new StreamReader(s)) {
+                            connectionsXmlPerClientKey = sr.ReadToEnd();
                         }
-                    }
-                    this.connections.AddRange(connectionsPerClientKey);
 
+                        var connectionsPerClientKey = ConnectionSerializer.Deserialize<DmsConnection>(connectionsXmlPerClientKey);
+
+                        // WebSocket connections are made default before the service rule below can
+                        // reset them.
+                        ResetWebSocketFields(connectionsPerClientKey);
+
+                        // Behind the service, DMS and file connections are never default. An unknown
+                        // ConnectionType makes Enum.Parse throw, and the file is skipped.
+                        if(ClientConfig.ConnectsToService) {
+                            foreach(DmsConnection ds in connectionsPerClientKey) {
+                                DmsConnectionTypes connectionType = (DmsConnectionTypes)Enum.Parse(typeof(DmsConnectionTypes), ds.ConnectionSettings[0].ConnectionType);
+                                if(ClientConfig.ConnectsToService)
+                                    if(ds.ConnectionSettings[0].IsDefault)
+                                        if(connectionType == DmsConnectionTypes.KeystrokeLineByLine || connectionType == DmsConnectionTypes.KeystrokeBatch || connectionType == DmsConnectionTypes.BatchFileFixed || connectionType == DmsConnectionTypes.BatchFileDelimited)
+                                            ds.ConnectionSettings[0].IsDefault = false;
+                            }
+                        }
+                        this.connections.AddRange(connectionsPerClientKey);
+                    }
+                    catch(Exception ex) {
+                        // A file still being written, or one that cannot be read, is skipped;
+                        // the next change to it reloads the connections again.
+                        Log.Error.Exception(ex);
+                    }
                 }
                 TCPIPPool.Instance.Reload(this.connections, TemporaryStaticClass.Instance.CurrentUserName, MMPDirections.Microcat);
             }

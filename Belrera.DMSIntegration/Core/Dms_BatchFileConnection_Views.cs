@@ -16,7 +16,7 @@ namespace Belrera.DMSIntegration.Core
         [ApplicableToFranchise("MAZ")]
         RemoveSpacesFromPartsLongerThan13 = 0,
 
-        [LexiconDescription(6400, "Remove spaces from parts longer than 13 characters")]
+        [LexiconDescription(-1, "Append to file")]
         [ApplicableToFranchise("DMC")]
         AppendToFile = 1
     }

@@ -1,5 +1,7 @@
 using System;
 
+using Belrera.Common;
+
 using Belrera.DMSIntegration.Core.TransferMechanisms;
 using Belrera.DMSIntegration.Data;
 
@@ -29,9 +31,10 @@ namespace Belrera.DMSIntegration.Core
         public IList<SequenceItem> GetTransferSequence(DmsConnection dmsConnection)
         {
             DmsConnection.KeystrokeSettingsRow keystrokeSettings = dmsConnection.KeystrokeSettings[0];
-            // Only the SendKeysUsing flag counts here; the item classes also treat some send
-            // methods as no-SendKeys.
-            bool noSendKeys = !keystrokeSettings.SendKeysUsing;
+            SendKeysUsing sendKeysMethod = EnumHelper.StringToEnum(keystrokeSettings.SendKeysUsingMethod, SendKeysUsing.Clipboard);
+            // Keyboard events and the SendInput and Shell methods count as no-SendKeys, as for the
+            // line items. Values are then escaped, and special key fields are let through.
+            bool noSendKeys = !keystrokeSettings.SendKeysUsing || sendKeysMethod == SendKeysUsing.KeyboardEvents || sendKeysMethod == SendKeysUsing.SendKeysSendInput || sendKeysMethod == SendKeysUsing.SendKeysShell;
 
             IList<SequenceItem> transferSequence = new List<SequenceItem>();
             foreach (DmsConnection.FieldRow field in dmsConnection.Field)

@@ -44,16 +44,29 @@ namespace Belrera.DMSIntegration.MMP
             {
                 var value = new FileTransferProtocol(specification);
 
-                var newValue = _pool.GetOrAdd(key, value);
-
-                if (newValue == value)
+                // Held until Initialise is done, so no other thread gets the protocol before then.
+                lock (_pool)
                 {
-                    Log.Debug.Write("A file transport protocol added into the pool: " + key);
+                    var newValue = _pool.GetOrAdd(key, value);
 
-                    value.Initialise();
+                    if (newValue == value)
+                    {
+                        Log.Debug.Write("A file transport protocol added into the pool: " + key);
+
+                        try
+                        {
+                            value.Initialise();
+                        }
+                        catch
+                        {
+                            // A protocol that failed to start leaves the pool, so the next Get makes a new one.
+                            _pool.TryRemove(key, out _);
+                            throw;
+                        }
+                    }
+
+                    return newValue;
                 }
-
-                return newValue;
             }
             finally
             {

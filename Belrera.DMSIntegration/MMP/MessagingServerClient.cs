@@ -99,6 +99,11 @@ namespace Belrera.DMSIntegration.MMP
 					SendMessage(response);
 				}
 			}
+			catch (Exception e)
+			{
+				// This thread is the message's own, so an exception left here would end the process.
+				MMPLog.Log( MMPLogType.Error, e.ToString() );
+			}
 			finally
 			{
 				MMPLog.Log( MMPLogType.ExitMethod, string.Empty, response );

@@ -198,6 +198,8 @@ using System;
 				}
 				catch (Exception e)
 				{
+					// A failed start is no user of the connection, so it does not hold it open at Cleanup.
+					Interlocked.Decrement( ref initializedCount );
 					MMPLog.Log(LogEntry.ExitMethod, e.Message);
 				}
 				finally

@@ -145,9 +145,12 @@ namespace RenneLia.Tests.Core
 			var portsMapping = new PortsMapping();
 			portsMapping.Add("FOA", "jo", "16001", connection.UniqueId, "TCP", "127.0.0.1", key);
 			ConnectionSettings.Instance.Connections.Add(connection);
+			// A connections file that another writer still holds open is skipped, and the reload goes on.
+			var held = Path.Combine(Paths.BelreraApplicationData, ConnectionSettings.DmsConnectionFileNamePrefix + "-held.xml");
 			try
 			{
-				saveAndAwaitReload(portsMapping, connection);
+				using (File.Open(held, FileMode.Create, FileAccess.Write, FileShare.None))
+					saveAndAwaitReload(portsMapping, connection);
 
 				var file = Path.Combine(Paths.BelreraApplicationData, ConnectionSettings.DmsConnectionFileNamePrefix + key + ".xml");
 				Assert.Contains(connection.UniqueId, File.ReadAllText(file));
@@ -160,6 +163,7 @@ namespace RenneLia.Tests.Core
 			}
 			finally
 			{
+				File.Delete(held);
 				forget(portsMapping, connection);
 			}
 		}
@@ -316,6 +320,15 @@ namespace RenneLia.Tests.Core
 			{
 				Assert.IsType<KeystrokeConnection>(manager.ActiveConnection);
 				Assert.True(manager.HasTransfer);
+
+				// Sent by keyboard events, an order section escapes reserved characters and sends its
+				// special keys, as the line items do.
+				connection.KeystrokeSettings[0].SendKeysUsing = true;
+				connection.KeystrokeSettings[0].SendKeysUsingMethod = SendKeysUsing.KeyboardEvents.ToString();
+				Dms.AddField(connection, "Header", "Text", f => f.CustomText = "A+B");
+				Dms.AddField(connection, "Header", "SpecialKey", f => f.SpecialKeyOption = "ENTER");
+				var sequence = new TransferElement(FieldGroup.Header, Dms.CreateOrder()).GetTransferSequence(connection);
+				Assert.Equal(new[] { "A{+}B", "{ENTER}" }, sequence.Select(item => item.Seqence));
 			}
 			finally
 			{
@@ -414,6 +427,13 @@ namespace RenneLia.Tests.Core
 			{
 				const string once = "Jo Smith,R7\nF2WY 1007-A,2\nP2,12\nVIN123\n";
 				Assert.Equal(once + once, transfer(connection, times: 2));
+
+				// The "Append to file" custom rule appends as well.
+				var ruled = Dms.NewBatchFile(DmsConnectionTypes.BatchFileDelimited, folder, customRules: "AppendToFile");
+				ruled.BatchFileSettings[0].FileName = "ruled.txt";
+				Dms.AddField(ruled, "LineItem", "ItemNumber");
+				Dms.AddField(ruled, "LineItem", "Linefeed");
+				Assert.Equal("F2WY 1007-A\nP2\nF2WY 1007-A\nP2\n", transfer(ruled, times: 2));
 			}
 			finally
 			{
@@ -489,6 +509,12 @@ namespace RenneLia.Tests.Core
 				var result = manager.Transfer(Dms.CreateOrder());
 				Assert.Equal(IntegrationReturnCodes.ValidationErrors, result.Code);
 				Assert.StartsWith("Failed to create the batch file", result.Description);
+
+				// A field that cannot be built ends the transfer: no part of the file is written.
+				connection.BatchFileSettings[0].FolderLocation = folder;
+				Dms.AddField(connection, "Sidebar", "Text", f => f.CustomText = "X");
+				Assert.ThrowsAny<ArgumentException>(() => manager.Transfer(Dms.CreateOrder()));
+				Assert.False(File.Exists(Path.Combine(folder, "order.txt")));
 			}
 			finally
 			{
