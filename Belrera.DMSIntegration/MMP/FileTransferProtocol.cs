@@ -101,6 +101,12 @@ namespace Belrera.DMSIntegration.MMP
                     System.Diagnostics.Trace.WriteLine(this.uniqueId + ": Initialized the class");
                 }
             }
+            catch
+            {
+                // A failed start is no user of the protocol, so the next Initialise starts it again.
+                Interlocked.Decrement(ref initializedCount);
+                throw;
+            }
             finally
             {
                 MMPLog.Log(MMPLogType.ExitMethod, string.Empty);

@@ -301,6 +301,22 @@ namespace RenneLia.Tests.Mmp
 			{
 				runJob(link);
 			}
+
+			// An import folder that is not there yet fails the start; once it is there, the next start watches it.
+			var folder = Path.Combine(Path.GetTempPath(), "mmp-" + Guid.NewGuid().ToString("N"));
+			var protocol = new FileTransferProtocol(MicrocatMessagingProtocol.GetSpecification(MmpLink.NewSettings(DmsConnectionTypes.MmpFileTransfer, 0, folder, "in.txt", "out.txt"), MMPDirections.Microcat));
+			Assert.ThrowsAny<ArgumentException>(() => protocol.Initialise());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				protocol.Initialise();
+				Assert.True(protocol.IsInitialised);
+			}
+			finally
+			{
+				protocol.ForceCleanUp();
+				Directory.Delete(folder, true);
+			}
 		}
 
 		[Fact]
