@@ -25,6 +25,15 @@ if [ $# -gt 0 ]; then
 else
 	groups=($(cd tests/RenneLia.Tests && ls -d */ | tr -d / | grep -vx -e bin -e obj))
 fi
+# One X server for all runs, started with -noreset: a server that resets when its last client ends
+# (as under xvfb-run) drops the connections that open meanwhile, and a run or a service that the
+# tests start could not open the display.
+display=$(mktemp)
+Xvfb -displayfd 3 -nolisten tcp -noreset -screen 0 1280x1024x24 3>"$display" 2>/dev/null &
+xvfb=$!
+trap 'kill $xvfb; rm -f "$display"' EXIT
+until [ -s "$display" ]; do kill -0 $xvfb; sleep 0.1; done
+export DISPLAY=:$(cat "$display")
 status=0
 for group in "${groups[@]}"; do
 	if [ "$group" = all ]; then filter=("$@"); else filter=(-namespace "RenneLia.Tests.$group"); fi
@@ -32,7 +41,7 @@ for group in "${groups[@]}"; do
 		rm -f "$out/$group.xml"
 		rm -rf "$(dirname "$dll")/data"   # the settings folders of the tests (App.config)
 		rc=0
-		timeout -k 10 300 xvfb-run -a mono "$runner/xunit.console.exe" "$dll" -noshadow -parallel none -xml "$out/$group.xml" "${filter[@]}" || rc=$?
+		timeout -k 10 300 mono "$runner/xunit.console.exe" "$dll" -noshadow -parallel none -xml "$out/$group.xml" "${filter[@]}" || rc=$?
 		[ -s "$out/$group.xml" ] && break
 		echo "($group: the runner ended without results, exit code $rc; running it again)"
 	done
