@@ -405,7 +405,8 @@ namespace RenneLia.Tests.Cloud
 
 					fireDisconnectTimer(client);
 					Assert.True(WaitFor(() => DMSiClientPool.Instance[clientId] == null));
-					Assert.Empty(AppManager.Instance.GetAppsByClientId(clientId));
+					// The pool lets the client go first, then its apps.
+					Assert.True(WaitFor(() => !AppManager.Instance.GetAppsByClientId(clientId).Any()));
 				}
 			}
 			finally
